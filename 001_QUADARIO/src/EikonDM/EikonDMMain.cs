@@ -1,0 +1,39 @@
+using QUADARIO.EikonDMEXE;
+using QUADARIO.EikonDM.UI.Views;
+using QUADARIO.EikonDM.Utils;
+using QUADARIO.EikonDM.BusinessLogic;
+using QUADARIO.EikonDM.Utilities;
+
+
+namespace QUADARIO.EikonDM
+{
+    /// <summary>
+    /// Created lazily on first access, with no locking.
+    /// </summary>
+    class EikonDMMain
+    {
+        static EikonDMMain _instance = null;
+
+        public static EikonDMMain Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new EikonDMMain();
+                }
+                return _instance;
+            }
+        }
+        /// <summary>
+        /// The starter's return code becomes the process exit code through App's shutdown.
+        /// </summary>
+        public int Start()
+        {
+            int eikonDMReturnCode = 0;
+            EikonDMStarter eikonDMMStarter = new EikonDMStarter();
+            eikonDMReturnCode = eikonDMMStarter.Start();
+            return eikonDMReturnCode;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using QUADARIO.EikonDM.Controller.Cleanup;
+using QUADARIO.EikonDM.Factory;
+using QUADARIO.EikonDM.Log;
+using QUADARIO.EikonDM.Tools.Registry;
+
+namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
+{
+    /// <summary>
+    /// Same behaviour as EikRunnerForAddOnLessMsi; only the type differs.
+    /// </summary>
+    internal class EikRunnerForAddOnLessMsiLessPrivileges : EikRunnerForAddOnLessMsi
+    {
+    }
+}

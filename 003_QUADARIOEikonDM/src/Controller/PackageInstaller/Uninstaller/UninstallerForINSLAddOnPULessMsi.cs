@@ -1,0 +1,20 @@
+using QUADARIO.EikonDM.Log;
+
+namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
+{
+    /// <summary>
+    /// Per-user variant without an installer package: shortcuts and control-panel entries are
+    /// removed directly.
+    /// </summary>
+    internal class UninstallerForINSLAddOnPULessMsi : UninstallerForINSLAddOnPU
+    {
+        protected override void UninstallMsi()
+        {
+            ////Without msi we have to uninstall the shortcuts and control panel manually as Windows uninstaller won't do it for us
+            using (new BlocLog("UninstallerForINSLAddOnPULessMsi.UninstallMsi"))
+            {
+               this.UninstallShortcutAndControlPanel();
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace QUADARIO.EikonDM.Data.Xml
+{
+    /// <summary>
+    /// Placeholder with no members.
+    /// </summary>
+    [Serializable]
+    public class EikonExeManifest
+    {
+        public EikonExeManifest()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+using QUADARIO.EikonDM.Command;
+
+namespace QUADARIO.EikonDM.UI
+{
+    public interface IEikonDMWindow
+    {
+        int GetExitCode();
+        /// <summary>
+        /// Initialize must run before Display.
+        /// </summary>
+        void Initialize(IEikonDM theEikonDM, ICommand command);
+        void Display();
+    }
+}

@@ -1,0 +1,10 @@
+namespace QUADARIO.EikonDM.Updater
+{
+    internal interface IEikonUpdater
+    {
+        /// <summary>
+        /// Initialize must run before the updater is used.
+        /// </summary>
+        void Initialize();
+    }
+}

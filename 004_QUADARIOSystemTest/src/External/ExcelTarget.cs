@@ -1,0 +1,17 @@
+using System.Management;
+using Microsoft.Win32;
+using QUADARIO.SystemTest.AutoFix;
+using QUADARIO.SystemTest.Core;
+
+namespace QUADARIO.SystemTest.External
+{
+	/// <summary>
+	/// Unknown comes first, so it is the default value of an uninitialized ExcelTarget field.
+	/// </summary>
+	public enum ExcelTarget
+	{
+		Unknown,
+		x86,
+		x64,
+	}
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Data;
+using System.Windows;
+
+namespace QUADARIO.SystemTest.Presentation
+{
+    class TestCaseStateToThrobblerVisibilityConverter : IValueConverter
+    {
+        #region IValueConverter Members
+
+        public object Convert(object value, Type targetType, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            /* value - TestCaseModel.State value */
+            try
+            {
+                TestCaseState testCaseState = (TestCaseState)value;
+                return testCaseState == TestCaseState.Running ? Visibility.Visible : Visibility.Collapsed;
+            }
+            catch (Exception)
+            {
+                return Visibility.Collapsed;
+            }
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter,
+            System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+    }
+}

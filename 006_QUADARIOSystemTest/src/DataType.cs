@@ -1,0 +1,18 @@
+namespace QUADARIO.SystemTest
+{
+    public enum DataType
+    {
+        Default,
+
+        BPS,
+
+        MS,
+
+        Bytes,
+
+        /// <summary>
+        /// Frequency.
+        /// </summary>
+        Frequency
+    }
+}

@@ -1,0 +1,22 @@
+namespace QUADARIO.SystemTest
+{
+    /// <summary>
+    /// Selects which group of tests runs.
+    /// </summary>
+    public enum SystemTestSuite
+    {
+        Prerequisite,
+        Information,
+        Network,
+        PrerequisiteNetwork,
+        All,
+        FXT
+    }
+
+    public interface IConfiguration
+    {
+        string DataCenter { get; }
+
+        SystemTestSuite TestSuite { get; }
+    }
+}

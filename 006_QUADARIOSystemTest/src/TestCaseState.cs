@@ -1,0 +1,18 @@
+namespace QUADARIO.SystemTest
+{
+    /// <summary>
+    /// Lifecycle of a test case from creation to processed result.
+    /// </summary>
+    public enum TestCaseState
+    {
+        Unknown,
+
+        Created,
+
+        Running,
+
+        RunningDone,
+
+        ProcessResultDone
+    }
+}
