@@ -18,6 +18,7 @@ namespace QUADARIO.SystemTest
         StandaloneSelectCountry,
         StandaloneStartTest,
         SysTemTestForEikon,
-        SystemTestForFXT
+        SystemTestForFXT,
+        OnlyLiteForCheckUpdate
     }
 }

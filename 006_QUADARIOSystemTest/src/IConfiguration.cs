@@ -10,7 +10,16 @@ namespace QUADARIO.SystemTest
         Network,
         PrerequisiteNetwork,
         All,
-        FXT
+        FXT,
+        None,
+        Default,
+        undefined,
+        Full,
+        CompleteTestSuite,
+        ResultViewer,
+        NetworkNotConnected,
+        CommonPlatform,
+        FxtPre
     }
 
     public interface IConfiguration

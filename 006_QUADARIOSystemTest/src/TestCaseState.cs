@@ -13,6 +13,11 @@ namespace QUADARIO.SystemTest
 
         RunningDone,
 
-        ProcessResultDone
+        ProcessResultDone,
+
+        /// <summary>
+        /// The state a test ends its run in.
+        /// </summary>
+        Completed = RunningDone
     }
 }

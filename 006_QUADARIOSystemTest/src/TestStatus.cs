@@ -10,7 +10,7 @@ namespace QUADARIO.SystemTest
 
         /// <summary>
         /// Passed and Failed are aliases with the same values as Pass and Fail, so they compare
-        /// equal and ToString prints the first declared name.
+        /// equal.
         /// </summary>
         Passed = Pass,
 
@@ -26,6 +26,42 @@ namespace QUADARIO.SystemTest
 
         PartiallyFail,
 
-        NotTestable
+        NotTestable,
+
+        Neutral,
+
+        User,
+
+        /// <summary>
+        /// Other spellings callers use for the statuses above. Several names share one value, so
+        /// ToString of such a value may give any of its names.
+        /// </summary>
+        UNKNOWN = Unknown,
+        Inconclusive = Unknown,
+        Information = Info,
+        Informational = Info,
+        info = Info,
+        pass_info = Info,
+        PASS = Pass,
+        PASSED = Pass,
+        OK = Pass,
+        Ok = Pass,
+        ok = Pass,
+        Success = Pass,
+        Warn = Warning,
+        WARN = Warning,
+        warning = Warning,
+        SetupError = Warning,
+        FINISHED_WITH_SUCCESS_EXCEPT_OPTIONALS = Warning,
+        ALERT = Alert,
+        FAIL = Fail,
+        Error = Fail,
+        error = Fail,
+        Critical = Fail,
+        fail_critical = Fail,
+        Negative = Fail,
+        InitRealtimeFailure = Fail,
+        FINISHED_WITH_FAIL = Fail,
+        running = Running
     }
 }

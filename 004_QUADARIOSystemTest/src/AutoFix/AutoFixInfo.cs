@@ -19,7 +19,27 @@ namespace QUADARIO.SystemTest.AutoFix
         /// <summary>
         /// Reported when the Excel bitness does not match the one the fix expects.
         /// </summary>
-        BitMisMatch //for excel 32b64
+        BitMisMatch, //for excel 32b64
+        SkippedRepair,
+        Unknown,
+        Disable,
+        NotApplicable,
+        NotCryAndNonFixable,
+
+        /// <summary>
+        /// Other spellings callers use for the statuses above.
+        /// </summary>
+        Error = ErrorOccured,
+        RepairError = ErrorOccured,
+        Failed = FailedRepair,
+        FailedFix = FailedRepair,
+        NoActionNeeded = NoNeedRepair,
+        Healthy = NoNeedRepair,
+        Success = SucceedRepair,
+        Repaired = SucceedRepair,
+        Fixed = SucceedRepair,
+        NotEnoughPermissions = NotEnoughPermission,
+        NoEnoughPrivilege = NotEnoughPermission
     }
 
      public interface IAutoFixDataConsumer

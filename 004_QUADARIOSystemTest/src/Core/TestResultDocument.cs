@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -456,12 +457,13 @@ namespace QUADARIO.SystemTest.Core
 
         public XElement GenerateTestCase(Test test)
         {
-            // Built without a namespace; callers apply the default namespace afterwards.
+            // Built without a namespace; callers apply the default namespace afterwards. The
+            // validity is the status's first declared name, as TestStatus has several per value.
             var testCaseEle = new XElement(XmlTestCaseElementName
                 , new XAttribute(XmlTestCaseAttributeIdName, test.xmlID)
                 , new XAttribute(XmlTestCaseAttributeTypeName, "normal")
                 , new XElement(XmlTestCaseTitleName, test.Title, GenerateCurrentLangAttribute())
-                , new XElement(XmlTestCaseValidityName, test.Status.ToString().ToLower())
+                , new XElement(XmlTestCaseValidityName, typeof(TestStatus).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => test.Status.Equals(f.GetValue(null))).Name.ToLower())
                 , new XElement(XmlTestCaseValueName, test.RawValue)
                 , new XElement(XmlTestCaseDescriptionName, test.Description, GenerateCurrentLangAttribute())
                 , new XElement(XmlTestCaseRecommendationName, test.Recommendation, GenerateCurrentLangAttribute())

@@ -13,5 +13,6 @@ namespace QUADARIO.SystemTest.External
 		Unknown,
 		x86,
 		x64,
+		Noexcel
 	}
 }
