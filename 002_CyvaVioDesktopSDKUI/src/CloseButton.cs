@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows;
-using Microsoft.Windows.MyShell;
 using CyvaVio.Desktop.SDK.UI.Properties;
 using System.Windows.Controls;
 
