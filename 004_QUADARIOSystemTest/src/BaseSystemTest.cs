@@ -4,10 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using QUADARIO.SystemTest.Core;
-using QUADARIO.SystemTest.WindowSystemTest;
-using QUADARIO.SystemTest.Tests.WindowTest;
-using QUADARIO.SystemTest.Tests.WindowTest.Interface;
-using QUADARIO.SystemTest.Common;
 using QUADARIO.SystemTest.Groups;
 using QUADARIO.SystemTest.SubGroups;
 

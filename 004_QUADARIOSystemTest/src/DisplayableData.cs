@@ -1,4 +1,3 @@
-using QUADARIO.SystemTest.AutoFix.EikonCloudReader;
 
 namespace QUADARIO.SystemTest
 {

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 
-using QUADARIO.SystemTest.Properties;
 using System.Management;
 
 namespace QUADARIO.SystemTest.Utils

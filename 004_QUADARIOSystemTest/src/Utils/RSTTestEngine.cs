@@ -4,8 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using QUADARIO.SystemTest.Core;
-using CyvaVio.Desktop.SDK.ServiceProvider.Session;
-using CyvaVio.Desktop.SDK.Session.NET;
 using System.Management;
 using System.Security.Principal;
 using System.ServiceProcess;

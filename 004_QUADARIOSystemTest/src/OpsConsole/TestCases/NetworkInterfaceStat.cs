@@ -1,4 +1,3 @@
-using QUADARIO.SystemTest.OpsConsole.WMI;
 
 namespace QUADARIO.SystemTest.OpsConsole.TestCases
 {
