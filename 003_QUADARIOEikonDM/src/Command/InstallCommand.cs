@@ -45,7 +45,7 @@ namespace QUADARIO.EikonDM.Command
     {
         public static readonly string DefaultPipeName = "UpdateManualUI";
         private static System.Threading.AutoResetEvent auto = new System.Threading.AutoResetEvent(false);
-        private static TR.EikonUpdater.DownloadManager dm = new TR.EikonUpdater.DownloadManager(new QUADARIO.EikonDM.Configuration.UpdaterLogger());
+        private static QUADARIO.EikonUpdater.DownloadManager dm = new QUADARIO.EikonUpdater.DownloadManager(new QUADARIO.EikonDM.Configuration.UpdaterLogger());
         private static bool isDownloadSuccess = false;
 
         private QUADARIO.EikonDM.Log.ILogger logger;
@@ -70,7 +70,7 @@ namespace QUADARIO.EikonDM.Command
         private string pathToDirectWorkflow = string.Empty;
         //This variable preprocesses _eikPath for direct workflow. Not data members for direct workflow.
 
-        private TR.EikonUpdater.DownloadManager dlManager = new TR.EikonUpdater.DownloadManager(new QUADARIO.EikonDM.Configuration.UpdaterLogger());
+        private QUADARIO.EikonUpdater.DownloadManager dlManager = new QUADARIO.EikonUpdater.DownloadManager(new QUADARIO.EikonDM.Configuration.UpdaterLogger());
         private static string progressPercent;
         private System.Threading.AutoResetEvent autoEvent = new System.Threading.AutoResetEvent(false);
 
@@ -1031,7 +1031,7 @@ namespace QUADARIO.EikonDM.Command
                         string proxyPass = theEikonDM.parameters.GetValue("_proxyPassword");
                         dm.SilentMode = theEikonDM.IsSilentMode();
 
-                        TR.EikonUpdater.DownloadManager.DownloadInfo downloadInfo = new TR.EikonUpdater.DownloadManager.DownloadInfo();
+                        QUADARIO.EikonUpdater.DownloadManager.DownloadInfo downloadInfo = new QUADARIO.EikonUpdater.DownloadManager.DownloadInfo();
                         downloadInfo.Product = productName;
                         downloadInfo.Platform = platformConfig;
                         downloadInfo.Region = region;
@@ -1640,7 +1640,7 @@ namespace QUADARIO.EikonDM.Command
 
                 }
                 
-                if (coreItem == null || coreItem.Result == TR.EikonUpdater.DownloadState.COMPLETE || embeddedCoreIsInDownloadFolder)
+                if (coreItem == null || coreItem.Result == QUADARIO.EikonUpdater.DownloadState.Success || embeddedCoreIsInDownloadFolder)
                 {
                     isDownloadSuccess = true;
                     logger.Trace("Some add-ons cannot download.");

@@ -1,4 +1,4 @@
-using TR.EikonUpdater.Interface;
+using QUADARIO.EikonUpdater.Interface;
 
 namespace QUADARIO.EikonDM.Configuration 
 {

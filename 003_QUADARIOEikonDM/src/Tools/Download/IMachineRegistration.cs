@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using AdminPortal.ModelsClient;
-using TR.EikonUpdater.MachineRegistration;
+using static QUADARIO.EikonUpdater.MachineRegistration;
 
 namespace QUADARIO.EikonDM.Tools.Download
 {

@@ -1,4 +1,4 @@
-using TR.EikonUpdater.WriteUpgradeData;
+using static QUADARIO.EikonUpdater.WriteUpgradeData;
 
 namespace QUADARIO.EikonDM.Tools.Json
 {
