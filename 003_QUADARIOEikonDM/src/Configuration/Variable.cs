@@ -1,8 +1,6 @@
 using System;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Messages;
-using QUADARIO.EikonDM.Tools.Platform.Commandline;
-using QUADARIO.EikonDM.Tools.Platform.Commandline.OptionSemantic;
 
 namespace QUADARIO.EikonDM.Configuration 
 {

@@ -114,7 +114,7 @@ namespace QUADARIO.EikonDM.Data.Xml
         {
             // The serializer comes from the ObjectProvider rather than being created here, so the
             // registered IXmlSerializer decides how the file is written.
-            QUADARIO.EikonDM.Factory.IXmlSerializer serializer = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<Factory.IXmlSerializer>();
+            IXmlSerializer serializer = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<IXmlSerializer>();
             serializer.Save<InstallWorkflow>(path, this);
         }
 
@@ -137,7 +137,7 @@ namespace QUADARIO.EikonDM.Data.Xml
         {
             // Stays null when TryLoad fails, so callers of Get must handle a null result.
             InstallWorkflow install = null;
-            QUADARIO.EikonDM.Factory.IXmlSerializer serializer = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<Factory.IXmlSerializer>();
+            IXmlSerializer serializer = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<IXmlSerializer>();
             if (serializer.TryLoad(uri, out install))
             {
                 // Path is set only on a successful load, which is why the checks below still test
@@ -165,7 +165,7 @@ namespace QUADARIO.EikonDM.Data.Xml
             try
             {
                 InstallWorkflow install = null;
-                QUADARIO.EikonDM.Factory.IXmlSerializer serializer = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<Factory.IXmlSerializer>();
+                IXmlSerializer serializer = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<IXmlSerializer>();
 
                 // The xml is read from an in-memory string, so unlike Get the Path property is not
                 // filled here.
