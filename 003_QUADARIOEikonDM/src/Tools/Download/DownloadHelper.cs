@@ -17,7 +17,7 @@ namespace QUADARIO.EikonDM.Tools.Download
         {
             Path = path;
             if(!string.IsNullOrWhiteSpace(path))
-                Filename = System.IO.Path.GetFileName(path);
+                Filename = global::System.IO.Path.GetFileName(path);
         }
     }
 
