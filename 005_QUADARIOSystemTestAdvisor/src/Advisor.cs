@@ -1,7 +1,6 @@
 using QUADARIO.SystemTest.Advisor.Utils;
 using QUADARIO.SystemTest.Groups;
 using System.Linq;
-using QUADARIO.SystemTest.Groups.Groups;
 
 namespace QUADARIO.SystemTest.Advisor
 {
@@ -9,7 +8,7 @@ namespace QUADARIO.SystemTest.Advisor
     /// Collects only the tests whose GroupId matches the certificate and registry group id out of
     /// everything the configuration loads.
     /// </summary>
-    public class Advisor : Group
+    public class Advisor : QUADARIO.SystemTest.Groups.Group
     {
         private const string AdvisorGroupNameConstant = "Certificates & Registry Keys";
         private const string NetworkGroupNameConstant = "Network";

@@ -1,7 +1,6 @@
 using QUADARIO.SystemTest.Advisor.Utils;
 using QUADARIO.SystemTest.Groups;
 using System.Linq;
-using QUADARIO.SystemTest.Groups.Groups;
 
 
 namespace QUADARIO.SystemTest.Advisor
@@ -10,7 +9,7 @@ namespace QUADARIO.SystemTest.Advisor
     /// Collects only the tests whose GroupId matches the network group id out of everything the
     /// configuration loads.
     /// </summary>
-    public class Network : Group
+    public class Network : QUADARIO.SystemTest.Groups.Group
     {
         private const string NetworkGroupNameConstant = "Network";
         private const string NetworkGroupIdConstant = "#group.network.advisor";
