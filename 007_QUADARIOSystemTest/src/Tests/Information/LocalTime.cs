@@ -1,4 +1,3 @@
-using QUADARIO.SystemTest.OpsConsole.Status;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -40,7 +39,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            _status = Status.PASSED;
+            _status = TestStatus.Pass;
         }
 
         #endregion Protected Methods

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
 using System.Threading;
-using QUADARIO.SystemTest.Core.CommonPlatform;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;
 using QUADARIO.SystemTest.Prerequisite;

@@ -2,13 +2,11 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using QUADARIO.SystemTest.OpsConsole.Core;
-using QUADARIO.SystemTest.OpsConsole.Status;
 
 namespace QUADARIO.SystemTest.Tests.Information
 {
     using System.Linq;
 
-    using QUADARIO.SystemTest.OpsConsole.DataContract;
 
     /// <summary>
     /// Screen Details
@@ -57,7 +55,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         /// </summary>
         protected override void ProcessValue()
         {
-            this._status = Status.PASSED;
+            this._status = TestStatus.Pass;
             this._description = _screenDetailsDescription;
         }
 

@@ -56,7 +56,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = OpsConsole.Status.Status.PASSED;
+            this._status = TestStatus.Pass;
             this._description = "%(runPropertyURI='value')";
         }
 

@@ -1,6 +1,5 @@
 using System.Globalization;
 using QUADARIO.SystemTest.OpsConsole.Core;
-using QUADARIO.SystemTest.OpsConsole.Status;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -75,7 +74,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = Status.PASSED;
+            this._status = TestStatus.Pass;
 
             // "0" means a local session; any other value counts as remote.
             switch (this.RawValue)

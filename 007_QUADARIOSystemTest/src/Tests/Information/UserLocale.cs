@@ -43,7 +43,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         /// </summary>
         protected override void ProcessValue()
         {
-            _status = OpsConsole.Status.Status.PASSED;
+            _status = TestStatus.Pass;
         }
 
         #endregion Protected Methods

@@ -1,5 +1,4 @@
 using QUADARIO.SystemTest.OpsConsole.Core;
-using QUADARIO.SystemTest.OpsConsole.Status;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -57,7 +56,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         /// </summary>
         protected override void ProcessValue()
         {
-            this._status = Status.PASSED;
+            this._status = TestStatus.Pass;
             switch (RawValue)
             {
                 case "xp-limited":

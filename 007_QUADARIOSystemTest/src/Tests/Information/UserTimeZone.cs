@@ -35,7 +35,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            _status = OpsConsole.Status.Status.PASSED;
+            _status = TestStatus.Pass;
             _resultID = "tr.27.info";
             _description = Messages.TESTMSG_RUN_DESCRIPTION_TO_27_VALUE;
         }

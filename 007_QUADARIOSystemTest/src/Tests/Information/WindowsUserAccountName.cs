@@ -2,7 +2,6 @@ namespace QUADARIO.SystemTest.Tests.Information
 {
     using QUADARIO.SystemTest.Messages;
     using QUADARIO.SystemTest.OpsConsole.Core;
-    using QUADARIO.SystemTest.OpsConsole.Status;
     using QUADARIO.SystemTest.Utils;
 
     #region Windows Server Control DH
@@ -56,7 +55,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = Status.PASSED;
+            this._status = TestStatus.Pass;
         }
     }
 

@@ -1,13 +1,10 @@
 using QUADARIO.SystemTest.OpsConsole.Core;
-using QUADARIO.SystemTest.OpsConsole.DataContract;
-using QUADARIO.SystemTest.OpsConsole.Status;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
 {
     using QUADARIO.SystemTest;
     using QUADARIO.SystemTest.Messages;
-    using WindowsInfoUtils = QUADARIO.SystemTest.Tests.Hardware.WindowsInfoUtils;
 
     #region Windows Server Control DH
 
@@ -46,7 +43,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         protected override void ProcessValue()
         {
             // Purely informational, so any value passes.
-            this._status = Status.PASSED;
+            this._status = TestStatus.Pass;
             // Placeholder that the framework fills in with the raw value.
             this._description = "%(runPropertyURI='value')";
         }

@@ -4,7 +4,6 @@ namespace QUADARIO.SystemTest.Tests.Information
 {
     using QUADARIO.SystemTest.Messages;
     using QUADARIO.SystemTest.OpsConsole.Core;
-    using QUADARIO.SystemTest.OpsConsole.Status;
 
     #region Windows Server Control DH
 
@@ -54,7 +53,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = Status.PASSED;
+            this._status = TestStatus.Pass;
             // Placeholder that is filled in with the raw value.
             this._description = "%(runPropertyURI='value')";
         }

@@ -1,5 +1,3 @@
-using QUADARIO.SystemTest.OpsConsole.Providers.Core;
-using QUADARIO.SystemTest.ProviderImplementation.DisplayableItems;
 using QUADARIO.SystemTest.Tests.Network;
 using QUADARIO.SystemTest.Tests.Prerequisites;
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Net;
 using System.Xml;
 using QUADARIO.SystemTest.Core.Utils;
-using QUADARIO.SystemTest.Core.Utils.Logging;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;
 using QUADARIO.SystemTest.Utils;

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using QUADARIO.SystemTest.Core.Utils.Logging;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;
 using QUADARIO.SystemTest.Utils;

@@ -1,11 +1,7 @@
-using QUADARIO.EikonDM.Utilities;
-using QUADARIO.SystemTest.Configuration;
-using QUADARIO.SystemTest.Config;
 using QUADARIO.SystemTest.Core;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;
 using QUADARIO.SystemTest.SubGroups;
-using QUADARIO.SystemTest.Tests.NetworkServicesAvailability;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Network

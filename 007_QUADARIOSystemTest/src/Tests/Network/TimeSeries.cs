@@ -1,5 +1,3 @@
-using QUADARIO.SystemTest.Configuration;
-using QUADARIO.SystemTest.Config;
 using QUADARIO.SystemTest.Core;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;

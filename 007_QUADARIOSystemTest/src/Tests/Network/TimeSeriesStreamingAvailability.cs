@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using QUADARIO.SystemTest.Core;
-using QUADARIO.SystemTest.Core.Group;
-using QUADARIO.SystemTest.Core.Utils.Logging;
 using QUADARIO.SystemTest.InfoNetwork.Tests.NetworkTimeSeries;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;

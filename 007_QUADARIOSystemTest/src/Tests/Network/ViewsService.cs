@@ -1,7 +1,6 @@
 using QUADARIO.SystemTest.OpsConsole.Core;
 using System;
 using System.Net;
-using QUADARIO.SystemTest.Core.Utils.Logging;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.Utils;
 

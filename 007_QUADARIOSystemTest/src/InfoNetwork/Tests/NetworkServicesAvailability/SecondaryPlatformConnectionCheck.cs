@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.OpsConsole.Core;
-using QUADARIO.SystemTest.Results;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.InfoNetwork.Tests.NetworkServicesAvailability

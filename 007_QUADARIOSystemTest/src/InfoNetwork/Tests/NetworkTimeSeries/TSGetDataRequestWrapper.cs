@@ -227,6 +227,48 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.NetworkTimeSeries
         #endregion
 
         /// <summary>
+        /// Wires every request event to its handler on this wrapper.
+        /// </summary>
+        private void ListenToTsiRequestEvents()
+        {
+            _tsiRequest.OnResponse += tsiReq_OnResponse;
+            _tsiRequest.OnInitialStatus += tsiReq_OnInitialStatus;
+            _tsiRequest.OnLoadStart += tsiReq_OnLoadStart;
+            _tsiRequest.OnLoadData += tsiReq_OnLoadData;
+            _tsiRequest.OnLoadEnd += tsiReq_OnLoadEnd;
+            _tsiRequest.OnLoadProgress += tsiReq_OnLoadProgress;
+            _tsiRequest.OnCorrectionStart += tsiReq_OnCorrectionStart;
+            _tsiRequest.OnCorrectionData += tsiReq_OnCorrectionData;
+            _tsiRequest.OnCorrectionEnd += tsiReq_OnCorrectionEnd;
+            _tsiRequest.OnCorrectionNewPoint += tsiReq_OnCorrectionNewPoint;
+            _tsiRequest.OnCorrectionProgress += tsiReq_OnCorrectionProgress;
+            _tsiRequest.OnNewPoint += tsiReq_OnNewPoint;
+            _tsiRequest.OnStatusChange += tsiReq_OnStatusChange;
+            _tsiRequest.OnUpdate += tsiReq_OnUpdate;
+        }
+
+        /// <summary>
+        /// Removes the handlers ListenToTsiRequestEvents added.
+        /// </summary>
+        private void UnlistenToTsiRequestEvents()
+        {
+            _tsiRequest.OnResponse -= tsiReq_OnResponse;
+            _tsiRequest.OnInitialStatus -= tsiReq_OnInitialStatus;
+            _tsiRequest.OnLoadStart -= tsiReq_OnLoadStart;
+            _tsiRequest.OnLoadData -= tsiReq_OnLoadData;
+            _tsiRequest.OnLoadEnd -= tsiReq_OnLoadEnd;
+            _tsiRequest.OnLoadProgress -= tsiReq_OnLoadProgress;
+            _tsiRequest.OnCorrectionStart -= tsiReq_OnCorrectionStart;
+            _tsiRequest.OnCorrectionData -= tsiReq_OnCorrectionData;
+            _tsiRequest.OnCorrectionEnd -= tsiReq_OnCorrectionEnd;
+            _tsiRequest.OnCorrectionNewPoint -= tsiReq_OnCorrectionNewPoint;
+            _tsiRequest.OnCorrectionProgress -= tsiReq_OnCorrectionProgress;
+            _tsiRequest.OnNewPoint -= tsiReq_OnNewPoint;
+            _tsiRequest.OnStatusChange -= tsiReq_OnStatusChange;
+            _tsiRequest.OnUpdate -= tsiReq_OnUpdate;
+        }
+
+        /// <summary>
         /// Runs once per instance. Unsubscribing and Close happen only on explicit dispose; the COM
         /// release below runs on both paths.
         /// </summary>
