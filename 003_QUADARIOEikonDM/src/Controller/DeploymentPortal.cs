@@ -1,19 +1,16 @@
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
-using QUADARIO.EikonDM.ErrorHandling.Error;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.Json;
 using QUADARIO.EikonDM.Tools.System;
-using QUADARIO.EikonDM.Tools.WMI.Provider;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Update;
 using QUADARIO.EikonDM.Updater;
 using QUADARIO.EikonUpdater;
-using QUADARIO.EikonUpdater.Interface;
 
 namespace QUADARIO.EikonDM.Controller
 {

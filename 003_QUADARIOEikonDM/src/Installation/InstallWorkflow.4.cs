@@ -3,17 +3,12 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 
-using SCE.Installation.WPF.UI.ViewModel.Entitlement;
 
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonDM.Log.LogEvent;
-using QUADARIO.EikonDM.Resources;
-using QUADARIO.EikonDM.Security;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Utilities;
-using QUADARIO.EikonDM.ConfigurationPipeline;
 using Microsoft.Win32;
 using System.Security.Principal;
 

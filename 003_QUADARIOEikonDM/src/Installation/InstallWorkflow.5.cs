@@ -9,7 +9,6 @@ using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
-using QUADARIO.EikonDM.Resources;
 using QUADARIO.EikonDM.Tools.Extension;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;

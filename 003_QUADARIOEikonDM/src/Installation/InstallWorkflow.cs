@@ -13,27 +13,15 @@ namespace QUADARIO.EikonDM.Installation
     using System.Xml.XPath;
 
     using QUADARIO.EikonDM.AddOn;
-    using QUADARIO.EikonDM.Backup;
-    using QUADARIO.EikonDM.Check;
     using QUADARIO.EikonDM.Data;
-    using QUADARIO.EikonDM.Data.Cdp;
     using QUADARIO.EikonDM.Data.Xml;
     using QUADARIO.EikonDM.Environment;
-    using QUADARIO.EikonDM.Errors;
     using QUADARIO.EikonDM.Log;
-    using QUADARIO.EikonDM.SddlCreator;
-    using QUADARIO.EikonDM.Shortcuts;
     using QUADARIO.EikonDM.UI;
-    using QUADARIO.EikonDM.UI.Localization;
     using QUADARIO.EikonDM.Utilities;
-    using QUADARIO.EikonDM.Utilities.AppLibManager;
-    using QUADARIO.EikonDM.Utilities.VersionUtility;
 
     using AppLibAgentClient;
 
-    using QUADARIO.SystemTest.AppLibAgent;
-    using QUADARIO.SystemTest.Common.MSI;
-    using QUADARIO.SystemTest.Common.Utilities;
     using QUADARIO.SystemTest.Kobra;
 
     using KobraProviderManagerClass = QUADARIO.SystemTest.Kobra.KobraProviderManagerClass;

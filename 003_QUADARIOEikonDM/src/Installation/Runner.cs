@@ -12,11 +12,9 @@ using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.Extension;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.ProcessObject;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Utilities;
 using Process = System.Diagnostics.Process;
-using QUADARIO.EikonDM.Wrapper;
 
 namespace QUADARIO.EikonDM.Installation
 {

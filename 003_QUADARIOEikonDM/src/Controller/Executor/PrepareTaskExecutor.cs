@@ -4,7 +4,6 @@ using System.Linq;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.Msi;
-using QUADARIO.EikonDM.Controller.Engine;
 using System.Windows.Interop;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Log;

@@ -3,7 +3,6 @@ using System.Linq;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.Factory.Install;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.Update;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask;
-using QUADARIO.EikonDM.Data.EikonDpa;
 using QUADARIO.EikonDM.Data.Product;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.AddonUninstallation

@@ -5,7 +5,6 @@ using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.Backup;
 using QUADARIO.EikonDM.Controller.Executor;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;
@@ -14,9 +13,7 @@ using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;
 using Microsoft.Win32;
 using System.Security.Principal;
-using QUADARIO.EikonDM.Controller.Executor.InternalCommand;
 using QUADARIO.EikonDM.Tools.Shortcut;
-using QUADARIO.EikonDM.EikonDMHook;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask;
 using QUADARIO.EikonDM.Tools.Process;
 

@@ -1,19 +1,11 @@
 using QUADARIO.EikonDM.Configuration;
-using QUADARIO.EikonDM.Controller.Message.NotifyUser;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.IO.Tools.Compress;
-using QUADARIO.EikonDM.Local.Log;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools.EikonDMProcess;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.OpsConsoleData;
-using QUADARIO.EikonDM.Tools.Ver;
-using QUADARIO.EikonDM.ViewModel.Messages.Config;
-using QUADARIO.EikonDM.Helper.IE;
-using QUADARIO.EikonDM.Security;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
 {

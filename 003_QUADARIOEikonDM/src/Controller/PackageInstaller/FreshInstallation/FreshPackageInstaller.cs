@@ -12,21 +12,12 @@ using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.Helper.IE;
-using QUADARIO.EikonDM.IO.Tools.Compress;
-using QUADARIO.EikonDM.Local.Log;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.OpsConsoleData;
-using QUADARIO.EikonDM.ViewModel.Messages.Install;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Cleanup;
-using QUADARIO.EikonDM.Tools.Kernel;
-using QUADARIO.EikonDM.ViewModel.Messages.Config;
-using QUADARIO.EikonDM.Helper;
 using QUADARIO.EikonDM.Tools.EikonDMProcess;
-using QUADARIO.EikonDM.Security;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.FreshInstallation
 {

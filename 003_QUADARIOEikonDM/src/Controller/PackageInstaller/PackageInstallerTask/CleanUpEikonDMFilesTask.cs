@@ -1,5 +1,4 @@
 using System.Windows;
-using QUADARIO.EikonDM.Common;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Tools.IO;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using QUADARIO.EikonDM.Common;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.IO;

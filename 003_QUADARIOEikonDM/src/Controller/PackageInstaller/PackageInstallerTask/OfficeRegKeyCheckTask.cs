@@ -6,7 +6,6 @@ using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.EikonDMException;
-using QUADARIO.EikonDM.Framework.UI;
 using QUADARIO.EikonDM.Controller.Cleanup;
 using QUADARIO.SystemTest.Utils;
 

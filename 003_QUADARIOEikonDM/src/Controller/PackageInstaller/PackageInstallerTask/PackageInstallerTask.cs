@@ -12,6 +12,8 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask
     {
         public IPackageInstallationInfo packageInstallInfo;
 
+        protected const int Passed = ReturnCodeCollection.NoError;
+
         public PackageInstallerTask()
         {
             ObjectProvider.GetInstance<ILogger>().Information(GetType().Name);

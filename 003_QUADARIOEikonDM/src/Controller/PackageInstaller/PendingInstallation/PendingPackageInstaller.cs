@@ -10,7 +10,6 @@ using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.UpgradeThread;
 using QUADARIO.SystemTest;
 using QUADARIO.SystemTest.Core;
 
@@ -103,7 +102,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PendingInstallation
                     new RunSwitchoverToolTask(),
                     new StartProductForPendingTask(),
                     new CollectTime.StopSwitchTimeTask(),
-                    new Cleanup.CleanUpAfterSuccessToUpgrade4XTask()
+                    new PackageInstallerTask.Cleanup.CleanUpAfterSuccessToUpgrade4XTask()
                 };
             }
         }

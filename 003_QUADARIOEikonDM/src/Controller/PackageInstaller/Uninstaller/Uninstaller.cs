@@ -1,16 +1,13 @@
 using System;
-using QUADARIO.EikonDM.Controller.Constant;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.EikonDMException;
-using QUADARIO.EikonDM.EikonDMException.Catcher;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.EikonDMProcess;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.KobraProvider;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
 {

@@ -4,16 +4,13 @@ using System.IO;
 using System.Linq;
 
 using QUADARIO.EikonDM.Configuration;
-using QUADARIO.EikonDM.Component;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Product;
-using QUADARIO.EikonDM.Data.UserSession;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
-using QUADARIO.EikonDM.States;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.Msi;

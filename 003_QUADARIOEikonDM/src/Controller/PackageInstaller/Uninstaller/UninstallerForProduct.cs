@@ -7,7 +7,6 @@ using QUADARIO.EikonDM.Tools.EikonDMProcess;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonDM.Controller.Registration;
 using QUADARIO.EikonDM.Tools.Msi;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller.PublicAPI;

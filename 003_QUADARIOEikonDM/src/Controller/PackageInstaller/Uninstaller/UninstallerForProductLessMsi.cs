@@ -5,7 +5,6 @@ using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Tools.Msi;
 using QUADARIO.EikonDM.Configuration;
-using QUADARIO.EikonDM.Controller.Registration;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Data.Product;
 

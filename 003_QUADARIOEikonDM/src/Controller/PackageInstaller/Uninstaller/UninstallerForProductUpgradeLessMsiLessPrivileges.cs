@@ -2,7 +2,6 @@ using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Data;
-using QUADARIO.EikonDM.Controller.Registration;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.Msi;
 using QUADARIO.EikonDM.Tools.IO;

@@ -5,7 +5,6 @@ using System.Linq;
 
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask;
-using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ActivateProductUpdate;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Cleanup;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageDeltaRegistration;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageInstall;
@@ -22,28 +21,18 @@ using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageDirectWorkflow;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.CheckRunningProcess;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ExtractEik;
-using QUADARIO.EikonDM.Tools.RegistryHelpers;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageRootFiles;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageFiles;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageVersionCondition;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageExcelTarget;
-using QUADARIO.EikonDM.Data.AppLibAgent;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.MigrateWindowShortcuts;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.CollectTime;
-using QUADARIO.EikonDM.DFOToolExec;
-using QUADARIO.EikonDM.AppLibAgent;
-using QUADARIO.EikonDM.Tools.PCA.AppGuard;
-using QUADARIO.EikonDM.Tools.PCA.EikonAnalysisDevices;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageFilesShortcuts;
 using QUADARIO.EikonDM.Tools.EikonDMProcess;
-using QUADARIO.EikonDM.Data.Setup;
-using QUADARIO.EikonDM.Tools.ServiceS;
-using QUADARIO.EikonDM.Controller.PackageDownload.PackageDownloaderHelper;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageInstallProperties;
-using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageUEM;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.UpgradeInstallation
 {

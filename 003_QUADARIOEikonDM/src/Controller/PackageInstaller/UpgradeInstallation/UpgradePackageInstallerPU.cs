@@ -3,7 +3,6 @@ using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ValidateUpgradeCondition;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageExcelTarget;
-using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ActivateRollback;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ExtractEik;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageVersionCondition;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageFiles;

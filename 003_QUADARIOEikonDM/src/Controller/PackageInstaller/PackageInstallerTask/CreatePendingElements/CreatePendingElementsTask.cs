@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using QUADARIO.EikonDM.Configuration;
-using QUADARIO.EikonDM.Controller.PackageInstaller.PackageTask;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Data.Xml;

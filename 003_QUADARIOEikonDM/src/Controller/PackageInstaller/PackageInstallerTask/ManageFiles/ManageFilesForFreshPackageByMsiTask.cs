@@ -4,7 +4,6 @@ using System.IO;
 using QUADARIO.EikonDM.Controller.Cleanup;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
-using QUADARIO.EikonDM.Data.Observer;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
@@ -13,7 +12,6 @@ using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.IPC;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.UI;
 

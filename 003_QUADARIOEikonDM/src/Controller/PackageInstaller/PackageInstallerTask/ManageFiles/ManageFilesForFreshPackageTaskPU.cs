@@ -1,9 +1,6 @@
-using QUADARIO.EikonDM.Controller.Repair;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
-using QUADARIO.EikonDM.Data.Observer;
 using QUADARIO.EikonDM.Data.Product;
-using QUADARIO.EikonDM.Data.PU;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;
@@ -11,7 +8,6 @@ using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.IPC;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Tools.System;
 

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.EikonDMException;
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.Msi;
 using QUADARIO.EikonDM.Data;

@@ -8,8 +8,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.UI;
     using QUADARIO.EikonDM.Data.Xml;
-    using QUADARIO.EikonDM.Data.Constants;
-    using QUADARIO.EikonDM.Data.Registry;
+    using static QUADARIO.EikonDM.Data.Constants;
     using QUADARIO.EikonDM.Factory;
     using QUADARIO.EikonDM.Tools.IO;
     using QUADARIO.EikonDM.Tools.EikonDMProcess;
@@ -17,9 +16,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
     using QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner;
     using EikonDMException;
     using QUADARIO.EikonDM.Data.Product;
-    using QUADARIO.EikonDM.Data.Product.Version4X;
     using QUADARIO.EikonDM.Data.Component;
-    using QUADARIO.EikonDM.Data.AppLib.Product;
 
     /// <summary>
     /// Manage Install For Recovery

@@ -2,7 +2,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
 {
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.Data.Xml;
-    using QUADARIO.EikonDM.Data.Constants;
+    using static QUADARIO.EikonDM.Data.Constants;
     using QUADARIO.EikonDM.Factory;
     using QUADARIO.EikonDM.UI;
     using QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner;

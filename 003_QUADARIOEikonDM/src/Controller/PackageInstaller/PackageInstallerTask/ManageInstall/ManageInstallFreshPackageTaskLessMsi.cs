@@ -5,8 +5,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.UI;
     using QUADARIO.EikonDM.Data.Xml;
-    using QUADARIO.EikonDM.Data.Constants;
-    using QUADARIO.EikonDM.Data.Registry;
+    using static QUADARIO.EikonDM.Data.Constants;
     using QUADARIO.EikonDM.Factory;
     using QUADARIO.EikonDM.Tools.IO;
     using QUADARIO.EikonDM.Tools.EikonDMProcess;

@@ -1,4 +1,3 @@
-using QUADARIO.EikonDM.Core;
 using QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner;
 using QUADARIO.EikonDM.Log;
 

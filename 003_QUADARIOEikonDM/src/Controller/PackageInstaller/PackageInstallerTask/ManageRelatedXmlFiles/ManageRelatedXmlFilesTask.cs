@@ -158,7 +158,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
                 IFileVersionInfo versionInfo = ObjectProvider.GetInstance<IFileVersionInfo>();
                 try
                 {
-                    IFileVersion fileVersion = versionInfo.GetVersionInfo(path.Combine(
+                    IFileVersionInfo fileVersion = versionInfo.GetVersionInfo(path.Combine(
                         eikonPath4X.InstallRootFolder,
                         "EikonOfficeShim.dll"));
                     return fileVersion.FileVersion;

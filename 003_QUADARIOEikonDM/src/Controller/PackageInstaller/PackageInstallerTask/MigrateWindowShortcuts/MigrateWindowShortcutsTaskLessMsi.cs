@@ -4,7 +4,6 @@ using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.Data.Product;
-using QUADARIO.EikonDM.Data.Schema;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
