@@ -27,7 +27,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
     {
         private const string NamespaceAndClassName = "EikRunnerForFreshProduct";
 
-        protected override void CopyRootFiles()
+        protected virtual void CopyRootFiles()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".CopyRootFiles"))
             {
@@ -131,7 +131,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
             }
         }
 
-        protected override void UpdateEikonRootXml()
+        protected virtual void UpdateEikonRootXml()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".UpdateEikonRootXml"))
             {
@@ -184,7 +184,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
         /// Reads the name, version and product code from the single .msi and merges them into the
         /// existing Eikon.xml, which must already exist.
         /// </summary>
-        protected override void UpdateEikonXml()
+        protected virtual void UpdateEikonXml()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".UpdateEikonXml"))
             {

@@ -25,7 +25,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
     {
         private const string NamespaceAndClassName = "EikRunnerForFreshProductLessMsi";
 
-        internal override void InstallMSI()
+        protected override void InstallMSI()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".InstallMSI"))
             {

@@ -22,7 +22,8 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 	/// </summary>
 	class ExtractEikPackagesTask : PackageInstallerTask {
 		internal override int Run() {
-			using var _ = new BlocLog("ExtractEikPackagesTask.Run");
+			using (var _ = new BlocLog("ExtractEikPackagesTask.Run"))
+			{
 
 			# region Extract Basic Information
 
@@ -88,7 +89,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 
 			// Runs on a worker thread while this thread drives the progress bar below. The shared
 			// results are read only after Task.WaitAll.
-			var taskResult = Task.Factory.StartNew(() => {
+			var taskResult = global::System.Threading.Tasks.Task.Factory.StartNew(() => {
 				foreach (InstallWorkflowTask task in runEikTaskList) {
 					if (task is RunTask runTask) {
 						// Each package gets its own random subfolder, so two packages with the
@@ -198,7 +199,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 				}
 				count += 1;
 			}
-			Task.WaitAll(taskResult);
+			global::System.Threading.Tasks.Task.WaitAll(taskResult);
 			uiObject.DecreaseProgressLevel();
 
 			// The order matters: an extraction failure wins over an add-on mismatch, and that wins
@@ -227,6 +228,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 			ObjectProvider.GetInstance<ILogger>().Information("The Extracting process has been completed.");
 
 			return 0;
+			}
 		}
 
 		protected virtual void SetTargetVersionAndExcelTarget() {

@@ -22,5 +22,15 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
                 return 0;
             }
         }
+
+        protected virtual void ManageInstallPropertiesCore()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        protected virtual void ManageInstallPropertiesAddOns()
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }
