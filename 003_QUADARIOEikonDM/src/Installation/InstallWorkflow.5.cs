@@ -9,7 +9,6 @@ using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
-using QUADARIO.EikonDM.Resources;
 using QUADARIO.EikonDM.Tools.Extension;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;
@@ -32,7 +31,8 @@ namespace QUADARIO.EikonDM.Installation
         /// </returns>
         private int Switch(string componentList = "")
         {
-            using var bloc = new BlocLog(this.GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name);
+            using (var bloc = new BlocLog(this.GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name))
+            {
             // listOfProcesses is filled by CheckForProcess below, so a name left over from an
             // earlier run must not be reported as blocking now.
             this.listOfProcesses = String.Empty;
@@ -751,6 +751,7 @@ namespace QUADARIO.EikonDM.Installation
             }
 
             return (int)ReturnCode.SUCCESSFUL;
+            }
         }
     }
 }

@@ -1,16 +1,13 @@
 using System;
-using QUADARIO.EikonDM.Controller.Constant;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.EikonDMException;
-using QUADARIO.EikonDM.EikonDMException.Catcher;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.EikonDMProcess;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.KobraProvider;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
 {
@@ -116,6 +113,32 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
             using (new BlocLog("Uninstaller.RemoveSetupFolder"))
             {
             }
+        }
+
+        /// <summary>
+        /// The removal steps do nothing here; each subclass overrides the ones its package has.
+        /// </summary>
+        protected virtual void UninstallMsi()
+        {
+        }
+
+        protected virtual void UninstallRegistryKeys()
+        {
+        }
+
+        protected virtual bool UninstallShortcuts()
+        {
+            return true;
+        }
+
+        protected virtual bool UninstallControlPanel()
+        {
+            return true;
+        }
+
+        protected virtual string GetTargetRegistrationFolder()
+        {
+            return string.Empty;
         }
 
         /// <summary>
