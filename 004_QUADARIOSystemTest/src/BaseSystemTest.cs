@@ -57,7 +57,7 @@ namespace QUADARIO.SystemTest
             {
                 this._type = DisplayableType.SubGroup;
             }
-            else if (item is QUADARIO.SystemTest.TestBase.Test)
+            else if (item is QUADARIO.SystemTest.Test)
             {
                 this._type = DisplayableType.Test;
             }

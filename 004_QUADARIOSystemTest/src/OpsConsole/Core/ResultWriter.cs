@@ -6,6 +6,11 @@ namespace QUADARIO.SystemTest.OpsConsole.Core
     public class ResultWriter
     {
         private readonly string _resultFilePath;
+
+        public ResultWriter(string resultFilePath)
+        {
+            _resultFilePath = resultFilePath;
+        }
         /// <summary>
         /// Only empties an existing result file; when the file is missing nothing is created and
         /// writes later create it in Append mode.

@@ -5,7 +5,6 @@ using System.Globalization;
 
 using QUADARIO.SystemTest.OpsConsole.Core;
 using QUADARIO.SystemTest.Utils;
-using KobraCOM;
 using Microsoft.Win32;
 
 namespace QUADARIO.SystemTest.OpsConsole.TestCases
