@@ -5,7 +5,6 @@ using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.Backup;
 using QUADARIO.EikonDM.Controller.Executor;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;
@@ -14,9 +13,7 @@ using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;
 using Microsoft.Win32;
 using System.Security.Principal;
-using QUADARIO.EikonDM.Controller.Executor.InternalCommand;
 using QUADARIO.EikonDM.Tools.Shortcut;
-using QUADARIO.EikonDM.EikonDMHook;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask;
 using QUADARIO.EikonDM.Tools.Process;
 
@@ -30,7 +27,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
     {
         private const string NamespaceAndClassName = "EikRunnerForFreshProduct";
 
-        protected override void CopyRootFiles()
+        protected virtual void CopyRootFiles()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".CopyRootFiles"))
             {
@@ -134,7 +131,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
             }
         }
 
-        protected override void UpdateEikonRootXml()
+        protected virtual void UpdateEikonRootXml()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".UpdateEikonRootXml"))
             {
@@ -187,7 +184,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
         /// Reads the name, version and product code from the single .msi and merges them into the
         /// existing Eikon.xml, which must already exist.
         /// </summary>
-        protected override void UpdateEikonXml()
+        protected virtual void UpdateEikonXml()
         {
             using (var factoryLog = new BlocLog(NamespaceAndClassName + ".UpdateEikonXml"))
             {
