@@ -9,7 +9,6 @@ using System.Xml;
 using Microsoft.Win32;
 using QUADARIO.EikonDM.Utilities;
 using QUADARIO.EikonDM.Configuration;
-using QUADARIO.EikonDM.State;
 using QUADARIO.EikonDM.Log;
 
 #endregion

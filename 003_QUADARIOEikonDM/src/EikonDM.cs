@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Xml;
 using System.Collections.Generic;
-using CyvaVio.Windows.UI.Controls;
 using System.Diagnostics;
 using QUADARIO.EikonDM.Utilities;
 

@@ -7,7 +7,6 @@ using System.Xml;
 
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Utilities;
-using QUADARIO.EikonDM.Utilities.Net;
 using QUADARIO.EikonDM.Log;
 
 

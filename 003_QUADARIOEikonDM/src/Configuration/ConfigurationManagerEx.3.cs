@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using Microsoft.Win32;
 
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.Extension;

@@ -8,8 +8,7 @@ using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Data.Xml;
 using System.Linq;
 using QUADARIO.EikonDM.Controller.PublicAPI;
-using QUADARIO.EikonDM.Data.Constants;
-using QUADARIO.EikonDM.Controller.Package;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.Tools.Extension;
 

@@ -8,7 +8,7 @@ using QUADARIO.EikonDM.Tools.Xml;
 using QUADARIO.EikonDM.Utilities;
 using System;
 using System.Xml;
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Factory;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using QUADARIO.EikonDM.Controller;
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;

@@ -7,8 +7,6 @@ using System.Runtime.InteropServices;
 using System.Net.NetworkInformation;
 using System.IO;
 
-using QUADARIO.EikonDM.Core.Exceptions;
-using QUADARIO.EikonDM.ExceptionCustomer;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.UI;
@@ -17,22 +15,9 @@ using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.Tools.Xml;
 using QUADARIO.EikonDM.Tools.Reg;
-using QUADARIO.EikonDM.Tools.Net;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Xml;
-using QUADARIO.EikonDM.Data.Constants;
-using QUADARIO.EikonDM.Data.Settings;
-using QUADARIO.EikonDM.Data.Meatball;
-using QUADARIO.EikonDM.Data.KobraManager;
-using QUADARIO.EikonDM.Data.PowerLink;
-using QUADARIO.EikonDM.Data.CfgParams;
-using QUADARIO.EikonDM.Network;
-using QUADARIO.EikonDM.Platform ;
-using QUADARIO.EikonDM.Data.Settings.Profile;
-using QUADARIO.EikonDM.Data.Settings.Update;
-using QUADARIO.EikonDM.Data.Configuration.Profile;
-using QUADARIO.EikonDM.Controller.Meatball;
-using QUADARIO.EikonDM.Profiles;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Updater;
 using QUADARIO.EikonDM.Installer;
 using QUADARIO.EikonDM.Configuration;
@@ -44,32 +29,23 @@ using System.Windows;
 using System.Windows.Threading;
 
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.Exceptions;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.Xml;
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using QUADARIO.EikonDM.Tools.Reg;
 using QUADARIO.EikonDM.Data.Product;
-using QUADARIO.EikonDM.Data.Meatball ;
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using QUADARIO.EikonDM.Core;
-using QUADARIO.EikonDM.Tools.UI;
 using QUADARIO.EikonDM.Data.Xml;
-using QUADARIO.EikonDM.Data.Settings;
 using QUADARIO.EikonDM.Controller;
-using QUADARIO.EikonDM.Network;
-using QUADARIO.EikonDM.VariableHandler;
-using QUADARIO.EikonDM.Data.Constants;
-using QUADARIO.EikonDM.Data.Settings.Update;
-using QUADARIO.EikonDM.StatusBarMgr;
+using static QUADARIO.EikonDM.Data.Constants;
 
 namespace QUADARIO.EikonDM.Configuration
 {

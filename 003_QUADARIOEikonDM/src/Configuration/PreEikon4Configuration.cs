@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Utilities;
-using QUADARIO.EikonDM.BusinessLayer;
 using System.ServiceProcess;
 
 namespace QUADARIO.EikonDM.Configuration

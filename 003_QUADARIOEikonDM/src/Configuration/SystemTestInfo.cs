@@ -1,4 +1,3 @@
-using QUADARIO.EikonDM.BusinessLayer;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Utilities;
 using System;

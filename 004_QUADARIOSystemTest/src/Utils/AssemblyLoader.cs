@@ -16,7 +16,7 @@ namespace QUADARIO.SystemTest.Utils
         public static readonly string CurrentProcessBaseDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
 
 
-        private const string ParentAssemblyResolverClassName = "QUADARIO.EikonDM.Utils.AssemblyResolver, EikonDM";
+        private const string ParentAssemblyResolverClassName = "QUADARIO.EikonDM.Utilities.AssemblyResolver, QUADARIO.EikonDM";
         private const string ParentAddDefaultAssemblyPathMethodName = "AddDefaultAssemblyPath";
 
 

@@ -1,5 +1,4 @@
 using QUADARIO.EikonDM.Data.Xml;
-using TRCimUtils.ProductData;
 
 namespace QUADARIO.EikonDM.Data.Product
 {

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 
 using QUADARIO.EikonDM.Controller;
-using QUADARIO.EikonDM.PackageInformation;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.Log.Appender.Console;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.Reg;
 using QUADARIO.EikonDM.Data.Xml;

@@ -5,7 +5,7 @@ using System.IO;
 using AppLibAgentClient;
 using System.Xml;
 
-namespace QUADARIO.EikonDM.Utils
+namespace QUADARIO.EikonDM.Utilities
 {
     /// <summary>
     /// One entry per assembly Name, which is the list key. When Filename is not already in
@@ -92,6 +92,41 @@ namespace QUADARIO.EikonDM.Utils
         }
 
         private static bool _useFromDefault = false;
+
+        private static IAssemblyValidator _validator;
+
+        /// <summary>
+        /// From now on a cached copy is loaded only when the validator knows its file under the
+        /// requested assembly name.
+        /// </summary>
+        internal static void SetValidator(IAssemblyValidator validator)
+        {
+            _validator = validator;
+        }
+
+        /// <summary>
+        /// Registers (or replaces) where an assembly is found by name; used by the system test
+        /// to load its group assemblies.
+        /// </summary>
+        public static void AddDefaultAssemblyPath(string name, string fullPath)
+        {
+            AssemblyConfig assemblyConfig = new AssemblyConfig()
+            {
+                Name = name,
+                Filename = Path.GetFileName(fullPath),
+                DefaultPath = fullPath,
+                CachePath = string.Empty
+            };
+            int index = AssemblyConfigurationList.FindIndex(a => a.Name == name);
+            if (index >= 0)
+            {
+                AssemblyConfigurationList[index] = assemblyConfig;
+            }
+            else
+            {
+                AssemblyConfigurationList.Add(assemblyConfig);
+            }
+        }
 
         /// <summary>
         /// this mechanism applies after version 9.0
@@ -298,7 +333,7 @@ namespace QUADARIO.EikonDM.Utils
                                 // GetAssemblyName throws for files that are not managed
                                 // assemblies, which also keeps the default path.
                                 AssemblyName assemblyName = AssemblyName.GetAssemblyName(cachePath);
-                                if (string.IsNullOrEmpty(assemblyName.Name) == false)
+                                if (string.IsNullOrEmpty(assemblyName.Name) == false && IsValidCachedAssembly(cachePath, name))
                                 {
                                     result = cachePath;
                                 }
@@ -318,6 +353,16 @@ namespace QUADARIO.EikonDM.Utils
 
             }
             return string.Empty;
+        }
+
+        private static bool IsValidCachedAssembly(string path, string name)
+        {
+            if (_validator == null)
+            {
+                return true;
+            }
+            AssemblyInfo info = _validator.GetTargetAssemblyInfo(path);
+            return info != null && info.Name == name;
         }
 
         /// <summary>
@@ -432,8 +477,17 @@ namespace QUADARIO.EikonDM.Utils
         /// </summary>
         public static int SaveConfiguration(string path)
         {
+            return SaveConfiguration(path, false);
+        }
+
+        /// <summary>
+        /// force writes the file even when nothing changed since it was loaded (e.g. after an
+        /// install moved the platform folder).
+        /// </summary>
+        public static int SaveConfiguration(string path, bool force)
+        {
             int result = -1;
-            if (AssemblyConfigurationList.Count <= 0 || IsModified == false)
+            if (AssemblyConfigurationList.Count <= 0 || (IsModified == false && !force))
             {
                 return result;
             }
@@ -462,7 +516,7 @@ namespace QUADARIO.EikonDM.Utils
                 result = 0;
 
                 // Manage eikon dm asm configuration 
-                ManageEikonDMAssemblyConfiguration(EikonDMUtilities.GetParentFolder(EikonDMUtilities.GetParentFolder(path)));
+                ManageEikonDMAssemblyConfiguration(FileUtilities.GetParentFolder(FileUtilities.GetParentFolder(path)));
             }
             catch (Exception)
             {
@@ -514,7 +568,7 @@ namespace QUADARIO.EikonDM.Utils
 
                 if (!(string.IsNullOrWhiteSpace(rootXMLPathToUse)) && (File.Exists(rootXMLPathToUse)))
                 {
-                    string installedVersion = EikonDMUtilities.ReadFromXML(rootXMLPathToUse, "Product/InstalledVersions");
+                    string installedVersion = XmlUtilities.ReadFromXML(rootXMLPathToUse, "Product/InstalledVersions");
                     // Items are not trimmed, so "1.0, 2.0" yields " 2.0", which must match a
                     // Version attribute exactly or that version's folder is deleted.
                     string[] installedVersionInArray = installedVersion.Split(new Char[] { ',' });
@@ -531,7 +585,7 @@ namespace QUADARIO.EikonDM.Utils
                          string directoryName = Path.GetFileName(folderPath);
 
                          if (!(Array.Exists<string>(installedVersionInArray,
-                             element => EikonDMUtilities.GetNodeAttribute(eikonRootXML.DocumentElement.SelectSingleNode("/Product/Folders/Folder[@Version='" + element + "']"), "Name", "") == directoryName)))
+                             element => XmlUtilities.GetNodeAttribute(eikonRootXML.DocumentElement.SelectSingleNode("/Product/Folders/Folder[@Version='" + element + "']"), "Name", "") == directoryName)))
                          {
                              try
                              {
