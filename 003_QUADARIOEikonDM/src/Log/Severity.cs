@@ -18,7 +18,8 @@ namespace QUADARIO.EikonDM.Log
 
         // Aliases
         SevFirst = SevNone,
-        SevLast = SevFuncTrace
+        SevLast = SevFuncTrace,
+        SevMaximum = SevFuncTrace
     }
 
 
