@@ -10,7 +10,7 @@ namespace QUADARIO.EikonDM.Configuration
     {
         string GetValue(string inputKey);
         string GetValue(string varName, string ReturnWhenNotFound);
-        void SetVariableValue(string variableName, string value, bool mustExist);
+        void SetVariableValue(string variableName, string value, bool mustExist = true);
         void SetValue(string varName, string varValue, string varFrom = "n/a");
         string ExpandValue(string data);
         string IsFrom(string varName);
