@@ -1,3 +1,5 @@
+using QUADARIO.SystemTest.Utils;
+
 namespace QUADARIO.SystemTest.Tests.Information
 {
     using System.Text.RegularExpressions;

@@ -12,7 +12,7 @@ namespace QUADARIO.SystemTest.Tests.Network
     {
         public NetworkTools(DisplayableList list) : base(list)
         {
-            _title = Messages.TESTMSG_DC_TITLE_GROUP_NETWORKING_CONNECTED;
+            _title = Messages.Messages.TESTMSG_DC_TITLE_GROUP_NETWORKING_CONNECTED;
             _parentGroupId = "#group.network";
             _groupId = "#group.networking.connected";
             _groupName = "network";
