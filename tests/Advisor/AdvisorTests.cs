@@ -26,6 +26,8 @@ namespace EikonDM.Tests.Advisor
         private const string NetworkGroupId = "#group.network.advisor";
         private const string TestKey = @"Software\EikonDMAdvisorTests\Check";
 
+        // Engine passes HostConfiguration, whose DataCenter comes from SystemTestProxy, a type
+        // that holds WPF windows and does not load under Mono.
         private class Configuration : IConfiguration
         {
             public string DataCenter { get { return "DC1"; } }
@@ -140,20 +142,18 @@ namespace EikonDM.Tests.Advisor
             {
                 server.Prefixes.Add(prefix);
                 server.Start();
-                new Thread(() =>
+                // Answers the three requests the tests make, then ends before the listener closes.
+                var serving = new Thread(() =>
                 {
-                    while (server.IsListening)
+                    for (int i = 0; i < 3; i++)
                     {
-                        try
-                        {
-                            var context = server.GetContext();
-                            context.Response.StatusCode = context.Request.Url.AbsolutePath == "/ok" ? 200 : 404;
-                            context.Response.Close();
-                        }
-                        catch (HttpListenerException) { }
-                        catch (ObjectDisposedException) { }
+                        var context = server.GetContext();
+                        context.Response.StatusCode = context.Request.Url.AbsolutePath == "/ok" ? 200 : 404;
+                        context.Response.KeepAlive = false;
+                        context.Response.Close();
                     }
-                }) { IsBackground = true }.Start();
+                }) { IsBackground = true };
+                serving.Start();
 
                 var tests = Load("<UrlTest name=\"Local\">"
                     + "<url name=\"ok\" groupId=\"#group.network.advisor\" api=\"dotnet\"><UrlValue DataCenter=\"DC1\">" + prefix + "ok</UrlValue><UrlValue DataCenter=\"DC2\">http://127.0.0.1:1/</UrlValue></url>"
@@ -161,6 +161,7 @@ namespace EikonDM.Tests.Advisor
                     + "<url name=\"missing\" groupId=\"#group.network.advisor\" api=\"dotnet\" value=\"" + prefix + "gone\" />"
                     + "</UrlTest>", NetworkGroupId);
                 tests.ForEach(t => t.Run());
+                serving.Join(10000);
                 Assert.Equal(new[] { TestStatus.Pass, TestStatus.Pass, TestStatus.Fail }, tests.Select(t => t.Status).ToArray());
                 Assert.Equal("404", tests[2].RawValue);
             }
