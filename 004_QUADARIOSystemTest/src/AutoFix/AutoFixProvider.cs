@@ -53,7 +53,7 @@ namespace QUADARIO.SystemTest.AutoFix
 
             public bool IsSsoEnable()
             {
-                return SystemTestProxy.GetCommandLineArgument("_sso", "0") == "1";
+                return Engine.IsSsoEnabled;
             }
 
             public string GetSettingValue(string name)
