@@ -21,11 +21,22 @@ namespace QUADARIO.SystemTest.Utils
         }
 
         /// <summary>
-        /// The store answers a node path such as "TIMESERIES/TSI" with the node's content.
+        /// The XML of a node of the store, such as "TIMESERIES/TSI"; "" when the store cannot give
+        /// it.
         /// </summary>
         public static string GetKobraConfigXMLValue(string path)
         {
-            return Host.GetSettingValue(path);
+            try
+            {
+                KobraProviderManager.KobraProviderManager manager = new KobraProviderManager.KobraProviderManagerClass();
+                var provider = manager.FindProvider("Configuration") as KobraProviderManager.IKobraXmlProvider;
+                return provider == null ? string.Empty : provider.GetXml(path);
+            }
+            catch (System.Exception e)
+            {
+                Logger.Warning("Kobra.GetKobraConfigXMLValue(): cannot read [{0}]: {1}", path, e.Message);
+                return string.Empty;
+            }
         }
 
         public static string SetKobraConfigPropertyValue(string source, string name, string value)
