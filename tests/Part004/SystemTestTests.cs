@@ -60,8 +60,10 @@ namespace EikonDM.Tests.Part004
             Assert.Equal("True", run[4]);
         }
 
-        [Fact]
-        public void WatchdogSubmitsTheResultsTheRunLeftBehind()
+        // A run that ended with one test written to its watchdog file, watched by WatchdogEngine
+        // that submits to a result server answering with the given status and text. Returns the
+        // refID raised, the body and cookie the server got, and whether the file is left.
+        private static string[] Watch(HttpStatusCode status, string answer)
         {
             using (var host = new TestHost())
             using (var server = new HttpListener())
@@ -70,10 +72,8 @@ namespace EikonDM.Tests.Part004
                 server.Prefixes.Add("http://127.0.0.1:" + port + "/trr/");
                 server.Start();
                 var test = new SystemTestProcessInfomation();
-                var list = new DisplayableList { test };
-
                 string file = TestResultWatchDog.Instance.CreateTestResultWatchdogFile();
-                TestResultWatchDog.Instance.CreateWatchDogFile(list, true);
+                TestResultWatchDog.Instance.CreateWatchDogFile(new DisplayableList { test }, true);
                 TestResultWatchDog.Instance.WriteOneTestCase(test);
                 TestResultWatchDog.Instance.WriteOneTestCase(test);
 
@@ -82,8 +82,9 @@ namespace EikonDM.Tests.Part004
                     var context = server.GetContext();
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                     string cookie = context.Request.Cookies["iPlanetDirectoryPro"].Value;
-                    byte[] answer = System.Text.Encoding.UTF8.GetBytes("<result><refID>R-7</refID></result>");
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(answer);
+                    context.Response.StatusCode = (int)status;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();
                     return new[] { body, cookie };
                 });
@@ -97,14 +98,30 @@ namespace EikonDM.Tests.Part004
                 var engine = new WatchdogEngine(endedPid, file, "http://127.0.0.1:" + port + "/trr/", "cookie-1", false);
                 engine.WatchCompleteEvent += (s, e) => refId = e.TestID;
                 engine.Run();
-
-                Assert.Equal("R-7", refId);
-                var submitted = XDocument.Parse(received.Result[0]);
-                Assert.Equal("rstResult", submitted.Root.Name.LocalName);
-                Assert.Single(submitted.Descendants().Where(e => e.Name.LocalName == "testCase"));
-                Assert.Equal("cookie-1", received.Result[1]);
-                Assert.False(File.Exists(file));
+                return new[] { refId, received.Result[0], received.Result[1], File.Exists(file).ToString() };
             }
+        }
+
+        [Fact]
+        public void WatchdogSubmitsTheResultsTheRunLeftBehind()
+        {
+            string[] watch = Watch(HttpStatusCode.OK, "<result><refID>R-7</refID></result>");
+
+            Assert.Equal("R-7", watch[0]);
+            var submitted = XDocument.Parse(watch[1]);
+            Assert.Equal("rstResult", submitted.Root.Name.LocalName);
+            Assert.Single(submitted.Descendants(), e => e.Name.LocalName == "testCase");
+            Assert.Equal("cookie-1", watch[2]);
+            Assert.Equal("False", watch[3]);
+        }
+
+        [Fact]
+        public void WatchdogKeepsTheFileWhenTheServerRefusesIt()
+        {
+            string[] watch = Watch(HttpStatusCode.InternalServerError, "busy");
+
+            Assert.Equal(string.Empty, watch[0]);
+            Assert.Equal("True", watch[3]);
         }
 
         [Fact]
