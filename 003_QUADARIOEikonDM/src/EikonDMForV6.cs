@@ -657,12 +657,12 @@ namespace QUADARIO.EikonDM
                     // value held in featurePublicApi.
                     if (featurePublicApi)
                     {
-                        Parameters.Instance.SetVariableValue("INSTALL_3RDPARTIES_API", "true", isInternal: true);
+                        Parameters.Instance.SetVariableValue("INSTALL_3RDPARTIES_API", "true", mustExist: true);
                         logger.Trace("Retrieved current value INSTALL_3RDPARTIES_API = true");
                     }
                     else
                     {
-                        Parameters.Instance.SetVariableValue("INSTALL_3RDPARTIES_API", "false", isInternal: true);
+                        Parameters.Instance.SetVariableValue("INSTALL_3RDPARTIES_API", "false", mustExist: true);
                         logger.Trace("Retrieved current value INSTALL_3RDPARTIES_API = false");
                     }
                 }

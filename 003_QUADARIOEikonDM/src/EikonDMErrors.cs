@@ -1,0 +1,10 @@
+namespace QUADARIO.EikonDM
+{
+    /// <summary>
+    /// Result codes of the EikonDM class's own steps.
+    /// </summary>
+    public enum EikonDMErrors
+    {
+        NONE = 0
+    }
+}
