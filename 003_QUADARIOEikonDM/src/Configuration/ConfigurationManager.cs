@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Security;
 using System.Xml;
 using Microsoft.Win32;
-using QUADARIO.EikonDM.Cip.UE.Client.Lib;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Installation;
 using QUADARIO.EikonDM.Log;

@@ -19,7 +19,6 @@ using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Xml;
 using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Updater;
-using QUADARIO.EikonDM.Installer;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Log;
 using System.Diagnostics;

@@ -74,7 +74,7 @@ namespace QUADARIO.EikonDM.Utilities
         // must be maintained manually here, keep sync with file EikonDMAssemblyConfiguration.xml in ResourcesXML folder.
         private static List<AssemblyConfig> AssemblyConfigurationList = new List<AssemblyConfig>();
 
-        public static readonly string CurrentProcessBaseDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+        public static readonly string CurrentProcessBaseDirectory = Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location);
 
         /// <summary>
         /// Configuration is loaded before the handler is attached, so the first resolve already

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+using System.Xml;
+using QUADARIO.EikonDM.Utilities;
+using System;
+using Xunit;
+
+namespace EikonDM.Tests.Core003
+{
+    public class AssemblyResolverTests
+    {
+        [Fact]
+        public void Resolver_LoadsItsConfigurationAndTakesPathsFromTheSystemTest()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "core003-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string config = Path.Combine(folder, "EikonDMAssemblyConfiguration.xml");
+            File.WriteAllText(config,
+                "<Assemblies><Assembly><Name>Lib.A</Name><Filename>Lib.A.dll</Filename>" +
+                "<DefaultPath>libs</DefaultPath><CachePath></CachePath></Assembly></Assemblies>");
+
+            AssemblyResolver.InitializeAssemblyResolver(config, false);
+            // 004's AssemblyLoader finds the resolver by this type name and hands it a group assembly.
+            Type.GetType("QUADARIO.EikonDM.Utilities.AssemblyResolver, QUADARIO.EikonDM")
+                .GetMethod("AddDefaultAssemblyPath", new[] { typeof(string), typeof(string) })
+                .Invoke(null, new object[] { "Group.B", Path.Combine(folder, "Group.B.dll") });
+
+            string saved = Path.Combine(folder, "saved.xml");
+            Assert.Equal(0, AssemblyResolver.SaveConfiguration(saved, true));
+
+            var doc = new XmlDocument();
+            doc.Load(saved);
+            var names = doc.SelectNodes("/Assemblies/Assembly/Name").Cast<XmlNode>().Select(n => n.InnerText).ToList();
+            Assert.Contains("Lib.A", names);
+            Assert.Contains("Group.B", names);
+            // the embedded defaults are loaded too
+            Assert.Contains("Interop.Stubs", names);
+            Assert.Equal("libs", doc.SelectSingleNode("//Assembly[Name='Lib.A']/DefaultPath").InnerText);
+        }
+    }
+}
