@@ -10,6 +10,8 @@ using Microsoft.Win32;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Installation;
 using QUADARIO.EikonDM.Log;
+using QUADARIO.EikonDM.Tools.Extension;
+using ErrorCode = QUADARIO.EikonDM.Utilities.ErrorCode;
 using QUADARIO.EikonDM.Utilities;
 using Variable = QUADARIO.EikonDM.Configuration.Variable;
 
@@ -489,7 +491,7 @@ namespace QUADARIO.EikonDM.Configuration
                 }
 
                 // write into registry
-                bool res = EikonDM.Instance.WriteConfigPlatform(EikonDM.Instance.ConfigMachineFolder, value);
+                bool res = EikonDM.Instance.WriteConfigPlatform(EikonDM.Instance.ConfigMachineFolder, value, false);
                 if (!res)
                 {
                     Logger.Instance.Error("Cannot set platform config parameter " + value);

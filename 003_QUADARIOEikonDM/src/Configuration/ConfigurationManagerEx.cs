@@ -13,6 +13,7 @@ using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;
+using QUADARIO.EikonDM.Tools.Extension;
 using QUADARIO.EikonDM.Tools.Xml;
 using QUADARIO.EikonDM.Tools.Reg;
 using QUADARIO.EikonDM.Data;

@@ -33,7 +33,8 @@ namespace QUADARIO.EikonDM.Configuration
         {
             if (QUADARIO.EikonDM.Utilities.FileUtilities.FileExists(pathToTRDXML))
             {
-                XmlDocument xml = QUADARIO.EikonDM.Utilities.XmlUtilities.loadDocumentFromUrl(pathToTRDXML);
+                XmlDocument xml = null;
+                QUADARIO.EikonDM.Utilities.XmlUtilities.loadDocumentFromUrl(ref xml, pathToTRDXML);
                 if (xml != null)
                 {
                     // The path is recorded only once the document has loaded, so an empty

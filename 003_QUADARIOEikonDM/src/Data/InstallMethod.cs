@@ -1,3 +1,4 @@
+using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Controller.Info;
 using QUADARIO.EikonDM.Data.Xml;
