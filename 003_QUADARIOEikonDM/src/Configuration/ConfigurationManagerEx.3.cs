@@ -516,7 +516,7 @@ namespace QUADARIO.EikonDM.Configuration
                     Boolean res = registryTool.ReadValue(@"HKEY_LOCAL_MACHINE\Software\Calleria\Common\Realtime\RFASessionName",
                                                         "DefaultXtraSession",
                                                         out mfSession,
-                                                        is32bits: false);
+                                                        is64View: true);
 
                     // A failed registry read and an empty value both fall back to "XtraSession".
                     if (!res || mfSession == "")

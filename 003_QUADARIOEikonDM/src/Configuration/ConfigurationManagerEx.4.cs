@@ -890,7 +890,7 @@ namespace QUADARIO.EikonDM.Configuration
             logValueReturn = ObjectProvider.GetInstance<IParameters>().GetValue("RPLUS_LOG_LEVEL");
 
             // A missing base key is reported as "custom" with success, not as an error.
-            if (!regTool.ExistKey(RPLUSLogsRegistryBase, openSubKeyWritable: false))
+            if (!regTool.ExistKey(RPLUSLogsRegistryBase))
             {
                 logValueReturn = "custom";
                 return retErrCode;
