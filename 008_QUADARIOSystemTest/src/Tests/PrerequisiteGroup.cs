@@ -2,8 +2,6 @@ using System;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.SubGroups;
 using QUADARIO.SystemTest;
-using QUADARIO.SystemTest.Tests.PrerequisiteSupport;
-using QUADARIO.SystemTest.Tests.PrerequisiteSoftware;
 
 namespace QUADARIO.SystemTest.Tests {
     namespace Prerequisites {

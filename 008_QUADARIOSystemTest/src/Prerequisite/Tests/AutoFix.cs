@@ -4,15 +4,9 @@ using System.Linq;
 using QUADARIO.SystemTest.AutoFix;
 using QUADARIO.SystemTest.Core;
 using QUADARIO.SystemTest.Messages;
-using QUADARIO.SystemTest.SettingsImpl;
-using QUADARIO.SystemTest.Tests.CrystalDecisions;
 using QUADARIO.SystemTest.Tests.Prerequisites;
-using QUADARIO.SystemTest.Tests.SharedPrerequisites;
 using QUADARIO.SystemTest.External;
 using QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware;
-using QUADARIO.SystemTest.Tests.Prerequisites.ASPNetMVC;
-using QUADARIO.SystemTest.Tests.Prerequisites.Eikon;
-using QUADARIO.SystemTest.Tests.Prerequisites.Outlook;
 
 namespace QUADARIO.SystemTest.Prerequisite.Tests
 {

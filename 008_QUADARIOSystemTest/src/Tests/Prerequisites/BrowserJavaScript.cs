@@ -3,7 +3,6 @@ using System.Diagnostics;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.Core;
 using QUADARIO.SystemTest.Utils;
-using QUADARIO.SystemTest.SettingsImpl;
 using QUADARIO.SystemTest.AutoFix;
 using Microsoft.Win32;
 

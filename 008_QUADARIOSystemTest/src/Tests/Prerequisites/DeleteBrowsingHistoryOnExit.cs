@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Win32;
 using QUADARIO.SystemTest.AutoFix;
-using QUADARIO.SystemTest.Tests.General;
 using QUADARIO.SystemTest.OpsConsole.Core;
 using QUADARIO.SystemTest.Core;
 using QUADARIO.SystemTest.Messages;

@@ -1,7 +1,6 @@
 using System;
 using QUADARIO.SystemTest.OpsConsole.Core;
 using System.Net;
-using QUADARIO.SystemTest.Util;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.Utils;
 

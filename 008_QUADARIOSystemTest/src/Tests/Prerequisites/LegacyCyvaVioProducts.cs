@@ -4,7 +4,6 @@ using System.Linq;
 using QUADARIO.SystemTest.Messages;
 using QUADARIO.SystemTest.Utils;
 using WindowsInstaller;
-using QUADARIO.SystemTest.Net.EikonDesktop;
 using QUADARIO.SystemTest.Core;
 
 namespace QUADARIO.SystemTest.Tests.Prerequisites
@@ -438,7 +437,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                 installer = (Installer)Activator.CreateInstance(instType);
 
                 if (msiProperty != "")
-                    strResult = installer.ProductInfo[msiGUID, msiProperty];
+                    strResult = installer[msiGUID, msiProperty];
                 else
                     return null;
                 return strResult;
@@ -463,7 +462,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 
                 for (int index = 0; index < upgradeCode.GetLength(0); index++)
                 {
-                    var related = installer.RelatedProducts[upgradeCode[index, 0]];
+                    var related = installer.get_RelatedProducts(upgradeCode[index, 0]);
                     if (related.Count > 0)
                     {
                         productCodes.AddRange(related.Cast<string>().Select(prodCode => new KeyValuePair<string, string>(prodCode, upgradeCode[index, 1])));

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using QUADARIO.SystemTest.Tests.General;
 using QUADARIO.SystemTest.Messages;
 
 namespace QUADARIO.SystemTest.Tests.Prerequisites

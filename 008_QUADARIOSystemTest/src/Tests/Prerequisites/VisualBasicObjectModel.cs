@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using System;
-using QUADARIO.SystemTest.Tests.General;
 using QUADARIO.SystemTest.Tests.Prerequisites;
 using QUADARIO.SystemTest.Core;
 using QUADARIO.SystemTest.Messages;
