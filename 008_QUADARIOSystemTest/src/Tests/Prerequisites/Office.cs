@@ -155,8 +155,8 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             else
             {
                 var ver = WMIQuery.GetWMIStringValue("SELECT Version FROM Win32_OperatingSystem", "Version");
-                // This assumes the WMI version string has at least four characters.
-                if (ver.Substring(0, 4).Equals("10.0"))
+                // WMI gives an empty version when it cannot answer; that is not Windows 10.
+                if (ver.StartsWith("10.0"))
                 {
                     _isRunningOnWin10 = true;
                 }

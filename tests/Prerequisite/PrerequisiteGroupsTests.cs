@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using QUADARIO.SystemTest;
+using QUADARIO.SystemTest.AutoFix;
+using QUADARIO.SystemTest.Tests.Prerequisites;
+using Xunit;
+
+namespace EikonDM.Tests.Prerequisite
+{
+    /// <summary>
+    /// The prerequisite checks on registry values the test writes; the groups are loaded as Engine
+    /// loads them, by type name from QUADARIO.SystemTest.Prerequisite with Engine's arguments.
+    /// </summary>
+    public class PrerequisiteGroupsTests
+    {
+        private const string Privacy = @"HKEY_CURRENT_USER\Software\Microsoft\Internet Explorer\Privacy";
+        private const string InternetSettings = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Internet Settings";
+
+        private static DisplayableList LoadGroup(string typeName, params object[] arguments)
+        {
+            var list = new DisplayableList();
+            var type = Type.GetType(typeName + ", QUADARIO.SystemTest.Prerequisite", true);
+            Activator.CreateInstance(type, new object[] { list }.Concat(arguments).ToArray());
+            return list;
+        }
+
+        private static Test RunNew<T>() where T : Test, new()
+        {
+            var test = new T();
+            test.Run();
+            return test;
+        }
+
+        private static Test Run(DisplayableList list, string typeName)
+        {
+            var test = list.OfType<Test>().First(item => item.GetType().Name == typeName);
+            test.Run();
+            return test;
+        }
+
+        private static void WriteBrowserSettings()
+        {
+            Registry.SetValue(Privacy, "ClearBrowsingHistoryOnExit", 1);
+            Registry.SetValue(InternetSettings, "ProxyHttp1.1", 1);
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Internet Explorer", "svcVersion", "11.0.9600.19180");
+        }
+
+        /// <summary>
+        /// The Prerequisites group itself reads SystemTestProxy, whose WPF window fields Mono
+        /// cannot load, so its checks are made here as the group makes them.
+        /// </summary>
+        [Fact]
+        public void PrerequisiteChecks_JudgeTheRegistryValues_AndFailTheHarmfulOne()
+        {
+            WriteBrowserSettings();
+            var cache = Path.Combine(Path.GetTempPath(), "p008-inetcache");
+            Directory.CreateDirectory(cache);
+            Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders", "Cache", cache);
+
+            Assert.Equal(TestStatus.Pass, RunNew<BrowserVersion>().Status);
+            Assert.Equal(TestStatus.Pass, RunNew<IETempFolder>().Status);
+            Assert.Equal(TestStatus.Pass, RunNew<EnableProxyHTTP11>().Status);
+            Assert.Equal(TestStatus.Fail, RunNew<DeleteBrowsingHistoryOnExit>().Status);
+        }
+
+        [Fact]
+        public void Eikon4Ready_TakesTheWorstStatusOfTheRequiredTests()
+        {
+            WriteBrowserSettings();
+            var support = LoadGroup("QUADARIO.SystemTest.Tests.Prerequisites.PrerequisiteSupport");
+
+            RunNew<EnableProxyHTTP11>();
+            RunNew<DeleteBrowsingHistoryOnExit>();
+            RunNew<EnableProxyHTTP11>();
+
+            Assert.Equal(TestStatus.Fail, Run(support, "Eikon4Ready").Status);
+        }
+
+        [Fact]
+        public void AutoFixGroup_RepairsTheValueItFoundWrong()
+        {
+            WriteBrowserSettings();
+            var provider = new FixProvider();
+
+            var list = LoadGroup("QUADARIO.SystemTest.Prerequisite.Tests.AutoFix", provider);
+            var repair = list.OfType<AutoFixTestCase>().Single(item => item.TestId == "4002");
+            repair.Run();
+
+            Assert.Equal(AutoFixStatus.Repaired.ToString(), repair.RawValue);
+            Assert.Equal(0, Registry.GetValue(Privacy, "ClearBrowsingHistoryOnExit", null));
+            Assert.Contains("ClearBrowsingHistoryOnExit 1 0", provider.Logged);
+        }
+
+        /// <summary>
+        /// Serves the fixes what Engine's AutoFixProvider serves; that one finds the group assembly
+        /// beside the exe, which a test host does not have.
+        /// </summary>
+        private class FixProvider : IAutoFixProvider, IAutoFixLogger
+        {
+            public string Logged = string.Empty;
+
+            public T Get<T>(string name)
+            {
+                object entry = name == "Logger" ? (object)this : name == "ResourceProvider" ? new ResourceProvider(new EikonEnvironment()) : null;
+                return (T)entry;
+            }
+
+            public void InitiaizeList(DisplayableList list)
+            {
+            }
+
+            public void Log(string title, string registryKey, string value, string fixedValue, string result)
+            {
+                Logged += string.Join(" ", registryKey, value, fixedValue) + "\n";
+            }
+
+            public void LogError(string title, string result, string detail)
+            {
+            }
+        }
+    }
+}
