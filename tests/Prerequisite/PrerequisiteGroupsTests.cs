@@ -89,6 +89,7 @@ namespace EikonDM.Tests.Prerequisite
             repair.Run();
 
             Assert.Equal(AutoFixStatus.Repaired.ToString(), repair.RawValue);
+            Assert.Equal(TestStatus.Pass, repair.Status);
             Assert.Equal(0, Registry.GetValue(Privacy, "ClearBrowsingHistoryOnExit", null));
             Assert.Contains("ClearBrowsingHistoryOnExit 1 0", provider.Logged);
         }

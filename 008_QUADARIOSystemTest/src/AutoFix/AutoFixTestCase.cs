@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace QUADARIO.SystemTest.AutoFix
 {
@@ -21,28 +22,31 @@ namespace QUADARIO.SystemTest.AutoFix
             _defaultDescription = info.DefaultDesctiption;
             _groupId = "#group.autofix";
             _groupName = "Auto Fix";
-            foreach (AutoFixStatus status in Enum.GetValues(typeof(AutoFixStatus)))
+            foreach (var status in Enum.GetValues(typeof(AutoFixStatus)).Cast<AutoFixStatus>().Distinct())
             {
-                AddTestResult(new TestResult(status.ToString(), "autofix." + status, GetTestStatus(status.ToString()),
+                AddTestResult(new TestResult(status.ToString(), "autofix." + status, GetTestStatus(status),
                     info.DefaultDesctiption + ": " + status, null));
             }
         }
 
         /// <summary>
-        /// The repair vocabularies differ from test to test: failed or erroneous repairs fail, a
-        /// repair that could not be tried warns, anything else passes.
+        /// A repair that failed fails, one that could not be tried warns, anything else passes.
         /// </summary>
-        private static TestStatus GetTestStatus(string status)
+        private static TestStatus GetTestStatus(AutoFixStatus status)
         {
-            if (status.Contains("Fail") || status.Contains("Error"))
+            switch (status)
             {
-                return TestStatus.Fail;
+                case AutoFixStatus.ErrorOccured:
+                case AutoFixStatus.FailedRepair:
+                    return TestStatus.Fail;
+                case AutoFixStatus.NotEnoughPermission:
+                case AutoFixStatus.BitMisMatch:
+                case AutoFixStatus.Unknown:
+                case AutoFixStatus.NotCryAndNonFixable:
+                    return TestStatus.Warning;
+                default:
+                    return TestStatus.Pass;
             }
-            if (status.Contains("Enough") || status.Contains("Unknown") || status.Contains("NonFixable"))
-            {
-                return TestStatus.Warning;
-            }
-            return TestStatus.Pass;
         }
 
         protected override void GetValue()
