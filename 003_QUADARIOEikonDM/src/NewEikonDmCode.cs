@@ -359,7 +359,7 @@ namespace QUADARIO.EikonDM
             ObjectProvider.RegisterFactoryFunc<QUADARIO.EikonDM.Update.IUpdateService>(
                 (args) =>
                 {
-                    return QUADARIO.EikonDM.Update.UpdateServiceEx.Instance;
+                    return QUADARIO.EikonDM.Update.UpdateService.Instance;
                 }, typeof(QUADARIO.EikonDM.Update.IUpdateService), true
             );
 

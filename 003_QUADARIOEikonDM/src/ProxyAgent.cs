@@ -1,7 +1,7 @@
 using CPBootstrap;
+using QUADARIO.EikonUpdater.Utilities;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonUpdater.Services;
 
 namespace QUADARIO.EikonDM
 {

@@ -1,7 +1,5 @@
 using QUADARIO.EikonDMEXE;
-using QUADARIO.EikonDM.UI.Views;
 using QUADARIO.EikonDM.Utils;
-using QUADARIO.EikonDM.BusinessLogic;
 using QUADARIO.EikonDM.Utilities;
 
 

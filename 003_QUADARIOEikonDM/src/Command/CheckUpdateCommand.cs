@@ -9,20 +9,16 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 
-using QUADARIO.EikonDM.Environment;
 using QUADARIO.EikonDM.Communication;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Utilities;
 using QUADARIO.EikonDM.Update;
-using QUADARIO.EikonDM.Install;
-using QUADARIO.EikonDM.Installer;
 using QUADARIO.EikonDM.Model;
 using XmlUtils = QUADARIO.EikonDM.Utilities.XmlUtilities;
 
 using QUADARIO.EikonUpdater;
 using QUADARIO.EikonDM.Configuration;
 using System.Runtime.Serialization.Json;
-using QUADARIO.EikonDM.Defines;
 using QUADARIO.EikonDM.SystemTestWrapper;
 using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Log;

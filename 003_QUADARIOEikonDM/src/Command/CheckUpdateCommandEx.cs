@@ -7,12 +7,10 @@ namespace QUADARIO.EikonDM.Command
     using System.IO;
     using System.Linq;
     using AdminPortal.ModelsClient;
-    using Tools.Credentials;
     using Tools.Extension;
     using Tools.IO;
     using Tools.System;
     using Tools.EikonDMProcess;
-    using Communication;
     using Update;
     using UI;
     using Factory;
@@ -27,7 +25,7 @@ namespace QUADARIO.EikonDM.Command
     using Log;
     using SystemTest;
     using QUADARIO.EikonUpdater;
-    using QUADARIO.EikonUpdater.MachineRegistration;
+    using static QUADARIO.EikonUpdater.MachineRegistration;
     using Tools;
     using Tools.Download;
     using Updater;

@@ -34,7 +34,6 @@ using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.Process;
 using QUADARIO.EikonDM.Tools.Reg;
 using QUADARIO.EikonDM.Tools.System;
-using QUADARIO.EikonDM.Verification;
 using QUADARIO.EikonDM.SystemTestWrapper;
 
 namespace QUADARIO.EikonDM.Command

@@ -8,7 +8,7 @@ using QUADARIO.EikonDM.Communication;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Data;
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;

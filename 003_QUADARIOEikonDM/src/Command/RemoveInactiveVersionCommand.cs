@@ -1,5 +1,4 @@
 using QUADARIO.EikonDM.Controller;
-using QUADARIO.EikonDM.Library;
 using QUADARIO.EikonDM.Utilities;
 using QUADARIO.EikonDM.Log;
 using System.Security.AccessControl;

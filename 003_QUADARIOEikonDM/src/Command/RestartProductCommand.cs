@@ -6,7 +6,7 @@ using System.Xml;
 using System.Reflection;
 using System.Threading;
 using QUADARIO.EikonDM.Data;
-using QUADARIO.EikonDM.Data.Constants;
+using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Update;

@@ -14,7 +14,6 @@ using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Installation;
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonDM.Tools.EF.Registry;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Utilities;

@@ -23,12 +23,11 @@ using QUADARIO.EikonDM.Tools.Reg;
 using QUADARIO.EikonDM.Tools.Runtime;
 using QUADARIO.EikonDM.Communication;
 using QUADARIO.EikonDM.Tools.Service;
-using QUADARIO.EikonDM.DevUtilities;
 using QUADARIO.EikonDM.Utilities;
 
 namespace QUADARIO.EikonDM.Update
 {
-    public class UpdateServiceEx : ServiceBase, IUpdateService
+    public class UpdateService : ServiceBase, IUpdateService
     {
         public static readonly string ARGUMENT = "--service";
         public static readonly string INSTALLARGUMENT = "/installservice";
@@ -53,11 +52,11 @@ namespace QUADARIO.EikonDM.Update
         private Thread namedPipeThread;
         private string _path = string.Empty;
 
-        private static UpdateServiceEx _Instance;
+        private static UpdateService _Instance;
 
         public string Path { set { _path = value; } }
 
-        private UpdateServiceEx()
+        private UpdateService()
         {
             CanPauseAndContinue = true;
             CanShutdown = true;
@@ -75,11 +74,11 @@ namespace QUADARIO.EikonDM.Update
         {
             namedPipeThread.Abort();
         }
-        public static UpdateServiceEx Instance
+        public static UpdateService Instance
         {
             get
             {
-                return _Instance ?? (_Instance = new UpdateServiceEx());
+                return _Instance ?? (_Instance = new UpdateService());
             }
         }
 

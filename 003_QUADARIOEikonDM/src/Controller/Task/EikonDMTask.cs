@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using QUADARIO.EikonDM.Controller.PackageInstaller;
-using QUADARIO.EikonDM.Data.Component;
-using QUADARIO.EikonDM.Data.Exception;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;
