@@ -21,7 +21,6 @@ using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Tools.OpsConsole;
 using System.Security.Principal;
-using Path = QUADARIO.EikonDM.Tools.IO.Path;
 using QUADARIO.EikonDM.Tools.Security;
 
 namespace QUADARIO.EikonDM
@@ -104,7 +103,7 @@ namespace QUADARIO.EikonDM
             }
             
             EikonDM.Instance.DoLocalization();
-            var startupWindows = new StartupAnimation(EikonDM.Instance);
+            var startupWindows = new Utilities.StartupAnimation(EikonDM.Instance);
             try
             {
                 // The switching mutex is released only on the normal end of this block; early

@@ -390,7 +390,7 @@ namespace QUADARIO.EikonDM
             // These types, and IMachineRegistration below, are also mapped only here.
             ObjectProvider.RegisterImplType<ICheckSumConditionChecker>(typeof(CheckSumConditionChecker), true);
             ObjectProvider.RegisterImplType<ICheckSumValidator>(typeof(CheckSumValidator), true);
-            ObjectProvider.RegisterImplType<IProxyAgent>(typeof(ProxyAgent), true);
+            ObjectProvider.RegisterImplType<IProxyAgent>(typeof(QUADARIO.EikonDM.Tools.ProxyAgent), true);
 
             ObjectProvider.RegisterImplType<IMachineRegistration>(typeof(MachineRegistrationWrapper), true);
         }

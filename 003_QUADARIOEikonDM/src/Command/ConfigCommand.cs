@@ -1,5 +1,6 @@
 using System.Reflection;
 using QUADARIO.EikonDM.Configuration;
+using QUADARIO.EikonDM.Utilities;
 
 namespace QUADARIO.EikonDM.Command
 {

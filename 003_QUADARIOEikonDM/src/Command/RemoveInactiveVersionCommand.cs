@@ -1,4 +1,5 @@
 using QUADARIO.EikonDM.Controller;
+using QUADARIO.EikonDM.Communication;
 using QUADARIO.EikonDM.Utilities;
 using QUADARIO.EikonDM.Log;
 using System.Security.AccessControl;

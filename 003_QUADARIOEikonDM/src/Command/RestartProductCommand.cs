@@ -6,6 +6,7 @@ using System.Xml;
 using System.Reflection;
 using System.Threading;
 using QUADARIO.EikonDM.Data;
+using QUADARIO.EikonDM.Communication;
 using static QUADARIO.EikonDM.Data.Constants;
 using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.UI;
@@ -102,7 +103,7 @@ namespace QUADARIO.EikonDM.Command
                     var xml = new XmlDocument();
                     theEikonDM.xmlUtilities.loadDocumentFromUrl(ref xml, theEikonDM.EikonRootXMLPath);
 
-                    var eikonExeLocation = theEikonDM.xmlUtilities.GetNodeChildText(xml.DocumentElement, "EikonExeLocation");
+                    var eikonExeLocation = theEikonDM.xmlUtilities.GetNodeChildText(xml.DocumentElement, "EikonExeLocation", string.Empty);
                     if (theEikonDM.fileUtilities.FileExists(eikonExeLocation))
                     {
                         var productType = theEikonDM.parameters.GetValue("_product");
@@ -221,7 +222,7 @@ namespace QUADARIO.EikonDM.Command
                                     break;
                             }
 
-                            startupArgument = theEikonDM.xmlUtilities.GetNodeChildText(eikonDnaDoc, xmpath);
+                            startupArgument = theEikonDM.xmlUtilities.GetNodeChildText(eikonDnaDoc, xmpath, string.Empty);
                         }
                         catch (Exception ex)
                         {

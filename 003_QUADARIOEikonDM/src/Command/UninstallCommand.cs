@@ -83,6 +83,11 @@ namespace QUADARIO.EikonDM.Command
             return "Uninstalls all components of the product.";
         }
 
+        public string ExportToXML()
+        {
+            return string.Empty;
+        }
+
         /// <summary>
         /// Returns a process code. EXIT_RERUN means a relaunched copy has taken over. On the normal
         /// path it returns SUCCESS even when Run_Uninstall failed; that failure only reaches the UI

@@ -169,7 +169,8 @@ namespace QUADARIO.EikonDM.Command
         private void ParseXmlToDic(string xmlParam, out Dictionary<string, string> settingsDic)
         {
             settingsDic = new Dictionary<string, string>();
-            var updateDetailXml = XmlUtilities.loadDocumentFromString(xmlParam);
+            System.Xml.XmlDocument updateDetailXml = null;
+            XmlUtilities.loadDocumentFromString(ref updateDetailXml, xmlParam);
             if (updateDetailXml != null)
             {
                 var nodes = updateDetailXml.SelectNodes(@"//Setting/Setting");

@@ -6,6 +6,10 @@ namespace QUADARIO.EikonDM.Communication
     public enum Error
     {
         SUCCESS = 0,
-        PARAMETERS_MISSING = 1
+        PARAMETERS_MISSING = 1,
+        CANCELLED = 2,
+        CANCELLED__BY_NO_ADMIN_RIGHT = 3,
+        REMOVE_INACTIVE_VERSION = 4,
+        FAILED_TOSTART = 5
     }
 }
