@@ -370,7 +370,7 @@ namespace QUADARIO.EikonDM
                         {
                             try
                             {
-                                string errorMsg = EikonDM.Instance.ReRun(false, true);
+                                string errorMsg = EikonDM.Instance.ReRun(false, true, string.Empty, false);
                                 // An empty message means the elevated rerun took over, so this
                                 // process ends with success.
                                 if (errorMsg == "")
@@ -555,7 +555,7 @@ namespace QUADARIO.EikonDM
                                 }
                             }
                         }
-                        LoadDesktop.Instance.LoadDesktopAll(EikonDM.Instance);
+                        LoadDesktop.Instance.LoadDesktopAll(EikonDM.Instance, null);
 
                         if (!isSilentMode)
                         {

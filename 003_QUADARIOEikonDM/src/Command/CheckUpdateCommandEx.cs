@@ -11,6 +11,7 @@ namespace QUADARIO.EikonDM.Command
     using Tools.IO;
     using Tools.System;
     using Tools.EikonDMProcess;
+    using Communication;
     using Update;
     using UI;
     using Factory;
@@ -476,7 +477,7 @@ namespace QUADARIO.EikonDM.Command
                     // If the core package is missing or failed, the code falls back to every .eik
                     // file in ToInstall, including ones in subfolders. This lets earlier downloads
                     // that are still there be installed.
-                    if (corePkg == null || corePkg.Result == DownloadState.Failed)
+                    if (corePkg == null || corePkg.Result == QUADARIO.EikonUpdater.DownloadState.Failed)
                     {
                         logger.Trace("Some add-ons cannot download.");
 

@@ -356,7 +356,7 @@ namespace QUADARIO.EikonDM.Command
                             if (!theEikonDM.IsRecovered)
                             {
                                 bool canElevate = (theEikonDM.CanElevate() || theEikonDM.UserIsAdmin) && theEikonDM.PerMachine;
-                                string reRunResult = theEikonDM.ReRun(true, canElevate);
+                                string reRunResult = theEikonDM.ReRun(true, canElevate, string.Empty, false);
                                 if (!String.IsNullOrEmpty(reRunResult))
                                 {
                                     theUIObject.SetProgressText(reRunResult);
@@ -510,7 +510,7 @@ namespace QUADARIO.EikonDM.Command
                 // The install method has to be pointed at the workflow file before InstallWorkflow
                 // is built on that same path.
                 installMethod.SetInstallMethod(this.pathToDirectWorkflow);
-                InstallWorkflow installWorkflow = new InstallWorkflow(theEikonDM, theUIObject, this.pathToDirectWorkflow);
+                InstallWorkflow installWorkflow = new InstallWorkflow(theEikonDM, theUIObject, this.pathToDirectWorkflow, false);
 
                 theUIObject.IncreaseProgressLevel();
                 result = installWorkflow.Install();

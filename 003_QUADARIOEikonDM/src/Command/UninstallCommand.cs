@@ -206,10 +206,10 @@ namespace QUADARIO.EikonDM.Command
                                 {
                                     theUIObject.SetProgressText(theEikonDM.GetMessage("ERROR_WHILE_RERUN"), false);
                                     theUIObject.SetData(UIConstant.SHOW_DETAILS, "");
-                                    theUIObject.FinishExecution(this.currentStep, this.totalSteps, EikonDM.Constant.ConstProcessError.RUN_WITH_ERROR);
+                                    theUIObject.FinishExecution(this.currentStep, this.totalSteps, Constant.ConstProcessError.RUN_WITH_ERROR);
                                 }
                                 logger.Error("Failed to run the rerun mode.");
-                                return EikonDM.Constant.ConstProcessError.RUN_WITH_ERROR;
+                                return Constant.ConstProcessError.RUN_WITH_ERROR;
                             }
 
                             //Eventually log error
@@ -217,22 +217,22 @@ namespace QUADARIO.EikonDM.Command
                             {
                                 theUIObject.SetProgressText(strMsg, true);
                                 theUIObject.SetData(UIConstant.HIDE_DETAILS, "");
-                                theUIObject.FinishExecution(this.currentStep, this.totalSteps, EikonDM.Constant.ConstProcessError.UNINSTALL_NOT_ADMIN);
+                                theUIObject.FinishExecution(this.currentStep, this.totalSteps, Constant.ConstProcessError.UNINSTALL_NOT_ADMIN);
                             }
                             logger.Error("Failed to run the rerun mode.");
-                            return EikonDM.Constant.ConstProcessError.UNINSTALL_NOT_ADMIN;
+                            return Constant.ConstProcessError.UNINSTALL_NOT_ADMIN;
                         }
                     }
                     else
                     {
                         logger.Warning("User aborted the uninstallation");
-                        return EikonDM.Constant.ConstProcessError.UNINSTALL_ABORTED;
+                        return Constant.ConstProcessError.UNINSTALL_ABORTED;
                     }
 
                     theUIObject.SetData(UIConstant.CLOSE, "");
                     // The relaunched copy does the actual work. This instance closes its window
                     // and returns EXIT_RERUN, so the caller must not treat that code as a failure.
-                    return EikonDM.Constant.ConstProcessError.EXIT_RERUN;
+                    return Constant.ConstProcessError.EXIT_RERUN;
                 }
 
                 theUIObject.SetProgressText(theEikonDM.GetMessage("CHECKINGPROCESS_MSG"), true);
@@ -397,7 +397,7 @@ namespace QUADARIO.EikonDM.Command
 
                 // msiLogPath must already be set, because Execute fills it before calling this
                 // method.
-                strReturn = theEikonDM.ReRun(true, elevate, "_logFilePath=\"" + msiLogPath + "\" _logFileName=\"" + strLogFileName + "\" _logLevel=5");
+                strReturn = theEikonDM.ReRun(true, elevate, "_logFilePath=\"" + msiLogPath + "\" _logFileName=\"" + strLogFileName + "\" _logLevel=5", false);
                 if (strReturn == "")
                 {
                     // Rerun successed
