@@ -648,7 +648,7 @@ namespace QUADARIO.EikonDM.Command
 					{
 						this._currentError = ErrorCode.Success;
 						this._checkupdateInformation.IsNoUpdate = true;
-						this._checkupdateInformation.UpgradeBlockedByState = e.IsBackup ? UpgradeBlockedByState.CheckUpdateNoUpdateButBackup : UpgradeBlockedByState.CheckUpdateNoUpdate;
+						this._checkupdateInformation.UpgradeBlockedByState = e.IsBackup ? UpgradeBlockedByState.CheckUpdateNoUpdateBackup : UpgradeBlockedByState.CheckUpdateNoUpdate;
 
 						if (opsConsoleWrapper != null)
 						{

@@ -49,6 +49,8 @@ namespace QUADARIO.EikonDM.Model
         FailedToExtractEikFile,
         CannotApplyBatFile,
         OverrideEikonExeXmlMissing,
-        LowServicePrivilege
+        LowServicePrivilege,
+        CheckUpdateNoUpdateBackup,
+        CheckUpdateNoUpdateProductUpToDate
     }
 }
