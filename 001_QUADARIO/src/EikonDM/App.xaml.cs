@@ -71,17 +71,17 @@ namespace QUADARIO.EikonDM
 
             if (Environment.CommandLine.IndexOf(@"_silentMode=1", StringComparison.OrdinalIgnoreCase) > 0)
             {
-                RDMC.IsSilentMode = true;
+                QUADARIO.EikonDMEXE.RDMC.IsSilentMode = true;
             }
 
             if (Environment.CommandLine.IndexOf(@"_sso=0", StringComparison.OrdinalIgnoreCase) > 0)
             {
-                RDMC.IsSignOnRequired = false;
+                QUADARIO.EikonDMEXE.RDMC.IsSignOnRequired = false;
             }
 
-            var isSilentMode = RDMC.IsSilentMode;
+            var isSilentMode = QUADARIO.EikonDMEXE.RDMC.IsSilentMode;
 
-            var isSignOnRequired = RDMC.IsSignOnRequired;
+            var isSignOnRequired = QUADARIO.EikonDMEXE.RDMC.IsSignOnRequired;
 
             // "CHECKUPDATE" is a prefix of "CHECKUPDATEMANUAL", so the second test excludes manual
             // checks.
@@ -104,10 +104,10 @@ namespace QUADARIO.EikonDM
                         {
                             if (createdNew == true)
                             {
-                                returnResult = RDMC.ConnectToPlatform(commands);
+                                returnResult = QUADARIO.EikonDMEXE.RDMC.ConnectToPlatform(commands);
                                 if (returnResult == 0)
                                 {
-                                    RDMC.IsSignedOn = true;
+                                    QUADARIO.EikonDMEXE.RDMC.IsSignedOn = true;
 
                                     // Add data from eikon library
                                     AssemblyResolver.AddDataFromEikonLibrary();
@@ -129,10 +129,10 @@ namespace QUADARIO.EikonDM
             }       
             // The sign-on result is overwritten. Only Start's code becomes the exit code.
             returnResult = EikonDMMain.Instance.Start();
-            if (RDMC.IsSignedOn)
+            if (QUADARIO.EikonDMEXE.RDMC.IsSignedOn)
             {
                 // Disconnect runs only after a connect that returned 0.
-                RDMC.DisconnectFromPlatform(commands);
+                QUADARIO.EikonDMEXE.RDMC.DisconnectFromPlatform(commands);
             }
             CpDumpWrapper.Term();
 
