@@ -23,12 +23,11 @@ using QUADARIO.EikonDM.Tools.Reg;
 using QUADARIO.EikonDM.Tools.Runtime;
 using QUADARIO.EikonDM.Communication;
 using QUADARIO.EikonDM.Tools.Service;
-using QUADARIO.EikonDM.DevUtilities;
 using QUADARIO.EikonDM.Utilities;
 
 namespace QUADARIO.EikonDM.Update
 {
-    public class UpdateServiceEx : ServiceBase, IUpdateService
+    public class UpdateService : ServiceBase, IUpdateService
     {
         public static readonly string ARGUMENT = "--service";
         public static readonly string INSTALLARGUMENT = "/installservice";
@@ -53,11 +52,11 @@ namespace QUADARIO.EikonDM.Update
         private Thread namedPipeThread;
         private string _path = string.Empty;
 
-        private static UpdateServiceEx _Instance;
+        private static UpdateService _Instance;
 
         public string Path { set { _path = value; } }
 
-        private UpdateServiceEx()
+        private UpdateService()
         {
             CanPauseAndContinue = true;
             CanShutdown = true;
@@ -75,11 +74,11 @@ namespace QUADARIO.EikonDM.Update
         {
             namedPipeThread.Abort();
         }
-        public static UpdateServiceEx Instance
+        public static UpdateService Instance
         {
             get
             {
-                return _Instance ?? (_Instance = new UpdateServiceEx());
+                return _Instance ?? (_Instance = new UpdateService());
             }
         }
 
@@ -419,7 +418,7 @@ namespace QUADARIO.EikonDM.Update
         {
             ILogger logger = ObjectProvider.GetInstance<ILogger>();
             IRegistryKey regSystem = ObjectProvider.GetInstance<IRegistryKey>().OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-            IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, false);
+            IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, false);
             bool resultDisplayName = false;
             bool resultDescription = false;
             try
@@ -435,8 +434,8 @@ namespace QUADARIO.EikonDM.Update
                         return true;
                     }
                     var registry = ObjectProvider.GetInstance<IRegistryTool>();
-                    resultDisplayName = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, "DisplayName", Instance.displayname, Microsoft.Win32.RegistryValueKind.String, false);
-                    resultDescription = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, "Description", Instance.description, Microsoft.Win32.RegistryValueKind.String, false);
+                    resultDisplayName = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, "DisplayName", Instance.displayname, Microsoft.Win32.RegistryValueKind.String, false);
+                    resultDescription = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, "Description", Instance.description, Microsoft.Win32.RegistryValueKind.String, false);
 
                     return resultDisplayName && resultDescription;
                 }
@@ -448,7 +447,7 @@ namespace QUADARIO.EikonDM.Update
             }
             catch (Exception)
             {
-                logger.Trace("Some error occur when update " + EikonDM.EikonUpdateServiceName + " DisplayName and Descripion.");
+                logger.Trace("Some error occur when update " + Instance.servicename + " DisplayName and Descripion.");
             }
             return false;
         }
@@ -459,7 +458,7 @@ namespace QUADARIO.EikonDM.Update
             try
             {
                 IRegistryKey regSystem = ObjectProvider.GetInstance<IRegistryKey>().OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-                IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, false);
+                IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, false);
                 string eikonUpdateServiceAccount = string.Empty;
                 if (servicesKey != null)
                 {
@@ -468,7 +467,7 @@ namespace QUADARIO.EikonDM.Update
 
                 if (string.IsNullOrEmpty(eikonUpdateServiceAccount))
                 {
-                    logger.Trace("The " + EikonDM.EikonUpdateServiceName + " was not installed. ");
+                    logger.Trace("The " + Instance.servicename + " was not installed. ");
                     return false;
                 }
                 else
@@ -477,12 +476,12 @@ namespace QUADARIO.EikonDM.Update
 
                     if (eikonUpdateServiceAccount.ToLower().Contains("LocalSystem".ToLower()))
                     {
-                        logger.Trace("{0} {1}", "Is account for " + EikonDM.EikonUpdateServiceName + " has privilege: ", true);
+                        logger.Trace("{0} {1}", "Is account for " + Instance.servicename + " has privilege: ", true);
                         return true;
                     }
                     else
                     {
-                        logger.Trace("{0} {1}", "Is account for " + EikonDM.EikonUpdateServiceName + " has privilege: ", false);
+                        logger.Trace("{0} {1}", "Is account for " + Instance.servicename + " has privilege: ", false);
                         return false;
                     }
                 }
