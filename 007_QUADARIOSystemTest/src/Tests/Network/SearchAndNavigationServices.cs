@@ -62,8 +62,8 @@ namespace QUADARIO.SystemTest.Tests.Network
         {
             // Keys must equal the PASS and FAIL values; an unreachable service is reported as
             // Error.
-            AddTestResult(new TestResult(FAIL, "test.31.not_reachable", External.TestStatus.Error, Messages.Messages.TESTMSG_RUN_DESCRIPTION_0_TEST_1003, null));
-            AddTestResult(new TestResult(PASS, "test.31.reachable", External.TestStatus.Pass, Messages.Messages.TESTMSG_RUN_DESCRIPTION_1_TEST_1003, null));
+            AddTestResult(new TestResult(FAIL, "test.31.not_reachable", TestStatus.Error, Messages.Messages.TESTMSG_RUN_DESCRIPTION_0_TEST_1003, null));
+            AddTestResult(new TestResult(PASS, "test.31.reachable", TestStatus.Pass, Messages.Messages.TESTMSG_RUN_DESCRIPTION_1_TEST_1003, null));
         }
 
         protected override bool RunTestCase()
