@@ -7,7 +7,6 @@ using QUADARIO.EikonDM.AddOn;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Data;
-using QUADARIO.EikonDM.Exception;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.IO;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using ServiceController.Common;
 
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
@@ -14,8 +13,6 @@ using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Utilities;
-using File = QUADARIO.EikonDM.Tools.IO.File;
-using Path = QUADARIO.EikonDM.Tools.IO.Path;
 using Version = System.Version;
 
 namespace QUADARIO.EikonDM.Installation

@@ -15,7 +15,6 @@ namespace QUADARIO.EikonDM.Installation
     using QUADARIO.EikonDM.AddOn;
     using QUADARIO.EikonDM.Data;
     using QUADARIO.EikonDM.Data.Xml;
-    using QUADARIO.EikonDM.Environment;
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.UI;
     using QUADARIO.EikonDM.Utilities;
