@@ -176,7 +176,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
         /// </summary>
         protected void UninstallShortcutAndControlPanel()
         {
-            using (new BlocLog())
+            using (new BlocLog("Uninstaller.UninstallShortcutAndControlPanel"))
             {
                 bool result = UninstallShortcuts();
                 if(!result)
