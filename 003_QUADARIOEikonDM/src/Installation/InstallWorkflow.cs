@@ -21,9 +21,7 @@ namespace QUADARIO.EikonDM.Installation
 
     using AppLibAgentClient;
 
-    using QUADARIO.SystemTest.Kobra;
 
-    using KobraProviderManagerClass = QUADARIO.SystemTest.Kobra.KobraProviderManagerClass;
     using Timer = System.Timers.Timer;
     using WPF = System.Windows;
 

@@ -6,7 +6,6 @@ using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.Registry;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Tools.EikonDMProcess;
 using QUADARIO.EikonDM.Model;

@@ -1,4 +1,3 @@
-using static QUADARIO.EikonDM.Tools.UIThread.IUIThreadManager;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Tools.System;
