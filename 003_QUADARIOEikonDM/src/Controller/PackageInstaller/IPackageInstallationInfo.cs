@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Data.Product;

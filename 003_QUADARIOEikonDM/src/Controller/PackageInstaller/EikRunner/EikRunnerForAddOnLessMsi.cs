@@ -1,5 +1,4 @@
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonDM.Tools.Registry;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
 {

@@ -1,7 +1,6 @@
 using QUADARIO.EikonDM.Controller.Cleanup;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonDM.Tools.Registry;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
 {

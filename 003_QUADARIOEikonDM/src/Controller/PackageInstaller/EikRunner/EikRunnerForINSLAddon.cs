@@ -4,7 +4,6 @@ using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
-using QUADARIO.EikonDM.Tools.Registry;
 using QUADARIO.EikonDM.Model;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner

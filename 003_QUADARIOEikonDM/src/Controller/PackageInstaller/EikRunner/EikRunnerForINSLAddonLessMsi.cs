@@ -1,6 +1,5 @@
 using QUADARIO.EikonDM.Controller.Cleanup;
 using QUADARIO.EikonDM.Log;
-using QUADARIO.EikonDM.Tools.Registry;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner
 {
