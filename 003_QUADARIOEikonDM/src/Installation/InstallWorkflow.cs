@@ -15,16 +15,13 @@ namespace QUADARIO.EikonDM.Installation
     using QUADARIO.EikonDM.AddOn;
     using QUADARIO.EikonDM.Data;
     using QUADARIO.EikonDM.Data.Xml;
-    using QUADARIO.EikonDM.Environment;
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.UI;
     using QUADARIO.EikonDM.Utilities;
 
     using AppLibAgentClient;
 
-    using QUADARIO.SystemTest.Kobra;
 
-    using KobraProviderManagerClass = QUADARIO.SystemTest.Kobra.KobraProviderManagerClass;
     using Timer = System.Timers.Timer;
     using WPF = System.Windows;
 
