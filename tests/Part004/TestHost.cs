@@ -49,14 +49,28 @@ namespace EikonDM.Tests.Part004
                 case "get_LogPath": return LogPath;
                 case "get_CommandLine": return _commandLine;
                 case "get_ExePath": return Path.Combine(LogPath, "EikonDM.exe");
+                case "get_CurrentInstallFolder": return Path.Combine(LogPath, "Install");
                 case "GetSettingValue":
                 case "GetSettingVersionValue":
                     return Settings.TryGetValue((string)args[args.Length - 1], out value) ? value : string.Empty;
                 case "SetSettingValue": return Settings[(string)args[1]] = (string)args[2];
                 case "CpUrlToHttpUrl": return args[0];
                 case "FlushSource": return null;
+                case "get_Product":
+                case "get_ExistingProduct":
+                case "get_TargetProduct":
+                    return new Product();
                 default: return member.StartsWith("get_Is") ? (object)false : null;
             }
+        }
+
+        private sealed class Product : IProductInfo
+        {
+            public bool IsEmpty { get { return false; } }
+            public string Name { get { return "Desktop"; } }
+            public ProductType Type { get { return ProductType.Desktop; } }
+            public string Version { get { return "4.1.0"; } }
+            public ExcelTarget ExcelTarget { get { return ExcelTarget.x64; } }
         }
 
         public void Error(string format, params object[] args) { }

@@ -28,6 +28,9 @@ namespace EikonDM.Tests.Part004
                     "System.Windows.FrameworkElement", "System.Windows.Controls.Control", "System.Windows.Controls.ContentControl",
                     "System.Windows.Controls.UserControl");
                 Define("PresentationFramework", framework["System.Windows.Controls.ContentControl"], "System.Windows.Window");
+                Define("PresentationFramework", framework["System.Windows.FrameworkElement"], "System.Windows.Controls.Image");
+                Define("PresentationFramework", framework["System.Windows.Controls.Control"], "System.Windows.Controls.RichTextBox");
+                Define("PresentationFramework", null, "System.Windows.Data.IValueConverter");
                 AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
                 {
                     Assembly assembly;
@@ -55,8 +58,14 @@ namespace EikonDM.Tests.Part004
             var types = new Dictionary<string, Type>();
             foreach (string typeName in typeNames)
             {
-                var type = module.DefineType(typeName, TypeAttributes.Public | TypeAttributes.Class, baseType);
-                type.DefineDefaultConstructor(MethodAttributes.Public);
+                // No base type: an interface.
+                var type = baseType == null
+                    ? module.DefineType(typeName, TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract)
+                    : module.DefineType(typeName, TypeAttributes.Public | TypeAttributes.Class, baseType);
+                if (baseType != null)
+                {
+                    type.DefineDefaultConstructor(MethodAttributes.Public);
+                }
                 baseType = types[typeName] = type.CreateType();
             }
             return types;
