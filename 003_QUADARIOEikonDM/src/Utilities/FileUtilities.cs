@@ -4,10 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using QUADARIO.EikonDM.Data.Xml;
+using QUADARIO.EikonDM.PInvokes;
 using QUADARIO.EikonDM.Tools.Download;
 
 namespace QUADARIO.EikonDM.Utilities
@@ -17,14 +17,6 @@ namespace QUADARIO.EikonDM.Utilities
     /// </summary>
     public static partial class FileUtilities
     {
-        private const int MOVEFILE_DELAY_UNTIL_REBOOT = 0x4;
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern bool MoveFileEx(string lpExistingFileName, string lpNewFileName, int dwFlags);
-
-        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern int GetShortPathName(string lpszLongPath, StringBuilder lpszShortPath, int cchBuffer);
-
         public static string Combine(string path1, string path2)
         {
             return Path.Combine(path1 ?? string.Empty, (path2 ?? string.Empty).TrimStart('\\', '/'));
@@ -208,13 +200,13 @@ namespace QUADARIO.EikonDM.Utilities
                 bool result = true;
                 foreach (string file in Directory.GetFiles(path))
                 {
-                    result &= MoveFileEx(file, null, MOVEFILE_DELAY_UNTIL_REBOOT);
+                    result &= NativeMethods.MoveFileEx(file, null, NativeMethods.MoveFileFlags.DelayUntilReboot);
                 }
                 foreach (string folder in Directory.GetDirectories(path))
                 {
                     result &= RecursiveRemoveFolderAtReboot(folder);
                 }
-                return MoveFileEx(path, null, MOVEFILE_DELAY_UNTIL_REBOOT) && result;
+                return NativeMethods.MoveFileEx(path, null, NativeMethods.MoveFileFlags.DelayUntilReboot) && result;
             }
             catch (Exception)
             {
@@ -498,7 +490,7 @@ namespace QUADARIO.EikonDM.Utilities
             var shortPath = new StringBuilder(260);
             try
             {
-                return GetShortPathName(path, shortPath, shortPath.Capacity) > 0 ? shortPath.ToString() : path;
+                return NativeMethods.GetShortPathName(path, shortPath, shortPath.Capacity) > 0 ? shortPath.ToString() : path;
             }
             catch (Exception)
             {
