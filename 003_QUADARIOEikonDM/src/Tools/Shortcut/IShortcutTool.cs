@@ -19,6 +19,6 @@ namespace QUADARIO.EikonDM.Tools.Shortcut
         string ReplaceBinLocationToTarget(string binLocation);
         string ReplaceAddonStringIdForIconPath(string iconPath);
 
-        void UpdateLinkProperties(QUADARIO.EikonDM.Utilities.LinkInformation source, QUADARIO.EikonDM.Utilities.LinkInformation destination);
+        void UpdateLinkProperties(LinkInformation source, LinkInformation destination);
     }
 }
