@@ -1,6 +1,6 @@
 namespace QUADARIO.EikonDM.Tools
 {
-    using System;
+    using global::System;
 
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.Tools.IO;
@@ -53,7 +53,7 @@ namespace QUADARIO.EikonDM.Tools
 
                 return false;
             }
-            catch (System.BadImageFormatException e)
+            catch (global::System.BadImageFormatException e)
             {
                 logger.Trace("There is an exception occur during the call to compression library : {0}", e.Message);
                 return false;

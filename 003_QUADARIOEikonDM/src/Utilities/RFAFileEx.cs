@@ -2,7 +2,7 @@ namespace QUADARIO.EikonDM.Utilities
 {
     using System;
     using System.Collections.Generic;
-    using QUADARIO.EikonDM.Data.Constants;
+    using static QUADARIO.EikonDM.Data.Constants;
     using QUADARIO.EikonDM.Factory;
     using QUADARIO.EikonDM.Log;
     using QUADARIO.EikonDM.Tools;
@@ -13,7 +13,7 @@ namespace QUADARIO.EikonDM.Utilities
     /// <summary>
     ///  Class representing the rfa configuration file
     /// </summary>
-    internal class RFAFileEx : QUADARIO.EikonDM.IRFAFile
+    internal class RFAFileEx : IRFAFile
     {
 
         /// <summary>

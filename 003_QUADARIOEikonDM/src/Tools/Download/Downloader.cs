@@ -11,11 +11,9 @@ using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Model;
-using QUADARIO.EikonDM.Tools.Credentials;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Update;
 using QUADARIO.EikonUpdater;
-using QUADARIO.EikonUpdater.Interface;
 using EikonInfo = QUADARIO.EikonUpdater.DownloadManager.EikonInfo;
 using FileDownloadInfo = QUADARIO.EikonUpdater.DownloadManager.FileDownloadInfo;
 

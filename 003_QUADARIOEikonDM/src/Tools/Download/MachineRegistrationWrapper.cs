@@ -1,24 +1,16 @@
 namespace QUADARIO.EikonDM.Tools.Download
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Threading;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.Threading;
 
     using QUADARIO.EikonUpdater;
-    using QUADARIO.EikonUpdater.Interface;
 
-    using QUADARIO.EikonDM.Boost.Interface;
     using QUADARIO.EikonDM.Configuration;
-    using QUADARIO.EikonDM.IO;
     using QUADARIO.EikonDM.Log;
-    using QUADARIO.EikonDM.Tasks;
-    using QUADARIO.EikonDM.Tools.CommandLine;
-    using QUADARIO.EikonDM.Containers;
-    using System.ComponentModel;
+    using global::System.ComponentModel;
 
-    using QUADARIO.EikonDM.Tools.Download.Logic;
 
-    using ErrorCodes = QUADARIO.EikonDM.PInvokes.ErrorCodes;
     using QUADARIO.EikonDM.Factory;
 
     /// <summary>

@@ -1,12 +1,12 @@
 namespace QUADARIO.EikonDM.Tools.EikonDMProcess
 {
-    using System;
-    using System.Collections.Generic;
-    using System.ComponentModel;
-    using System.Diagnostics;
-    using System.Globalization;
-    using System.IO;
-    using System.Linq;
+    using global::System;
+    using global::System.Collections.Generic;
+    using global::System.ComponentModel;
+    using global::System.Diagnostics;
+    using global::System.Globalization;
+    using global::System.IO;
+    using global::System.Linq;
 
     using QUADARIO.EikonDM.Configuration;
 

@@ -26,6 +26,11 @@ namespace QUADARIO.EikonDM.Tools.Extension
             return value.Length >= 2 && value.StartsWith("\"") && value.EndsWith("\"") ? value : "\"" + value + "\"";
         }
 
+        public static bool Contains(this string value, string part, global::System.StringComparison comparison)
+        {
+            return value != null && value.IndexOf(part, comparison) >= 0;
+        }
+
         public static string TrimDoubleQuote(this string value)
         {
             return value == null ? null : value.Trim('"');

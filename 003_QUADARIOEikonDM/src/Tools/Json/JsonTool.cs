@@ -5,7 +5,7 @@ using System.Text;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Update;
-using QUADARIO.EikonUpdater.WriteUpgradeData;
+using static QUADARIO.EikonUpdater.WriteUpgradeData;
 
 namespace QUADARIO.EikonDM.Tools.Json
 {

@@ -475,7 +475,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
         public  void Dispose()
         {
             Dispose(true);
-            System.GC.SuppressFinalize(this);
+            global::System.GC.SuppressFinalize(this);
         }
 
         protected void Dispose(bool disposing)
