@@ -10,7 +10,7 @@ namespace QUADARIO.EikonDM.Utilities
         /// </summary>
         int loadDocumentFromUrl(ref XmlDocument XmlDocObj, string Url);
         String GetNodeAttribute(XmlNode xmlNodeObj, String xPath, String sDefault);
-        String GetNodeChildText(XmlNode xmlNodeObj, String xPath, String sDefault);
+        String GetNodeChildText(XmlNode xmlNodeObj, String xPath, String sDefault = "");
         /// <summary>
         /// overwrite is on by default.
         /// </summary>

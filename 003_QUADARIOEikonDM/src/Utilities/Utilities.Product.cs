@@ -14,4 +14,12 @@ namespace QUADARIO.EikonDM.Utilities
         }
 
     }
+
+    public partial class Utilities : IFileUtilities
+    {
+        public bool ValidateCheckSum()
+        {
+            return FileUtilities.ValidateCheckSum();
+        }
+    }
 }
