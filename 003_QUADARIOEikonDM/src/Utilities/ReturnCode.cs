@@ -15,3 +15,11 @@ namespace QUADARIO.EikonDM.Utilities
         NOT_ENOUGHT_RIGHTS_TO_SWITCH = -4
     }
 }
+
+namespace QUADARIO.EikonDM.ErrorHandling.ReturnCode
+{
+    public static class ReturnCodeCollection
+    {
+        public const int NoError = 0;
+    }
+}
