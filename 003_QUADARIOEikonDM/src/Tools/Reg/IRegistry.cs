@@ -9,7 +9,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
     {
         string[] GetSubKeyNames(string key, bool is64View = false);    
         string[] GetValuesNames(string key, bool is64View = false);
-        bool ReadValue(string key, string valuename, out string value, bool is64View = false);
+        bool ReadValue(string key, string valuename, out string value, bool is64View = false, bool openSubKeyWritable = false);
         bool ReadMultiStringValue(string key, string valuename, out string[] value, bool is64View = false);
         bool ExistKey(string key, bool is64View = false);
         bool WriteKey(string key, bool is64View = false);
@@ -19,7 +19,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
         /// <summary>
         /// deletesubtree controls whether child keys are removed with the key.
         /// </summary>
-        bool RemoveKey(string key, bool deletesubtree, bool is64View = false);
+        bool RemoveKey(string key, bool destroy, bool is64View = false);
         bool RemoveValue(string key, string valuename, bool is64View = false);
     }
 }

@@ -81,7 +81,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
             catch(Exception) { return null; }
         }
 
-        public bool ReadValue(string key, string valuename, out string value, bool is64View = false)
+        public bool ReadValue(string key, string valuename, out string value, bool is64View = false, bool openSubKeyWritable = false)
         {
             value = null;
 
@@ -96,7 +96,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
                 _hiveloader.GetRootKey(ref key, out rootKey, is64View);
                 if(rootKey == null) return false;
 
-                using(RegistryKey subkey = rootKey.OpenSubKey(key))
+                using(RegistryKey subkey = rootKey.OpenSubKey(key, openSubKeyWritable))
                 {
                     if(subkey == null) return false;
 
