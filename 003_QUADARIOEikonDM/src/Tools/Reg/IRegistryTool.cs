@@ -21,11 +21,11 @@ namespace QUADARIO.EikonDM.Tools.Reg
         /// <summary>
         /// allUsers writes for all users; rSecurity, if given, is applied to the keys it creates.
         /// </summary>
-        bool InstallFromRegFile(string regFile, bool is64View, bool allUsers = false, RegFileArguments args = null, RegistrySecurity rSecurity = null);
+        bool InstallFromRegFile(string regFilePath, bool is64View, bool forAllUsers = false, RegFileArguments argumentsData = null, RegistrySecurity targetRegistrySecurity = null);
         /// <summary>
         /// onlyActiveSetup limits removal to Active Setup entries.
         /// </summary>
-        bool UninstallFromRegFile(string regFile, bool is64View, bool allUsers = false, bool onlyActiveSetup = false, RegFileArguments args = null);
+        bool UninstallFromRegFile(string regFilePath, bool is64View, bool forAllUsers = false, bool onlyActiveSetup = false, RegFileArguments argumentsData = null);
         bool CompareRegFile(string regFile1, RegFileArguments regArg1, string regFile2, RegFileArguments regArg2);        
         bool CreateToBeFixedActiveSetupList(string registrationFilePath, string component, bool forAllUsers, bool is64View, out List<KeyEntry> deltaActiveSetupList);
         bool CreateToBeFixedRegistrationList(string registrationFilePath, string stringId, bool is64View, out List<KeyEntry> deltaRegistrationList);
