@@ -16,6 +16,11 @@ namespace QUADARIO.EikonDM.Tools.OpsConsole
         /// </summary>
         private readonly string _resultFilePath;
 
+        public ResultWriter(string resultFilePath)
+        {
+            _resultFilePath = resultFilePath;
+        }
+
         /// <summary>
         /// Initialize file resource
         /// </summary>
@@ -28,8 +33,7 @@ namespace QUADARIO.EikonDM.Tools.OpsConsole
             {
                 var fileTool = ObjectProvider.GetInstance<IFile>();
 
-                // Nothing in the shown code assigns the path, so it stays null and only the else
-                // branch runs.
+                // Without a path (the constructor was given none) only the else branch runs.
                 if (!string.IsNullOrEmpty(this._resultFilePath))
                 {
                     // The handle is disposed at once; only the empty file is needed.
