@@ -51,7 +51,14 @@ namespace QUADARIO.EikonDM.Communication
                     server.WaitForConnection();
                     message = Read(server);
                     Write(server, Acknowledge);
-                    server.WaitForPipeDrain();
+                    try
+                    {
+                        server.WaitForPipeDrain();
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                        // without a drain (not Windows) the answer stays readable after close
+                    }
                 }
                 return (int)Error.SUCCESS;
             }
