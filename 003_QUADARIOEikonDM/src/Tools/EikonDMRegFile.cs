@@ -72,7 +72,7 @@ namespace QUADARIO.EikonDM.Tools
         /// install Registry from reg file
         /// </summary>
         /// <returns>0 if the registry is installed, otherwise an error code</returns>
-        public int Install(Product.Product product = null)
+        public int Install(Product product = null)
         {
             // Prepare ArgumentsData
             RegFileArguments argumentsData = this.PrepareRegFileArguments(product: product);
@@ -99,7 +99,7 @@ namespace QUADARIO.EikonDM.Tools
         /// uninstall Registry from reg file
         /// </summary>
         /// <returns>0 if the registry is uninstalled, otherwise an error code</returns>
-        public int Uninstall(Product.Product product = null)
+        public int Uninstall(Product product = null)
         {
             // Prepare ArgumentsData
             RegFileArguments argumentsData = this.PrepareRegFileArguments(product: product);
@@ -125,7 +125,7 @@ namespace QUADARIO.EikonDM.Tools
         /// Prepare registry tokens for ReplaceTokens
         /// </summary>
         /// <returns>Registry Tokens for ReplaceTokens</returns>
-        public RegFileArguments PrepareRegFileArguments(Product.Product product = null)
+        public RegFileArguments PrepareRegFileArguments(Product product = null)
         {
             // Get ProductInfomation
             EikonDMProductInfomation productInfomation = EikonDMProductInfomation.InitializeFromRegFilePath(RegFilePath, string.Empty);
