@@ -5,6 +5,7 @@ using Microsoft.Win32;
 using QUADARIO.SystemTest;
 using QUADARIO.SystemTest.AutoFix;
 using QUADARIO.SystemTest.Tests.Prerequisites;
+using EikonDM.Tests.Part004;
 using Xunit;
 
 namespace EikonDM.Tests.Prerequisite
@@ -17,6 +18,15 @@ namespace EikonDM.Tests.Prerequisite
     {
         private const string Privacy = @"HKEY_CURRENT_USER\Software\Microsoft\Internet Explorer\Privacy";
         private const string InternetSettings = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Internet Settings";
+
+        /// <summary>
+        /// The checks read SystemTestProxy, whose window fields Mono lays out only with these, and
+        /// only if nothing touched SystemTestProxy before.
+        /// </summary>
+        public PrerequisiteGroupsTests()
+        {
+            WpfTypes.Install();
+        }
 
         private static DisplayableList LoadGroup(string typeName, params object[] arguments)
         {
@@ -47,22 +57,21 @@ namespace EikonDM.Tests.Prerequisite
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Internet Explorer", "svcVersion", "11.0.9600.19180");
         }
 
-        /// <summary>
-        /// The Prerequisites group itself reads SystemTestProxy, whose WPF window fields Mono
-        /// cannot load, so its checks are made here as the group makes them.
-        /// </summary>
         [Fact]
-        public void PrerequisiteChecks_JudgeTheRegistryValues_AndFailTheHarmfulOne()
+        public void PrerequisitesGroup_JudgesTheRegistryValues_AndFailsTheHarmfulOne()
         {
             WriteBrowserSettings();
             var cache = Path.Combine(Path.GetTempPath(), "p008-inetcache");
             Directory.CreateDirectory(cache);
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders", "Cache", cache);
 
-            Assert.Equal(TestStatus.Pass, RunNew<BrowserVersion>().Status);
-            Assert.Equal(TestStatus.Pass, RunNew<IETempFolder>().Status);
-            Assert.Equal(TestStatus.Pass, RunNew<EnableProxyHTTP11>().Status);
-            Assert.Equal(TestStatus.Fail, RunNew<DeleteBrowsingHistoryOnExit>().Status);
+            var list = LoadGroup("QUADARIO.SystemTest.Tests.Prerequisites.Prerequisites", SystemTestSuite.Prerequisite);
+
+            Assert.Equal("#group.prerequisites", list.OfType<QUADARIO.SystemTest.Groups.Group>().Single().Id);
+            Assert.Equal(TestStatus.Pass, Run(list, "BrowserVersion").Status);
+            Assert.Equal(TestStatus.Pass, Run(list, "IETempFolder").Status);
+            Assert.Equal(TestStatus.Pass, Run(list, "EnableProxyHTTP11").Status);
+            Assert.Equal(TestStatus.Fail, Run(list, "DeleteBrowsingHistoryOnExit").Status);
         }
 
         [Fact]
@@ -81,44 +90,26 @@ namespace EikonDM.Tests.Prerequisite
         [Fact]
         public void AutoFixGroup_RepairsTheValueItFoundWrong()
         {
-            WriteBrowserSettings();
-            var provider = new FixProvider();
+            string[] repair = ExeDomain.Create<AutoFixRun>().Run("4002");
 
-            var list = LoadGroup("QUADARIO.SystemTest.Prerequisite.Tests.AutoFix", provider);
-            var repair = list.OfType<AutoFixTestCase>().Single(item => item.TestId == "4002");
-            repair.Run();
-
-            Assert.Equal(AutoFixStatus.Repaired.ToString(), repair.RawValue);
-            Assert.Equal(TestStatus.Pass, repair.Status);
-            Assert.Equal(0, Registry.GetValue(Privacy, "ClearBrowsingHistoryOnExit", null));
-            Assert.Contains("ClearBrowsingHistoryOnExit 1 0", provider.Logged);
+            Assert.Equal(new[] { AutoFixStatus.Repaired.ToString(), TestStatus.Pass.ToString(), "0" }, repair);
         }
 
         /// <summary>
-        /// Serves the fixes what Engine's AutoFixProvider serves; that one finds the group assembly
-        /// beside the exe, which a test host does not have.
+        /// Engine's AutoFixProvider finds this assembly through the entry assembly's folder, so the
+        /// group runs in a domain that has one. Mono keeps each domain's registry in memory: the
+        /// values are written and read there.
         /// </summary>
-        private class FixProvider : IAutoFixProvider, IAutoFixLogger
+        public class AutoFixRun : MarshalByRefObject
         {
-            public string Logged = string.Empty;
-
-            public T Get<T>(string name)
+            public string[] Run(string testId)
             {
-                object entry = name == "Logger" ? (object)this : name == "ResourceProvider" ? new ResourceProvider(new EikonEnvironment()) : null;
-                return (T)entry;
-            }
-
-            public void InitiaizeList(DisplayableList list)
-            {
-            }
-
-            public void Log(string title, string registryKey, string value, string fixedValue, string result)
-            {
-                Logged += string.Join(" ", registryKey, value, fixedValue) + "\n";
-            }
-
-            public void LogError(string title, string result, string detail)
-            {
+                WpfTypes.Install();
+                WriteBrowserSettings();
+                var list = LoadGroup("QUADARIO.SystemTest.Prerequisite.Tests.AutoFix", new AutoFixProvider());
+                var repair = list.OfType<AutoFixTestCase>().Single(item => item.TestId == testId);
+                repair.Run();
+                return new[] { repair.RawValue, repair.Status.ToString(), Registry.GetValue(Privacy, "ClearBrowsingHistoryOnExit", null).ToString() };
             }
         }
     }
