@@ -6,6 +6,7 @@ using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.UI;
+using QUADARIO.EikonDM.Update;
 
 namespace QUADARIO.EikonDM.Command
 {
