@@ -7,7 +7,6 @@ namespace QUADARIO.EikonDM.Command
     using System.IO;
     using System.Linq;
     using AdminPortal.ModelsClient;
-    using Tools.Credentials;
     using Tools.Extension;
     using Tools.IO;
     using Tools.System;
@@ -27,7 +26,7 @@ namespace QUADARIO.EikonDM.Command
     using Log;
     using SystemTest;
     using QUADARIO.EikonUpdater;
-    using QUADARIO.EikonUpdater.MachineRegistration;
+    using static QUADARIO.EikonUpdater.MachineRegistration;
     using Tools;
     using Tools.Download;
     using Updater;
@@ -478,7 +477,7 @@ namespace QUADARIO.EikonDM.Command
                     // If the core package is missing or failed, the code falls back to every .eik
                     // file in ToInstall, including ones in subfolders. This lets earlier downloads
                     // that are still there be installed.
-                    if (corePkg == null || corePkg.Result == DownloadState.Failed)
+                    if (corePkg == null || corePkg.Result == QUADARIO.EikonUpdater.DownloadState.Failed)
                     {
                         logger.Trace("Some add-ons cannot download.");
 
