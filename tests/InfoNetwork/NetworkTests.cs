@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using QUADARIO.SystemTest;
@@ -158,12 +162,50 @@ namespace EikonDM.Tests.InfoNetwork
         }
 
         [Fact]
-        public void NotConnectedGroupHoldsTheTimeSeriesConnectionChecks()
+        public void NotConnectedChecksReportTheHostsTheProxyCannotReach()
         {
-            // Run, they ask the platform's fixed public hosts; here the group is only built.
-            var tests = CreateGroup("QUADARIO.SystemTest.Tests.Network.NetworkNotConnected");
-            Assert.Equal(new[] { "TSCONINT", "TSCONPRIV" }, tests.Select(t => t.TestName));
-            Assert.All(tests, t => Assert.Equal("#group.networking.not-connected", t.GroupId));
+            var asked = new List<string>();
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            new Thread(() => RefuseTunnels(proxy, asked)) { IsBackground = true }.Start();
+            try
+            {
+                var host = new TestHost(null) { ProxyServerUrl = "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port };
+                var tests = CreateGroup("QUADARIO.SystemTest.Tests.Network.NetworkNotConnected");
+                Assert.Equal(new[] { "TSCONINT", "TSCONPRIV" }, tests.Select(t => t.TestName));
+                tests[0].Run();
+
+                Assert.Equal("True", tests[0].RawValue);
+                Assert.Equal(TestStatus.Fail, tests[0].Status);
+                Assert.Contains("CONNECT apac1-timeseries.platform.vendor-public.example:443 HTTP/1.1", asked);
+            }
+            finally
+            {
+                proxy.Stop();
+            }
+        }
+
+        /// <summary>A proxy on 127.0.0.1 that answers every tunnel request with 502.</summary>
+        private static void RefuseTunnels(TcpListener proxy, List<string> asked)
+        {
+            try
+            {
+                while (true)
+                {
+                    using (var client = proxy.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        var reader = new StreamReader(stream);
+                        lock (asked) asked.Add(reader.ReadLine());
+                        while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                        var reply = Encoding.ASCII.GetBytes("HTTP/1.1 502 Bad Gateway\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                }
+            }
+            catch (SocketException)
+            {
+            }
         }
 
         /// <summary>

@@ -37,6 +37,7 @@ namespace EikonDM.Tests.InfoNetwork
                 "<Configuration><TIMESERIES><TSI><Server>" + url + "</Server></TSI></TIMESERIES></Configuration>");
         }
         public string[] CommandLine { get; set; }
+        public string ProxyServerUrl { get; set; }
 
         public override IMessage Invoke(IMessage msg)
         {
@@ -50,6 +51,7 @@ namespace EikonDM.Tests.InfoNetwork
             switch (member)
             {
                 case "get_CommandLine": return CommandLine;
+                case "get_ProxyServerUrl": return ProxyServerUrl;
                 case "get_IsRunningSystemtestStandalone": return true;
                 case "GetSettingValue":
                 case "GetSettingVersionValue":
