@@ -8,11 +8,6 @@ namespace EikonDM.Tests.InfoNetwork
 {
     public class InformationTests
     {
-        public InformationTests()
-        {
-            Part004.WpfTypes.Install();
-        }
-
         [Fact]
         public void InformationGroupReportsComputerProductAndSettings()
         {

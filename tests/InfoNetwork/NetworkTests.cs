@@ -21,12 +21,6 @@ namespace EikonDM.Tests.InfoNetwork
         private const string RstPluginWrapper = "QUADARIO.SystemTest.InfoNetwork.Util.RstPluginCLRWrapper";
         private const string TimeSeriesCaller = "QUADARIO.SystemTest.InfoNetwork.Tests.NetworkTimeSeries.TimeSeriesCaller";
 
-        public NetworkTests()
-        {
-            // Before any method naming the system test's WPF-typed classes is compiled.
-            Part004.WpfTypes.Install();
-        }
-
         /// <summary>The group as Engine.LoadTestGroup creates it: type by name, built on a list.</summary>
         internal static List<Test> CreateGroup(string typeName)
         {
