@@ -16,7 +16,6 @@ namespace EikonDM.Tests.InfoNetwork
         {
             public EngineRun()
             {
-                Part004.WpfTypes.Install();
             }
 
             public string[] Run(string serverUrl, SystemTestSuite suite)

@@ -14,7 +14,6 @@ namespace EikonDM.Tests.Part004
         {
             public Selection()
             {
-                WpfTypes.Install();
             }
 
             public string[] Select(SystemTestSuite suite, params string[] commandLine)

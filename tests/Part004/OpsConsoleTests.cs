@@ -17,7 +17,6 @@ namespace EikonDM.Tests.Part004
         {
             public Collection()
             {
-                WpfTypes.Install();
             }
 
             public string[] Run()

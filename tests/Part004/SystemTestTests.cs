@@ -17,7 +17,6 @@ namespace EikonDM.Tests.Part004
     {
         public SystemTestTests()
         {
-            WpfTypes.Install();
         }
 
         /// <summary>
@@ -28,7 +27,6 @@ namespace EikonDM.Tests.Part004
         {
             public SilentRun()
             {
-                WpfTypes.Install();
             }
 
             public string[] Run()

@@ -25,7 +25,6 @@ namespace EikonDM.Tests.Prerequisite
         /// </summary>
         public PrerequisiteGroupsTests()
         {
-            WpfTypes.Install();
         }
 
         private static DisplayableList LoadGroup(string typeName, params object[] arguments)
@@ -104,7 +103,6 @@ namespace EikonDM.Tests.Prerequisite
         {
             public string[] Run(string testId)
             {
-                WpfTypes.Install();
                 WriteBrowserSettings();
                 var list = LoadGroup("QUADARIO.SystemTest.Prerequisite.Tests.AutoFix", new AutoFixProvider());
                 var repair = list.OfType<AutoFixTestCase>().Single(item => item.TestId == testId);
