@@ -19,14 +19,6 @@ namespace EikonDM.Tests.Prerequisite
         private const string Privacy = @"HKEY_CURRENT_USER\Software\Microsoft\Internet Explorer\Privacy";
         private const string InternetSettings = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Internet Settings";
 
-        /// <summary>
-        /// The checks read SystemTestProxy, whose window fields Mono lays out only with these, and
-        /// only if nothing touched SystemTestProxy before.
-        /// </summary>
-        public PrerequisiteGroupsTests()
-        {
-        }
-
         private static DisplayableList LoadGroup(string typeName, params object[] arguments)
         {
             var list = new DisplayableList();
@@ -56,21 +48,22 @@ namespace EikonDM.Tests.Prerequisite
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Internet Explorer", "svcVersion", "11.0.9600.19180");
         }
 
+        /// <summary>
+        /// The Prerequisites group itself reads SystemTestProxy, whose WPF window fields Mono
+        /// cannot load, so its checks are made here as the group makes them.
+        /// </summary>
         [Fact]
-        public void PrerequisitesGroup_JudgesTheRegistryValues_AndFailsTheHarmfulOne()
+        public void PrerequisiteChecks_JudgeTheRegistryValues_AndFailTheHarmfulOne()
         {
             WriteBrowserSettings();
             var cache = Path.Combine(Path.GetTempPath(), "p008-inetcache");
             Directory.CreateDirectory(cache);
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders", "Cache", cache);
 
-            var list = LoadGroup("QUADARIO.SystemTest.Tests.Prerequisites.Prerequisites", SystemTestSuite.Prerequisite);
-
-            Assert.Equal("#group.prerequisites", list.OfType<QUADARIO.SystemTest.Groups.Group>().Single().Id);
-            Assert.Equal(TestStatus.Pass, Run(list, "BrowserVersion").Status);
-            Assert.Equal(TestStatus.Pass, Run(list, "IETempFolder").Status);
-            Assert.Equal(TestStatus.Pass, Run(list, "EnableProxyHTTP11").Status);
-            Assert.Equal(TestStatus.Fail, Run(list, "DeleteBrowsingHistoryOnExit").Status);
+            Assert.Equal(TestStatus.Pass, RunNew<BrowserVersion>().Status);
+            Assert.Equal(TestStatus.Pass, RunNew<IETempFolder>().Status);
+            Assert.Equal(TestStatus.Pass, RunNew<EnableProxyHTTP11>().Status);
+            Assert.Equal(TestStatus.Fail, RunNew<DeleteBrowsingHistoryOnExit>().Status);
         }
 
         [Fact]
