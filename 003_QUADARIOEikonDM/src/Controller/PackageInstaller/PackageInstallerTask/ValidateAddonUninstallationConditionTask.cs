@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Data;
+using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.Data.Product;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;

@@ -5,6 +5,7 @@ using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
+using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Tools.System;
