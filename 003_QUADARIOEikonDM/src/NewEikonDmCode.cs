@@ -359,7 +359,7 @@ namespace QUADARIO.EikonDM
             ObjectProvider.RegisterFactoryFunc<QUADARIO.EikonDM.Update.IUpdateService>(
                 (args) =>
                 {
-                    return QUADARIO.EikonDM.Update.UpdateServiceEx.Instance;
+                    return QUADARIO.EikonDM.Update.UpdateService.Instance;
                 }, typeof(QUADARIO.EikonDM.Update.IUpdateService), true
             );
 
@@ -390,7 +390,7 @@ namespace QUADARIO.EikonDM
             // These types, and IMachineRegistration below, are also mapped only here.
             ObjectProvider.RegisterImplType<ICheckSumConditionChecker>(typeof(CheckSumConditionChecker), true);
             ObjectProvider.RegisterImplType<ICheckSumValidator>(typeof(CheckSumValidator), true);
-            ObjectProvider.RegisterImplType<IProxyAgent>(typeof(ProxyAgent), true);
+            ObjectProvider.RegisterImplType<IProxyAgent>(typeof(QUADARIO.EikonDM.Tools.ProxyAgent), true);
 
             ObjectProvider.RegisterImplType<IMachineRegistration>(typeof(MachineRegistrationWrapper), true);
         }
