@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using QUADARIO.EikonDM.UI;
-using QUADARIO.EikonDM.Models;
 using QUADARIO.EikonDM.ViewModel;
 using System.Windows.Markup;
 using System.CodeDom.Compiler;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Command;
+using ICommand = QUADARIO.EikonDM.Command.ICommand;
 using System.Windows.Threading;
 using System.ComponentModel;
 using System.Threading;

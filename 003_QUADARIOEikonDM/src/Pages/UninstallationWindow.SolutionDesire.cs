@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using QUADARIO.EikonDM.Command;
+using ICommand = QUADARIO.EikonDM.Command.ICommand;
 using QUADARIO.EikonDM.UI;
 using System.Xaml;
 

@@ -11,7 +11,7 @@ namespace QUADARIO.EikonDM.SystemTest
             // The proxy is a shared singleton, so each new instance replaces the logger and
             // product info for every engine; these are set before any test can run.
             QUADARIO.SystemTest.SystemTestProxy.Instance.Logger = new LoggerForSystemTest();
-            QUADARIO.SystemTest.SystemTestProxy.Instance.EikonDMInfo = new SystemTestInfo();
+            QUADARIO.SystemTest.SystemTestProxy.Instance.EikonDMInfo = new Configuration.SystemTestInfo(EikonDM.Instance);
             this._testEngine.TestStartEvent += new EventHandler<QUADARIO.SystemTest.TestStartEventArgs>(this.OnTestStartEvent);
             this._testEngine.TestProgressEvent += new EventHandler<QUADARIO.SystemTest.TestProgressEventArgs>(this.OnTestProgressEvent);
             this._testEngine.TestCompleteEvent += new EventHandler<QUADARIO.SystemTest.TestCompleteEventArgs>(this.OnTestCompleteEvent);
@@ -23,17 +23,17 @@ namespace QUADARIO.EikonDM.SystemTest
         /// </summary>
         private void OnTestCompleteEvent(object sender, QUADARIO.SystemTest.TestCompleteEventArgs e)
         {
-            this.TestCompleteEvent(sender, e);
+            this.TestCompleteEvent?.Invoke(sender, e);
         }
 
         private void OnTestProgressEvent(object sender, QUADARIO.SystemTest.TestProgressEventArgs e)
         {
-            this.TestProgressEvent(sender, e);
+            this.TestProgressEvent?.Invoke(sender, e);
         }
 
         private void OnTestStartEvent(object sender, QUADARIO.SystemTest.TestStartEventArgs e)
         {
-            this.TestStartEvent(sender, e);
+            this.TestStartEvent?.Invoke(sender, e);
         }
 
         public void RunTest()

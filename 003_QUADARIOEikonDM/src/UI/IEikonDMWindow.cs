@@ -3,7 +3,7 @@ using QUADARIO.EikonDM.Command;
 
 namespace QUADARIO.EikonDM.UI
 {
-    public interface IEikonDMWindow
+    public interface IEikonDMWindow : IUIObject
     {
         int GetExitCode();
         /// <summary>
