@@ -47,7 +47,7 @@ namespace QUADARIO.EikonDM.Tools
             }
         }
 
-        protected virtual Window CreateWindow(string title)
+        private static Window CreateWindow(string title)
         {
             var window = new RestartWindowEx();
             window.AnimationLabel.Content = title;
