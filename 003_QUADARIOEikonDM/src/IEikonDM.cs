@@ -49,6 +49,7 @@ namespace QUADARIO.EikonDM
         bool FreshInstallFlag { get; }
         string CustomerZoneLink { get; }
         string MySolnetoLink { get; }
+        IMSIUtilities msiUtilities { get; }
         string HelpLink { get; }
         string ContactUsLink { get; }
         string AboutUsLink { get; }
@@ -135,6 +136,7 @@ namespace QUADARIO.EikonDM
         string ConnectionType { get; }
         bool IsPublicApiSupported { get; }
         IAnimationDialog AnimationDialog { get; }
+        IUIManager uiManager { get; }
         string ConfigFolder { get; set; }
         string ProgramFolder { get; }
         string DefaultLocalCacheFolder { get; }
