@@ -977,13 +977,13 @@ namespace QUADARIO.EikonDM.Configuration
                 {
                     res = ErrorCode.CIP_BAD_INSTALL_NOT_SET;
                 }
-                regRes |= RegUtilities.WriteRegistry(CalculatorLogsRegistryBase, "LogModules", modules, RegistryValueKind.String, false);
+                regRes |= RegUtilities.WriteRegistry(CalculatorLogsRegistryBase, "LogModules", (object)modules, RegistryValueKind.String, false);
                 if (regRes < 0)
                 {
                     res = ErrorCode.CIP_BAD_INSTALL_NOT_SET;
                 }
 
-                regRes = RegUtilities.WriteRegistry(CalculatorLogsRegistryBase, "Location", logPath, RegistryValueKind.String, false);
+                regRes = RegUtilities.WriteRegistry(CalculatorLogsRegistryBase, "Location", (object)logPath, RegistryValueKind.String, false);
                 if (regRes < 0)
                 {
                     res = ErrorCode.CIP_BAD_INSTALL_NOT_SET;
