@@ -44,6 +44,7 @@ namespace EikonDM.Tests.InfoNetwork
                 var reply = _handler(context.Request, body);
                 var bytes = Encoding.UTF8.GetBytes(reply.Item2 ?? string.Empty);
                 context.Response.StatusCode = reply.Item1;
+                context.Response.KeepAlive = false;
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
