@@ -22,6 +22,7 @@ namespace EikonDM.Tests.InfoNetwork
         {
             var asked = new List<string>();
             string store = Path.Combine(Path.GetTempPath(), "p007-kobra-" + Guid.NewGuid().ToString("N") + ".xml");
+            string original = KobraProviderManager.KobraConfigurationStore.Path;
             using (var server = new LocalServer((request, body) =>
             {
                 lock (asked) asked.Add(request.Url.AbsolutePath);
@@ -44,6 +45,7 @@ namespace EikonDM.Tests.InfoNetwork
                 KobraProviderManager.KobraConfigurationStore.Path = store + ".empty";
                 Assert.False((bool)CallHelper("Initialize", Kobra.GetKobraConfigXMLValue("TIMESERIES/TSI")));
                 CallHelper("DisposeInstace");
+                KobraProviderManager.KobraConfigurationStore.Path = original;
             }
         }
     }
