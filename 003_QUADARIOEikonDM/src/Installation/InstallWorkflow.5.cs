@@ -189,7 +189,7 @@ namespace QUADARIO.EikonDM.Installation
                     if (!this.theEikonDM.FreshInstallFlag)
                     {
                         var source = tPath.Combine(this.theEikonDM.CommonTrd6Folder, this.theEikonDM.CurrentVersionFolder, @"Setup\Root.EXE");
-                        var files = file.SearchFileByPattern(source, "*.*");
+                        var files = file.SearchFileByPattern(source, "*.*", false);
 
                         //There is no saving of user modifications considering the fact that since Configuration files are moved to the ProgramDataFolder no modifications should be made in the Installation folder
                         _ = file.Copy(targetXmlPath, sourceXmlPath, true);
@@ -199,7 +199,7 @@ namespace QUADARIO.EikonDM.Installation
                         // parent folder is never left half-replaced.
                         if (!this.RemoveFileList(files, parentFolder))
                         {
-                            _ = this.CopyFileList(files, source, parentFolder);
+                            this.CopyFileList(files, source, parentFolder);
                             _ = file.Copy(sourceXmlPath, targetXmlPath, true);
                             _ = file.Copy(sourceManifestPath, targetManifestPath, true);
                             return this.SwitchLater(this.pendingWorkflowFile, componentList);
@@ -348,7 +348,7 @@ namespace QUADARIO.EikonDM.Installation
                  */
                 if (this.InstallMSI(msi) != 0)
                 {
-                    _ = this.theUIObject.Error(this.theEikonDM.GetMessage1("FAILEDTOINSTALLUPDATESERVICE_MSG", this.packagename));
+                    this.theUIObject.Error(this.theEikonDM.GetMessage1("FAILEDTOINSTALLUPDATESERVICE_MSG", this.packagename));
                     _ = this.logger.Warning("Failed to install MSI : " + msi);
                     tDataManager.InstallInfo.IsSwitch = true;
                     tDataManager.InstallInfo.IsSwitchLater = false;
@@ -432,7 +432,7 @@ namespace QUADARIO.EikonDM.Installation
                         if (RegUtilities.foundVolatileKey)
                         {
                             this.theUIObject.IncreaseProgressLevel();
-                            _ = this.theUIObject.Warning(this.theEikonDM.GetMessage("FOUND_VOLATILE_KEY_MSG"));
+                            this.theUIObject.Warning(this.theEikonDM.GetMessage("FOUND_VOLATILE_KEY_MSG"));
                             this.theUIObject.DecreaseProgressLevel();
                         }
 
@@ -497,7 +497,7 @@ namespace QUADARIO.EikonDM.Installation
                                 if (RegUtilities.foundVolatileKey)
                                 {
                                     this.theUIObject.IncreaseProgressLevel();
-                                    _ = this.theUIObject.Warning(this.theEikonDM.GetMessage("FOUND_VOLATILE_KEY_MSG"));
+                                    this.theUIObject.Warning(this.theEikonDM.GetMessage("FOUND_VOLATILE_KEY_MSG"));
                                     this.theUIObject.DecreaseProgressLevel();
                                 }
 
@@ -549,7 +549,7 @@ namespace QUADARIO.EikonDM.Installation
                                 if (RegUtilities.foundVolatileKey)
                                 {
                                     this.theUIObject.IncreaseProgressLevel();
-                                    _ = this.theUIObject.Warning(this.theEikonDM.GetMessage("FOUND_VOLATILE_KEY_MSG"));
+                                    this.theUIObject.Warning(this.theEikonDM.GetMessage("FOUND_VOLATILE_KEY_MSG"));
                                     this.theUIObject.DecreaseProgressLevel();
                                 }
 

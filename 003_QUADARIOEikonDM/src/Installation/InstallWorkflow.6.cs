@@ -219,7 +219,7 @@ namespace QUADARIO.EikonDM.Installation
                 msiPackagePath = foundMsiFiles[0];
             }
             // Step 3 : Install the MSI
-            Runner runner = new Runner(theEikonDM, theUIObject);
+            Runner runner = new Runner(theEikonDM, theUIObject, null, string.Empty);
             bool bRet = true;
             var controlPanelManagerService = ObjectProvider.GetInstance<IControlPanelManager>();
             var shortcutManager = ObjectProvider.GetInstance<IShortcutManager>();
@@ -383,7 +383,7 @@ namespace QUADARIO.EikonDM.Installation
 
                 xmlUtilities.SetNodeAttribute(xmldocPendingWorkflow.DocumentElement.SelectSingleNode("//install/switch"), "ComponentList", componetNew);
                 
-                xmlUtilities.saveDocument(xmldocPendingWorkflow, pendingWorkflowFile);
+                xmlUtilities.saveDocument(xmldocPendingWorkflow, pendingWorkflowFile, true);
             } 
 
             // Update EikonRoot.xml
@@ -418,7 +418,7 @@ namespace QUADARIO.EikonDM.Installation
                 (xmlUtilities.loadDocumentFromUrl(ref xmldocSavedEikonExeXml, sUpperEikonExeXml) == 0))
             {
                 if (xmlUtilities.SetNodeChildText(xmldocSavedEikonExeXml.DocumentElement, "PendingUpdatesPath", theEikonDM.PendingUpdatesPath) == 0)
-                    XmlUtilities.saveDocument(xmldocSavedEikonExeXml, sUpperEikonExeXml);
+                    XmlUtilities.saveDocument(xmldocSavedEikonExeXml, sUpperEikonExeXml, true);
             }
 
             var isUpdateServiceRunning = theEikonDM.IsUpdateServiceRunning();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
