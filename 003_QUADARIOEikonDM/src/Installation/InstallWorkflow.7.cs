@@ -845,7 +845,7 @@ namespace QUADARIO.EikonDM.Installation
                     // Mar-16109 replace by:
                     this.theEikonDM.IsRecovered = true;
                     IProductManager productMgr = ObjectProvider.GetInstance<IProductManager>();
-                    ProductInstallInfo proddef = productMgr.GetInstallInfo();
+                    Controller.Info.IInstallInfo proddef = productMgr.GetInstallInfo();
                     proddef.IsRecovered = true;
 
                     // end Mar-16109.
