@@ -11,7 +11,6 @@ using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Update;
 using QUADARIO.EikonDM.Updater;
 using QUADARIO.EikonUpdater;
-using QUADARIO.EikonUpdater.Interface;
 
 namespace QUADARIO.EikonDM.Controller
 {
