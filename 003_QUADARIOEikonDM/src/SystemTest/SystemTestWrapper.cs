@@ -11,7 +11,7 @@ namespace QUADARIO.EikonDM.SystemTest
     /// </summary>
     internal class SystemTestWrapper : Tester, ISystemTest
     {
-        public SystemTestWrapper() : base(EikonDM.Instance)
+        public SystemTestWrapper() : base(ObjectProvider.GetInstance<IEikonDM>())
         {
         }
 
