@@ -1,3 +1,5 @@
+using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageFiles;
+
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask
 {
     /// <summary>
