@@ -11,6 +11,7 @@ using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Update;
 using QUADARIO.EikonDM.Updater;
 using QUADARIO.EikonUpdater;
+using QUADARIO.EikonUpdater.Interface;
 
 namespace QUADARIO.EikonDM.Controller
 {
