@@ -29,5 +29,6 @@ namespace QUADARIO.EikonDM.Configuration
         bool IsExpandable(string value);
         bool Build(string[] commandLineArgs);
         bool CallLoadCommandLine();
+        bool FindFile(string defaultFoldername, string filename, ref string value, bool mustExist = true);
     }
 }

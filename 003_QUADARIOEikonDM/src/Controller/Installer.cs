@@ -159,7 +159,7 @@ namespace QUADARIO.EikonDM.Controller
 
                     // The request runs asynchronously, so the returned code reflects the hand-off
                     // to the service rather than the finished install.
-                    errorCode = UpdateService.Instance.ExecuteMessage(message, executeAsync: true);
+                    errorCode = UpdateService.Instance.ExecuteMessage(message);
                     UpdateService.Instance.StopService();
                 }
             }

@@ -54,7 +54,7 @@ namespace QUADARIO.EikonDM.Utilities
         /// <summary>
         /// Saves the document, creating its folder; reformat writes it indented.
         /// </summary>
-        public static int saveDocument(XmlDocument xmlDocObj, string filename, bool reformat)
+        public static int saveDocument(XmlDocument xmlDocObj, string filename, bool reformat = false)
         {
             try
             {

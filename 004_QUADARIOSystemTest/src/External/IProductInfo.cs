@@ -23,6 +23,8 @@ namespace QUADARIO.SystemTest.External
         Unknown,
         Desktop,
         Excel,
+        Noproduct,
+        Eikon,
     }
 
 }
