@@ -73,5 +73,30 @@ namespace EikonDM.Tests.CommandJobs
             Assert.Equal(0, reader.Result);
             Assert.Equal("ReturnCode : 0", received);
         }
+    
+        [Fact]
+        public void KillProcesses_EndsTheNamedProcessTheTestStarted()
+        {
+            string name = "edmk" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string exe = Path.Combine(Path.GetTempPath(), name);
+            File.Copy("/bin/sleep", exe, true);
+            var process = System.Diagnostics.Process.Start(exe, "60");
+            try
+            {
+                Assert.Equal(0, Run("_execute=KILLPROCESSES", "_silentMode=1", "_processes=" + name));
+                Assert.True(process.WaitForExit(5000));
+            }
+            finally
+            {
+                if (!process.HasExited) process.Kill();
+                File.Delete(exe);
+            }
+        }
+
+        [Fact]
+        public void CheckRunningProcesses_WithNoProductInstalled_ReturnsMinusTwo()
+        {
+            Assert.Equal(-2, Run("_execute=CHECKRUNNINGPROCESSES", "_silentMode=1"));
+        }
     }
 }
