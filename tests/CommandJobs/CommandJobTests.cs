@@ -98,5 +98,12 @@ namespace EikonDM.Tests.CommandJobs
         {
             Assert.Equal(-2, Run("_execute=CHECKRUNNINGPROCESSES", "_silentMode=1"));
         }
+
+        [Fact]
+        public void ConfigAndSaveConfig_WithNoProductInstalled_StopWithTheirErrorCodes()
+        {
+            Assert.Equal(-2, Run("_execute=CONFIG", "_silentMode=1"));
+            Assert.Equal(1, Run("_execute=SAVECONFIG", "_silentMode=1", "_configFileName=" + Path.GetTempPath() + "t11.ini"));
+        }
     }
 }
