@@ -19,6 +19,7 @@ namespace EikonDM.Tests.CommandJobs
     {
         private readonly TextWriter stdout = Console.Out;
         private readonly StringWriter console = new StringWriter();
+        private readonly string xdgDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 
         public CommandJobTests()
         {
@@ -29,6 +30,8 @@ namespace EikonDM.Tests.CommandJobs
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", xdgDataHome);
+            NewEikonDmCode.Initialize();
             Console.SetOut(stdout);
             QUADARIO.EikonDM.EikonDM.Instance.IsHelpPage = false;
             QUADARIO.EikonDM.EikonDM.Instance.IsReturnCodePage = false;
@@ -75,22 +78,47 @@ namespace EikonDM.Tests.CommandJobs
         }
     
         [Fact]
-        public void KillProcesses_EndsTheNamedProcessTheTestStarted()
+        public void KillProcesses_EndsTheNamedProcessUnderTheInstallFolderOnly()
         {
+            string root = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
             string name = "edmk" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string exe = Path.Combine(Path.GetTempPath(), name);
-            File.Copy("/bin/sleep", exe, true);
-            var process = System.Diagnostics.Process.Start(exe, "60");
+            string inside = Path.Combine(root, "Eikon", "4.0.1", "Bin", name);
+            string outside = Path.Combine(root, "Other", name);
+            WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
+            Directory.CreateDirectory(Path.GetDirectoryName(inside));
+            Directory.CreateDirectory(Path.GetDirectoryName(outside));
+            File.Copy("/bin/sleep", inside);
+            File.Copy("/bin/sleep", outside);
+            var underInstall = System.Diagnostics.Process.Start(inside, "60");
+            var elsewhere = System.Diagnostics.Process.Start(outside, "60");
             try
             {
                 Assert.Equal(0, Run("_execute=KILLPROCESSES", "_silentMode=1", "_processes=" + name));
-                Assert.True(process.WaitForExit(5000));
+                Assert.True(underInstall.WaitForExit(5000));
+                Assert.False(elsewhere.HasExited);
             }
             finally
             {
-                if (!process.HasExited) process.Kill();
-                File.Delete(exe);
+                foreach (var process in new[] { underInstall, elsewhere })
+                    if (!process.HasExited) process.Kill();
+                Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>A per-user product as the program finds it: EikonRoot.xml and Eikon.xml under the local application data folder.</summary>
+        private static void WriteProductTree(string root, string eikonExe, string version)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fabrikam", "Eikon Data");
+            Directory.CreateDirectory(data);
+            string eikonXml = Path.Combine(data, "Eikon.xml");
+            File.WriteAllText(eikonXml, "<Product><AppTempFolder>" + Path.Combine(root, "temp") + "</AppTempFolder><LogFolder>" + Path.Combine(root, "log") + "</LogFolder></Product>");
+            File.WriteAllText(Path.Combine(data, "EikonRoot.xml"), "<Product><CurrentVersion>" + version + "</CurrentVersion><InstalledVersions>" + version
+                + "</InstalledVersions><EikonXMLLocation>" + eikonXml + "</EikonXMLLocation><EikonExeLocation>" + eikonExe + "</EikonExeLocation><InstallType>USER</InstallType></Product>");
+            string history = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets", "Eikon Data");
+            Directory.CreateDirectory(history);
+            File.WriteAllText(Path.Combine(history, "UpdatesHistory.xml"), "<UpdateHistory />");
+            NewEikonDmCode.Initialize();
         }
 
         [Fact]
