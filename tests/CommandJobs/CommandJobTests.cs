@@ -105,6 +105,30 @@ namespace EikonDM.Tests.CommandJobs
             }
         }
 
+        [Fact]
+        public void CheckRunningProcesses_WritesTheRunningDependentProcessesToThePendingUpdate()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
+            WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
+            string pending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets", "Eikon Data", "PendingUpdates.xml");
+            File.WriteAllText(pending, "<Updates />");
+            string rdmc = Path.Combine(root, "RDMC");
+            File.Copy("/bin/sleep", rdmc);
+            var process = System.Diagnostics.Process.Start(rdmc, "60");
+            try
+            {
+                Assert.Equal(0, Run("_execute=CHECKRUNNINGPROCESSES", "_silentMode=1"));
+                var doc = new System.Xml.XmlDocument();
+                doc.Load(pending);
+                Assert.Contains("RDMC", doc.SelectSingleNode("/Updates/Processes").InnerText);
+            }
+            finally
+            {
+                process.Kill();
+                Directory.Delete(root, true);
+            }
+        }
+
         /// <summary>A per-user product as the program finds it: EikonRoot.xml and Eikon.xml under the local application data folder.</summary>
         private static void WriteProductTree(string root, string eikonExe, string version)
         {
