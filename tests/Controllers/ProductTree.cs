@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 using QUADARIO.EikonDM;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
@@ -14,6 +15,8 @@ namespace EikonDM.Tests.Controllers
     /// </summary>
     internal sealed class ProductTree : IDisposable
     {
+        private const string SessionManager = @"SYSTEM\CurrentControlSet\Control\Session Manager";
+        private readonly bool _sessionManagerMade = Registry.LocalMachine.OpenSubKey(SessionManager) == null;
         private readonly string _oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
 
         public string Root { get; }
@@ -33,7 +36,8 @@ namespace EikonDM.Tests.Controllers
             System.Diagnostics.Process.Start("ln", "-s \"" + company + "\" \"" + Path.Combine(Root, "Fabrikam") + "\"").WaitForExit();
 
             File.WriteAllText(Path.Combine(bin, "Eikon.xml"),
-                "<Product><Name>Desk</Name><Version><Desktop>DESK_" + currentVersion + "</Desktop></Version></Product>");
+                "<Product><Name>Desk</Name><EikonRootXMLLocation>" + Path.Combine(DataRoot, "EikonRoot.xml") +
+                "</EikonRootXMLLocation><ExcelTarget>x86</ExcelTarget><AppTempFolder>" + Path.Combine(company, "Eikon User", "Cache") + "</AppTempFolder><InstallFolder>" + Path.Combine(InstallRoot, currentFolder) + "</InstallFolder><MSIProductVersion>" + currentVersion + "</MSIProductVersion><InstallType>USER</InstallType><Version><Desktop>DESK_" + currentVersion + "</Desktop></Version></Product>");
             File.WriteAllText(Path.Combine(DataRoot, "EikonRoot.xml"),
                 "<Product><CurrentVersion>" + currentVersion + "</CurrentVersion><InstalledVersions>" + currentVersion +
                 "</InstalledVersions>" + preparedVersionXml +
@@ -43,6 +47,9 @@ namespace EikonDM.Tests.Controllers
                 "\" UseMSI=\"0\" /></Folders></Product>");
             File.WriteAllText(Path.Combine(DataRoot, "UpdatesHistory.xml"),
                 "<UpdateHistory><Update><Action>Install</Action><Name>Desk</Name><Version>" + currentVersion + "</Version></Update></UpdateHistory>");
+
+            // The machine key every Windows host has (pending renames at reboot are read there).
+            Registry.LocalMachine.CreateSubKey(SessionManager).Dispose();
 
             // The program's own start: registrations, then the command line, then the product state.
             NewEikonDmCode.Initialize();
@@ -58,7 +65,10 @@ namespace EikonDM.Tests.Controllers
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
+            NewEikonDmCode.Initialize();
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+            if (_sessionManagerMade)
+                Registry.LocalMachine.DeleteSubKeyTree(SessionManager);
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }
     }

@@ -1,0 +1,50 @@
+using System.IO;
+using QUADARIO.EikonDM.Command;
+using QUADARIO.EikonDM.Configuration;
+using QUADARIO.EikonDM.Controller.PackageInstaller;
+using QUADARIO.EikonDM.Factory;
+using QUADARIO.EikonDM.UI;
+using Xunit;
+
+namespace EikonDM.Tests.Controllers
+{
+    public class InstallTests
+    {
+        /// <summary>
+        /// What InstallCommandEx.Execute does; its constructor initializes the system test, whose
+        /// wrapper is WPF-typed and cannot load under Mono.
+        /// </summary>
+        internal static int ExecuteInstall()
+        {
+            // CommandFactory picks InstallCommandEx only once ShouldBeActivatedForInstallation has
+            // switched to these mappings.
+            QUADARIO.EikonDM.NewEikonDmCode.InitializeNewClassMapping();
+            var ui = new ConsoleUIObject();
+            ObjectProvider.RegisterFactoryFunc<IUIObject>(args => ui, typeof(IUIObject), true);
+            var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
+            configuration.LoadCurrentConfiguration();
+            configuration.LoadInputConfiguration();
+            return PackageInstallerManager.GetInstaller().Run();
+        }
+
+        [Fact]
+        public void Install_WithAWorkflowThatIsNotThere_EndsInItsErrorCode()
+        {
+            // _forceInstall=1 skips the prerequisites check (system test, WPF-typed).
+            using (var tree = new ProductTree("X", "4.0.1", "", "_execute=INSTALL", "_silentMode=1", "_forceInstall=1"))
+            {
+                Parameters.Instance.SetValue("_installWorkflow", Path.Combine(tree.Root, "missing", "DirectWorkflow.xml"), "n/a");
+                // Without USERCONFIGFOLDER the upgrade stops at -125: an empty folder becomes "\"
+                // (EndWithBackSlash), which ValidateAppTempFolder rejects.
+                Parameters.Instance.SetValue("USERCONFIGFOLDER", Path.Combine(tree.Root, "config"), Variable.FROMCOMMANDLINE);
+
+                Assert.Equal(-330, ExecuteInstall());
+
+                var root = new System.Xml.XmlDocument();
+                root.Load(tree.Data("EikonRoot.xml"));
+                Assert.Equal("4.0.1", root.SelectSingleNode("/Product/CurrentVersion").InnerText);
+                Assert.Single(Directory.GetDirectories(tree.InstallRoot));
+            }
+        }
+    }
+}
