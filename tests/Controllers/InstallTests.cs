@@ -14,7 +14,7 @@ namespace EikonDM.Tests.Controllers
         /// What InstallCommandEx.Execute does; its constructor initializes the system test, whose
         /// wrapper is WPF-typed and cannot load under Mono.
         /// </summary>
-        internal static int ExecuteInstall()
+        private static int ExecuteInstall()
         {
             // CommandFactory picks InstallCommandEx only once ShouldBeActivatedForInstallation has
             // switched to these mappings.
