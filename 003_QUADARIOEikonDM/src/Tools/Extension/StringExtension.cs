@@ -38,7 +38,10 @@ namespace QUADARIO.EikonDM.Tools.Extension
 
         public static string EndWithBackSlash(this string value)
         {
-            value = value ?? string.Empty;
+            if (string.IsNullOrEmpty(value))
+            {
+                return string.Empty;
+            }
             return value.EndsWith("\\") ? value : value + "\\";
         }
 
