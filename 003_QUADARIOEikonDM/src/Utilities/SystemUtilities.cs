@@ -62,16 +62,24 @@ namespace QUADARIO.EikonDM.Utilities
             }
             try
             {
-                var administrators = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
-                using (var context = new System.DirectoryServices.AccountManagement.PrincipalContext(System.DirectoryServices.AccountManagement.ContextType.Machine))
-                using (var user = System.DirectoryServices.AccountManagement.UserPrincipal.FindByIdentity(context, WindowsIdentity.GetCurrent().Name))
-                {
-                    return user != null && user.GetAuthorizationGroups().Any(group => administrators.Equals(group.Sid));
-                }
+                return IsInAdministratorsGroup();
             }
             catch (Exception)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Kept apart from CanElevate so that its account lookup is only loaded where it is reached.
+        /// </summary>
+        private static bool IsInAdministratorsGroup()
+        {
+            var administrators = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
+            using (var context = new System.DirectoryServices.AccountManagement.PrincipalContext(System.DirectoryServices.AccountManagement.ContextType.Machine))
+            using (var user = System.DirectoryServices.AccountManagement.UserPrincipal.FindByIdentity(context, WindowsIdentity.GetCurrent().Name))
+            {
+                return user != null && user.GetAuthorizationGroups().Any(group => administrators.Equals(group.Sid));
             }
         }
 
