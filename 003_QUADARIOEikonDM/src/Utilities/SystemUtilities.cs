@@ -221,14 +221,23 @@ namespace QUADARIO.EikonDM.Utilities
         {
             try
             {
-                using (var service = new ServiceController(servicename))
-                {
-                    return service.StartType != ServiceStartMode.Disabled;
-                }
+                return IsServiceStartNotDisabled(servicename);
             }
             catch (Exception)
             {
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Kept apart from IsServiceEnable so that a runtime without ServiceController.StartType fails
+        /// inside its try.
+        /// </summary>
+        private static bool IsServiceStartNotDisabled(string servicename)
+        {
+            using (var service = new ServiceController(servicename))
+            {
+                return service.StartType != ServiceStartMode.Disabled;
             }
         }
 
