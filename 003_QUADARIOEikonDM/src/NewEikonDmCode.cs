@@ -246,6 +246,7 @@ namespace QUADARIO.EikonDM
                          return QUADARIO.EikonDM.Log.Logger.Instance;
                      }, typeof(ILogger), true
                  );
+            ObjectProvider.RegisterImplType<QUADARIO.EikonUpdater.Interface.IUpdaterLogger>(typeof(UpdaterLogger), true);
 
             // These wrappers, and SystemTestWrapper below, are registered with the flag set to
             // false.

@@ -929,10 +929,10 @@ namespace QUADARIO.EikonDM.Command
                             versionInfo.StringIdSet.Add(addon.Text);
                         }
 
-                        // The folder whose Bin path equals the product's install folder is the
+                        // The folder whose Bin path equals the product's Bin folder is the
                         // running version. Every other readable folder counts as a backup. If none
                         // matches, installed stays as an empty InstalledVersionInfo.
-                        if (binFolder == product.ProductInfo.Paths.InstallFolder)
+                        if (binFolder == product.ProductInfo.Paths.BinFolder)
                         {
                             installed = versionInfo;
                         }
@@ -1230,18 +1230,16 @@ namespace QUADARIO.EikonDM.Command
 
 
         /// <summary>
-        /// Both the pipe name and the data parameter are ignored here: the body always builds its
-        /// own pipe path from pipeName and always sends "CheckUpdateDone" plus a terminating null
-        /// character. Callers already pass "\\.\pipe\" + PipeName, so the path handed to
-        /// Pipe.SendData carries the prefix twice. The return value and the reply in result are
-        /// never checked by any caller in this class.
+        /// The data parameter is ignored here: the body always sends "CheckUpdateDone" plus a
+        /// terminating null character to the pipe path the callers pass ("\\.\pipe\" + PipeName).
+        /// The return value and the reply in result are never checked by any caller in this class.
         /// </summary>
         protected virtual int SendDataViaPipe(string pipeName, string data, out string result)
         {
             string r = string.Empty;
             // The reply buffer starts as an empty string and is passed by reference, so result is
             // empty unless Pipe.SendData fills it in.
-            int res = Pipe.SendData(@"\\.\pipe\" + pipeName, "CheckUpdateDone" + '\0', ref r);
+            int res = Pipe.SendData(pipeName, "CheckUpdateDone" + '\0', ref r);
             result = r;
             return res;
         }

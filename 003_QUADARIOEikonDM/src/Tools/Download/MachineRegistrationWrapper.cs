@@ -54,8 +54,8 @@ namespace QUADARIO.EikonDM.Tools.Download
 
             bool returnedResult = false;
 
-            // Written on the worker thread and read after WaitOne returns; it holds the check's
-            // result only when the false path signalled the event.
+            // Written on the worker thread and read once the thread has ended (joined after
+            // WaitOne), so it holds the check's result whichever path signalled the event.
             Thread thread = new Thread(() =>
             {
                 returnedResult = this._instance.CheckForUpdate(eikonInfo, requestForDiff, toInstallFolder);
@@ -73,6 +73,7 @@ namespace QUADARIO.EikonDM.Tools.Download
             this._downloadEvent.Reset();
             thread.Start();
             this._downloadEvent.WaitOne();
+            thread.Join();
 
             this._instance.CheckUpdateCompleted -= OnCheckUpdateCompleted;
             this._instance.CheckUpdateProgress -= OnCheckUpdateProgress;
