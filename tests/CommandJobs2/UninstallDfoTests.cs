@@ -18,7 +18,7 @@ namespace EikonDM.Tests.CommandJobs2
         public void UninstallDfo_RemovesTheDfoAddonFilesAndKeys()
         {
             var stdout = Console.Out;
-            using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=UNINSTALLDFO", "_silentMode=1", "_rerun=1", "_stringId=DFO4.0"))
+            using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=UNINSTALLDFO", "_silentMode=1", "_rerun=1"))
             {
                 string setup = Path.Combine(tree.Data("X"), "Setup");
                 string declared = Path.Combine(setup, "DFO4.0");
