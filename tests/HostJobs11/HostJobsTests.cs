@@ -52,7 +52,7 @@ namespace EikonDM.Tests.HostJobs11
                 string message = new StartProceessMessageXml { Path = "/bin/sh", Argument = "-c \"echo started > " + flag + "\"" }.GetXml();
                 string response = null;
                 Assert.Equal(0, Pipe.SendData(@"\\.\pipe\EikonUpdaterService", message, ref response));
-                for (int i = 0; i < 50 && !File.Exists(flag); i++)
+                for (int i = 0; i < 50 && (!File.Exists(flag) || new FileInfo(flag).Length == 0); i++)
                     Thread.Sleep(100);
                 Assert.Equal("started", File.ReadAllText(flag).Trim());
             }
@@ -89,7 +89,7 @@ namespace EikonDM.Tests.HostJobs11
                     QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
 
                     Assert.Equal(0, CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance));
-                    for (int i = 0; i < 50 && !File.Exists(started); i++)
+                    for (int i = 0; i < 50 && (!File.Exists(started) || new FileInfo(started).Length == 0); i++)
                         Thread.Sleep(100);
                     Assert.Equal("-config -a cfg1", File.ReadAllText(started).Trim());
                 }
