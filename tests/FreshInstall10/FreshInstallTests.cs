@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Xml;
 using QUADARIO.EikonDM;
 using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
@@ -25,6 +27,44 @@ namespace EikonDM.Tests.FreshInstall10
         }
 
         /// <summary>
+        /// Builds a product package (a 7-Zip .eik named by a DirectWorkflow.xml: its InstallWorkflow.xml,
+        /// the setup cache with properties and registration files, the root files and the Bin folder
+        /// the installer moves), then makes the program's start for an INSTALL of it: registrations,
+        /// command line, product state, then what InstallCommandEx.Execute does before it asks for
+        /// the installer (its constructor starts the system test, whose wrapper is WPF-typed and
+        /// cannot load under Mono).
+        /// </summary>
+        private static void StartInstall(string root, params string[] args)
+        {
+            string package = Path.Combine(root, "package", "core");
+            foreach (string folder in new[] { Path.Combine("Setup", "Registration"), "ConfigMachine", "Root.EXE", "Root.XML", Path.Combine("Files", "Bin") })
+                Directory.CreateDirectory(Path.Combine(package, folder));
+            File.WriteAllText(Path.Combine(package, "Files", "Bin", "Eikon.xml"), "<Product><Name>Desk</Name><Version><Desktop /></Version></Product>");
+            File.WriteAllText(Path.Combine(package, "InstallWorkflow.xml"),
+                "<install PackageType=\"Product\" PackageVersion=\"4.0.5\" ExcelTarget=\"x86\" PackageName=\"Desk\" StringID=\"DESK\" />");
+            string component = "";
+            foreach (var name in new[] { "FriendlyVersionName", "ProductVersion", "ProductCode", "StringID", "ProductName", "HelpLink", "URLInfoAbout", "Publisher", "Comments", "Contact", "UninstallString" })
+                component += "<" + name + ">" + (name == "ProductVersion" ? "4.0.5" : "Desk") + "</" + name + ">";
+            File.WriteAllText(Path.Combine(package, "Setup", "DeskPropertiesDefault.xml"), "<Properties><Component name=\"DESKTOP\">" + component + "</Component></Properties>");
+            foreach (var reg in new[] { "Eikon_Registration_PerUser_full.reg", "Eikon_CommonOffice_ActiveSetup_full.reg", "Eikon_ControlPanelDeclaration_full.reg" })
+                File.WriteAllText(Path.Combine(package, "Setup", "Registration", reg), "Windows Registry Editor Version 5.00\r\n");
+            File.WriteAllText(Path.Combine(package, "Root.EXE", "Eikon.exe"), "launcher");
+            File.WriteAllText(Path.Combine(package, "Root.EXE", "Eikon.exe.xml"), "<Eikon />");
+            Run("7z", "a ../core.eik .", package);
+            string workflow = Path.Combine(root, "package", "DirectWorkflow.xml");
+            File.WriteAllText(workflow, "<install><run filename=\"core.eik\" /></install>");
+
+            NewEikonDmCode.Initialize();
+            Parameters.Instance.Build(new[] { "_execute=INSTALL", "_silentMode=1", "_forceInstall=1", "_installWorkflow=" + workflow }.Concat(args).ToArray());
+            ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+            NewEikonDmCode.InitializeNewClassMapping();
+            ObjectProvider.RegisterFactoryFunc<IUIObject>(a => new ConsoleUIObject(), typeof(IUIObject), true);
+            var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
+            configuration.LoadCurrentConfiguration();
+            configuration.LoadInputConfiguration();
+        }
+
+        /// <summary>
         /// As root the program picks the per-machine installer without MSI. Its data root is
         /// CommonApplicationData (fixed at /usr/share under Mono: linked to a temp folder here), its
         /// install root INSTALLDIR. The .eik packages are 7-Zip archives that the program extracts
@@ -45,29 +85,7 @@ namespace EikonDM.Tests.FreshInstall10
                 Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "user"));
 
-                // A product package: its InstallWorkflow.xml and the folders the installer moves.
-                string package = Path.Combine(root, "package", "core");
-                foreach (string folder in new[] { "Setup", "ConfigMachine", "Root.EXE", "Root.XML", Path.Combine("Files", "Bin") })
-                    Directory.CreateDirectory(Path.Combine(package, folder));
-                File.WriteAllText(Path.Combine(package, "Files", "Bin", "Eikon.xml"), "<Product><Name>Desk</Name><Version><Desktop /></Version></Product>");
-                File.WriteAllText(Path.Combine(package, "InstallWorkflow.xml"),
-                    "<install PackageType=\"Product\" PackageVersion=\"4.0.5\" ExcelTarget=\"x86\" PackageName=\"Desk\" StringID=\"DESK\" />");
-                Run("7z", "a ../core.eik .", package);
-                string workflow = Path.Combine(root, "package", "DirectWorkflow.xml");
-                File.WriteAllText(workflow, "<install><run filename=\"core.eik\" /></install>");
-
-                NewEikonDmCode.Initialize();
-                Parameters.Instance.Build(new[] { "_execute=INSTALL", "_silentMode=1", "_forceInstall=1", "_installWorkflow=" + workflow,
-                    "INSTALLDIR=" + Path.Combine(root, "Programs", "Eikon"), "USERCONFIGFOLDER=" + Path.Combine(root, "config") });
-                ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-
-                // What InstallCommandEx.Execute does; its constructor starts the system test,
-                // whose wrapper is WPF-typed and cannot load under Mono.
-                NewEikonDmCode.InitializeNewClassMapping();
-                ObjectProvider.RegisterFactoryFunc<IUIObject>(args => new ConsoleUIObject(), typeof(IUIObject), true);
-                var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
-                configuration.LoadCurrentConfiguration();
-                configuration.LoadInputConfiguration();
+                StartInstall(root, "INSTALLDIR=" + Path.Combine(root, "Programs", "Eikon"), "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
                 var installer = PackageInstallerManager.GetInstaller();
                 Assert.IsType<FreshPackageInstallerLessMsi>(installer);
 
@@ -85,6 +103,55 @@ namespace EikonDM.Tests.FreshInstall10
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
                 File.Delete(machineData);
+                File.Delete(sevenZip);
+                NewEikonDmCode.Initialize();
+                ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// The per-user installer without MSI that the manager hands a non-administrator: its data
+        /// and install roots are under LocalApplicationData (XDG_DATA_HOME). ProductManager looks
+        /// for EikonRoot.xml under "Fabrikam" while EikonPath4X writes under "Northwind Markets":
+        /// the first is a link to the second, as in ProductTree.
+        /// </summary>
+        [Fact]
+        public void Install_FreshPerUserWithoutMsi_WritesTheProductEikonRootAndUpdatesHistory()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "pu10-" + Path.GetRandomFileName());
+            string company = Path.Combine(root, "Northwind Markets");
+            string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
+            string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            try
+            {
+                Directory.CreateDirectory(company);
+                Run("ln", "-s \"" + company + "\" \"" + Path.Combine(root, "Fabrikam") + "\"");
+                Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
+                StartInstall(root, "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
+
+                // The manager picks this class by admin rights, which the test skips: as root,
+                // Mono counts the user as an administrator.
+                // The install-root ACL step (17) does not stop the run: SystemTool swallows
+                // Mono's PlatformNotSupportedException and the task ignores its false result.
+                Assert.Equal(0, new FreshPackageInstallerPULessMsi().Run());
+                Assert.True(File.Exists(Path.Combine(company, "Eikon", "X", "Bin", "Eikon.xml")));
+                Assert.True(File.Exists(Path.Combine(company, "Eikon", "Eikon.exe")));
+                var xml = new XmlDocument();
+                xml.Load(Path.Combine(company, "Eikon Data", "EikonRoot.xml"));
+                Assert.Equal("4.0.5", xml.SelectSingleNode("/Product/CurrentVersion").InnerText);
+                Assert.Equal("USER", xml.SelectSingleNode("/Product/InstallType").InnerText);
+                xml.Load(Path.Combine(company, "Eikon Data", "UpdatesHistory.xml"));
+                Assert.Equal("4.0.5", xml.SelectSingleNode("/UpdateHistory/Update[Action='Install'][Name='Desk']/Version").InnerText);
+
+                // The next start finds the installed product.
+                ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+                Assert.Equal("4.0.5", ObjectProvider.GetInstance<IProductManager>().GetCurrentProduct().Info.Version);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
                 File.Delete(sevenZip);
                 NewEikonDmCode.Initialize();
                 ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
