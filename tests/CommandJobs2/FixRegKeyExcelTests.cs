@@ -21,10 +21,7 @@ namespace EikonDM.Tests.CommandJobs2
             {
                 using (var tree = new EikonDM.Tests.Controllers.ProductTree("X", "4.0.40000", "", "_execute=FIXREGKEY_EXCEL", "_silentMode=1", "_runByService=1", "_forceFixRegKey=1"))
                 {
-                    // EikonDM finds EikonRoot.xml under "Minerex Calleria" and "Contoso": links to the same tree.
-                    foreach (var company in new[] { "Minerex Calleria", "Contoso" })
-                        System.Diagnostics.Process.Start("ln", "-s \"" + Path.GetDirectoryName(tree.DataRoot) + "\" \"" + Path.Combine(tree.Root, company) + "\"").WaitForExit();
-                    QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+                    tree.LinkEikonDMRoots();
                     Console.SetOut(new StringWriter());
                     int result = CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance);
 
@@ -36,7 +33,6 @@ namespace EikonDM.Tests.CommandJobs2
             {
                 Console.SetOut(stdout);
                 Registry.ClassesRoot.DeleteSubKeyTree(typeLib, false);
-                QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
             }
         }
     }

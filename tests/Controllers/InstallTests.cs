@@ -11,10 +11,11 @@ namespace EikonDM.Tests.Controllers
     public class InstallTests
     {
         /// <summary>
-        /// What InstallCommandEx.Execute does; its constructor initializes the system test, whose
-        /// wrapper is WPF-typed and cannot load under Mono.
+        /// What InstallCommandEx.Execute does before it asks PackageInstallerManager for the
+        /// installer; its constructor initializes the system test, whose wrapper is WPF-typed and
+        /// cannot load under Mono.
         /// </summary>
-        private static int ExecuteInstall()
+        internal static void PrepareInstall()
         {
             // CommandFactory picks InstallCommandEx only once ShouldBeActivatedForInstallation has
             // switched to these mappings.
@@ -24,6 +25,11 @@ namespace EikonDM.Tests.Controllers
             var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
             configuration.LoadCurrentConfiguration();
             configuration.LoadInputConfiguration();
+        }
+
+        private static int ExecuteInstall()
+        {
+            PrepareInstall();
             return PackageInstallerManager.GetInstaller().Run();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Xml;
 using Microsoft.Win32;
 using QUADARIO.EikonDM;
 using QUADARIO.EikonDM.Configuration;
@@ -18,6 +19,8 @@ namespace EikonDM.Tests.Controllers
         private const string SessionManager = @"SYSTEM\CurrentControlSet\Control\Session Manager";
         private readonly bool _sessionManagerMade = Registry.LocalMachine.OpenSubKey(SessionManager) == null;
         private readonly string _oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly string _currentFolder;
+        private bool _linked;
 
         public string Root { get; }
         public string DataRoot { get; }
@@ -25,6 +28,7 @@ namespace EikonDM.Tests.Controllers
 
         public ProductTree(string currentFolder, string currentVersion, string preparedVersionXml, params string[] args)
         {
+            _currentFolder = currentFolder;
             Root = Path.Combine(Path.GetTempPath(), "t10-" + Path.GetRandomFileName());
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
             string company = Path.Combine(Root, "Northwind Markets");
@@ -62,11 +66,89 @@ namespace EikonDM.Tests.Controllers
             return Path.Combine(DataRoot, name);
         }
 
+        /// <summary>
+        /// EikonDM's own root search finds EikonRoot.xml under "Minerex Calleria\Eikon Data" and writes it
+        /// under "Contoso\Eikon Data": links to the same tree, then EikonDM rebuilt on it.
+        /// </summary>
+        public void LinkEikonDMRoots()
+        {
+            foreach (var company in new[] { "Minerex Calleria", "Contoso" })
+                System.Diagnostics.Process.Start("ln", "-s \"" + Path.GetDirectoryName(DataRoot) + "\" \"" + Path.Combine(Root, company) + "\"").WaitForExit();
+            _linked = true;
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+        }
+
+        /// <summary>
+        /// A backup version kept beside the current one, as an upgrade leaves it: listed in EikonRoot.xml,
+        /// with its Eikon.xml (the current one's, for its folder and version) and its data folder.
+        /// </summary>
+        public void AddBackupVersion(string folder, string version)
+        {
+            var root = new XmlDocument();
+            root.Load(Data("EikonRoot.xml"));
+            var installed = root.SelectSingleNode("/Product/InstalledVersions");
+            installed.InnerText += "," + version;
+            var element = root.CreateElement("Folder");
+            element.SetAttribute("Name", folder);
+            element.SetAttribute("Version", version);
+            element.SetAttribute("UseMSI", "0");
+            root.SelectSingleNode("/Product/Folders").AppendChild(element);
+            root.Save(Data("EikonRoot.xml"));
+            string current = root.SelectSingleNode("/Product/CurrentVersion").InnerText;
+            Directory.CreateDirectory(Path.Combine(InstallRoot, folder, "Bin"));
+            File.WriteAllText(Path.Combine(InstallRoot, folder, "Bin", "Eikon.xml"), File.ReadAllText(Path.Combine(InstallRoot, _currentFolder, "Bin", "Eikon.xml"))
+                .Replace(current, version).Replace(Path.Combine(InstallRoot, _currentFolder), Path.Combine(InstallRoot, folder)));
+            Directory.CreateDirectory(Data(folder));
+        }
+
+        /// <summary>
+        /// An add-on as installed: its file under Addons in the product folder, its setup folder (both
+        /// spellings of its installation list the code looks for, its properties and control panel
+        /// declaration) and its entry in Eikon.xml; its control panel key is written under HKCU.
+        /// Returns its setup folder.
+        /// </summary>
+        public string AddAddon(string prefix, string name, string version, out string addonFile, out string controlPanelKey)
+        {
+            string setup = Path.Combine(Data(_currentFolder), "Setup");
+            string declared = Path.Combine(setup, prefix + version);
+            string item = "<Item><Type>Addon</Type><Name>" + name + "</Name><ID>" + prefix + version + "</ID><Version>" + version + "</Version><Build>1</Build>" +
+                "<Files><File>Addons/" + name + "/" + name.ToLowerInvariant() + ".dll</File></Files></Item>";
+            Directory.CreateDirectory(Path.Combine(declared, "Registration"));
+            foreach (var list in new[] { "Add-on" + prefix + "Installation.xml", name.ToLowerInvariant() + "_installation.xml" })
+                File.WriteAllText(Path.Combine(declared, list), item);
+            addonFile = Path.Combine(InstallRoot, _currentFolder, "Addons", name, name.ToLowerInvariant() + ".dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(addonFile));
+            File.WriteAllText(addonFile, "dll");
+
+            string eikonXml = Path.Combine(InstallRoot, _currentFolder, "Bin", "Eikon.xml");
+            var eikon = new XmlDocument();
+            eikon.Load(eikonXml);
+            eikon.DocumentElement.AppendChild(eikon.CreateElement("SetupCacheFolder")).InnerText = setup;
+            eikon.SelectSingleNode("/Product/Version").AppendChild(eikon.CreateElement("Add-ons")).InnerXml = "<Add-on>" + prefix + version + "</Add-on>";
+            eikon.Save(eikonXml);
+
+            string component = "";
+            foreach (var property in new[] { "FriendlyVersionName", "ProductVersion", "ProductCode", "UpgradeCode", "ExcelTarget", "StringID",
+                "ProductName", "HelpLink", "URLInfoAbout", "Publisher", "Comments", "Contact", "NoRemove", "UninstallString" })
+                component += "<" + property + ">" + (property == "ProductVersion" ? version : property == "NoRemove" ? "1" : name) + "</" + property + ">";
+            File.WriteAllText(Path.Combine(declared, prefix + "PropertiesDefault.xml"), "<Properties><Component name=\"" + prefix + "\">" + component + "</Component></Properties>");
+            controlPanelKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\" + Path.GetFileName(Root) + prefix;
+            File.WriteAllText(Path.Combine(declared, "Registration", prefix + "_ControlPanelDeclaration_full.reg"),
+                "Windows Registry Editor Version 5.00\r\n\r\n[HKEY_CURRENT_USER\\" + controlPanelKey + "]\r\n\"DisplayName\"=\"" + name + "\"\r\n");
+            Registry.CurrentUser.CreateSubKey(controlPanelKey).SetValue("DisplayName", name);
+
+            ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+            NewEikonDmCode.InitializeNewClassMapping();
+            return declared;
+        }
+
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
             NewEikonDmCode.Initialize();
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+            if (_linked)
+                QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
             if (_sessionManagerMade)
                 Registry.LocalMachine.DeleteSubKeyTree(SessionManager);
             try { Directory.Delete(Root, true); } catch (IOException) { }

@@ -4,13 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using QUADARIO.EikonDM;
-using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Controller.PackageInstaller;
 using QUADARIO.EikonDM.Controller.PackageInstaller.FreshInstallation;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.UI;
 using Xunit;
 
 namespace EikonDM.Tests.FreshInstall10
@@ -57,11 +55,7 @@ namespace EikonDM.Tests.FreshInstall10
             NewEikonDmCode.Initialize();
             Parameters.Instance.Build(new[] { "_execute=INSTALL", "_silentMode=1", "_forceInstall=1", "_installWorkflow=" + workflow }.Concat(args).ToArray());
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            NewEikonDmCode.InitializeNewClassMapping();
-            ObjectProvider.RegisterFactoryFunc<IUIObject>(a => new ConsoleUIObject(), typeof(IUIObject), true);
-            var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
-            configuration.LoadCurrentConfiguration();
-            configuration.LoadInputConfiguration();
+            EikonDM.Tests.Controllers.InstallTests.PrepareInstall();
         }
 
         /// <summary>

@@ -73,30 +73,20 @@ namespace EikonDM.Tests.HostJobs11
         [Fact]
         public void RestartProduct_OnTheRerun_StartsTheProductWithItsComponentArgumentAndTheStartupArgument()
         {
-            try
+            using (var tree = new EikonDM.Tests.Controllers.ProductTree("X", "4.0.40000", "", "_execute=RESTARTPRODUCT", "_silentMode=1", "_rerun=1", "_product=rdmc", "_startupArgument=cfg1"))
             {
-                using (var tree = new EikonDM.Tests.Controllers.ProductTree("X", "4.0.40000", "", "_execute=RESTARTPRODUCT", "_silentMode=1", "_rerun=1", "_product=rdmc", "_startupArgument=cfg1"))
-                {
-                    // EikonDM finds EikonRoot.xml under "Minerex Calleria" and "Contoso": links to the same tree.
-                    foreach (var company in new[] { "Minerex Calleria", "Contoso" })
-                        System.Diagnostics.Process.Start("ln", "-s \"" + Path.GetDirectoryName(tree.DataRoot) + "\" \"" + Path.Combine(tree.Root, company) + "\"").WaitForExit();
-                    string eikonExe = Path.Combine(tree.InstallRoot, "Eikon.exe");
-                    string started = Path.Combine(tree.Root, "started");
-                    File.WriteAllText(eikonExe, "#!/bin/sh\necho \"$@\" > " + started + "\n");
-                    System.Diagnostics.Process.Start("chmod", "+x \"" + eikonExe + "\"").WaitForExit();
-                    File.WriteAllText(Path.Combine(tree.InstallRoot, "Eikon.exe.xml"),
-                        "<Eikon><components><component><Name>Solneto Eikon</Name><Arg>-desk</Arg></component><component><Name>Configuration Manager</Name><Arg>-config</Arg></component></components></Eikon>");
-                    QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+                string eikonExe = Path.Combine(tree.InstallRoot, "Eikon.exe");
+                string started = Path.Combine(tree.Root, "started");
+                File.WriteAllText(eikonExe, "#!/bin/sh\necho \"$@\" > " + started + "\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + eikonExe + "\"").WaitForExit();
+                File.WriteAllText(Path.Combine(tree.InstallRoot, "Eikon.exe.xml"),
+                    "<Eikon><components><component><Name>Solneto Eikon</Name><Arg>-desk</Arg></component><component><Name>Configuration Manager</Name><Arg>-config</Arg></component></components></Eikon>");
+                tree.LinkEikonDMRoots();
 
-                    Assert.Equal(0, CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance));
-                    for (int i = 0; i < 50 && (!File.Exists(started) || new FileInfo(started).Length == 0); i++)
-                        Thread.Sleep(100);
-                    Assert.Equal("-config -a cfg1", File.ReadAllText(started).Trim());
-                }
-            }
-            finally
-            {
-                QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+                Assert.Equal(0, CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance));
+                for (int i = 0; i < 50 && (!File.Exists(started) || new FileInfo(started).Length == 0); i++)
+                    Thread.Sleep(100);
+                Assert.Equal("-config -a cfg1", File.ReadAllText(started).Trim());
             }
         }
 

@@ -21,26 +21,14 @@ namespace EikonDM.Tests.Rollback10
         {
             using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=ROLLBACK", "_silentMode=1", "_rerun=1"))
             {
-                // A backup version "Y" kept beside the current one, as an upgrade leaves it.
-                string rootXml = tree.Data("EikonRoot.xml");
-                var root = new XmlDocument();
-                root.Load(rootXml);
-                root.SelectSingleNode("/Product/InstalledVersions").InnerText = "4.0.40000,4.0.39000";
-                var folder = root.CreateElement("Folder");
-                folder.SetAttribute("Name", "Y");
-                folder.SetAttribute("Version", "4.0.39000");
-                folder.SetAttribute("UseMSI", "0");
-                root.SelectSingleNode("/Product/Folders").AppendChild(folder);
-                root.Save(rootXml);
-                Directory.CreateDirectory(Path.Combine(tree.InstallRoot, "Y", "Bin"));
-                File.WriteAllText(Path.Combine(tree.InstallRoot, "Y", "Bin", "Eikon.xml"), File.ReadAllText(Path.Combine(tree.InstallRoot, "X", "Bin", "Eikon.xml"))
-                    .Replace("4.0.40000", "4.0.39000").Replace(Path.Combine(tree.InstallRoot, "X"), Path.Combine(tree.InstallRoot, "Y")));
+                tree.AddBackupVersion("Y", "4.0.39000");
                 SetupCache(tree.Data("X"), "4.0.40000");
                 SetupCache(tree.Data("Y"), "4.0.39000");
 
                 Assert.Equal(0, Run(tree));
 
-                root.Load(rootXml);
+                var root = new XmlDocument();
+                root.Load(tree.Data("EikonRoot.xml"));
                 Assert.Equal("4.0.39000", root.SelectSingleNode("/Product/CurrentVersion").InnerText);
                 Assert.Equal("4.0.39000", root.SelectSingleNode("/Product/InstalledVersions").InnerText);
                 Assert.Null(root.SelectSingleNode("/Product/Folders/Folder[@Name='X']"));
@@ -48,7 +36,6 @@ namespace EikonDM.Tests.Rollback10
                 Assert.Equal("4.0.39000", File.ReadAllText(Path.Combine(tree.InstallRoot, "Eikon.exe")));
                 Assert.Contains("<InstallMethod>Rollback</InstallMethod>", File.ReadAllText(tree.Data("UpdatesHistory.xml")));
             }
-            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
         }
 
         [Fact]
@@ -59,16 +46,13 @@ namespace EikonDM.Tests.Rollback10
                 Assert.Equal(AutomatedInstallManager.APP_NOT_FOUND, Run(tree));
                 Assert.Contains("<CurrentVersion>4.0.40000</CurrentVersion>", File.ReadAllText(tree.Data("EikonRoot.xml")));
             }
-            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
         }
 
         /// <summary>Runs the job on the tree as EikonDM finds it (the company links its root search needs).</summary>
         private static int Run(ProductTree tree)
         {
-            foreach (var company in new[] { "Minerex Calleria", "Contoso" })
-                System.Diagnostics.Process.Start("ln", "-s \"" + Path.GetDirectoryName(tree.DataRoot) + "\" \"" + Path.Combine(tree.Root, company) + "\"").WaitForExit();
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            tree.LinkEikonDMRoots();
             var stdout = Console.Out;
             try
             {

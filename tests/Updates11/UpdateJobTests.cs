@@ -37,21 +37,12 @@ namespace EikonDM.Tests.Updates11
         {
             _server.Dispose();
             Directory.Delete(_serverRoot, true);
-            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
         }
 
         // LISTPRODUCTUPDATE and INSTALL_LOCALIZATION_ADDON take the whole pipe message, not its parameter alone.
         private string RegisterInformation()
         {
             return "_registerInformation={\"message\":{\"command\":\"ProductStart\",\"parameter\":{\"cookiename\":\"sess\",\"cookievalue\":\"abc\",\"uuid\":\"uuid-1\",\"updaterserverurl\":\"" + _server.Url + "\"}}}";
-        }
-
-        // EikonDM's own root search (InstalledVersions...) finds EikonRoot.xml under "Minerex Calleria" and "Contoso": links to the tree.
-        private static void Find(ProductTree tree)
-        {
-            foreach (var company in new[] { "Minerex Calleria", "Contoso" })
-                System.Diagnostics.Process.Start("ln", "-s \"" + Path.GetDirectoryName(tree.DataRoot) + "\" \"" + Path.Combine(tree.Root, company) + "\"").WaitForExit();
-            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
         }
 
         // Runs the job while the test reads the first message sent on _pipename.
@@ -70,7 +61,7 @@ namespace EikonDM.Tests.Updates11
             File.WriteAllText(Path.Combine(_serverRoot, "CheckUpdate"), "{\"Packages\":[{\"StringID\":\"EIKON4.0.50000\",\"PackageType\":\"Core\"}]}");
             using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=LISTPRODUCTUPDATE", "_silentMode=1", "_pipename=" + _pipe, RegisterInformation()))
             {
-                Find(tree);
+                tree.LinkEikonDMRoots();
                 Assert.Equal(0, RunWithPipe("LISTPRODUCTUPDATE"));
                 Assert.Equal("ListProductUpdateDone|EIKON|4.0.50000", _received);
                 Assert.Equal("/CheckUpdate", _server.Requests[0].Path);
@@ -131,7 +122,7 @@ namespace EikonDM.Tests.Updates11
                 File.WriteAllText(Path.Combine(bin, "TRD_location.xml"), "<Root><Location>" + Path.Combine(bin, "Eikon.xml") + "</Location></Root>");
                 File.WriteAllText(Path.Combine(tree.InstallRoot, "Eikon.exe.xml"), "<Eikon><BinFolder>" + bin + "</BinFolder></Eikon>");
                 ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-                Find(tree);
+                tree.LinkEikonDMRoots();
 
                 Assert.Equal(0, CommandExecutor.Instance.ExecuteCommandString("INSTALL_LOCALIZATION_ADDON", QUADARIO.EikonDM.EikonDM.Instance));
 

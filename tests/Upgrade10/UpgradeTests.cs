@@ -6,12 +6,10 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using EikonDM.Tests.Controllers;
 using Microsoft.Win32;
-using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Controller.PackageInstaller;
 using QUADARIO.EikonDM.Factory;
-using QUADARIO.EikonDM.UI;
 using Xunit;
 
 namespace EikonDM.Tests.Upgrade10
@@ -21,20 +19,15 @@ namespace EikonDM.Tests.Upgrade10
         private const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
 
         /// <summary>
-        /// What InstallCommandEx.Execute does after the start the program makes (registrations,
-        /// command line, product state); its constructor initializes the WPF-typed system test.
+        /// The start the program makes (registrations, command line, product state), then what
+        /// InstallCommandEx.Execute does.
         /// </summary>
         private static int ExecuteInstall(params string[] args)
         {
             QUADARIO.EikonDM.NewEikonDmCode.Initialize();
             Parameters.Instance.Build(args);
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            QUADARIO.EikonDM.NewEikonDmCode.InitializeNewClassMapping();
-            var ui = new ConsoleUIObject();
-            ObjectProvider.RegisterFactoryFunc<IUIObject>(a => ui, typeof(IUIObject), true);
-            var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
-            configuration.LoadCurrentConfiguration();
-            configuration.LoadInputConfiguration();
+            InstallTests.PrepareInstall();
             return PackageInstallerManager.GetInstaller().Run();
         }
 
