@@ -7,7 +7,7 @@ namespace QUADARIO.EikonDM
     {
         public const string TRFolder = "Minerex Calleria";
         public const string BackSlash = "\\";
-        public const string CommonTRDXMLName = "TRD_8.xml";
+        public const string CommonTRDXMLName = Data.Constants.Filename.Trd8Xml;
         public const string CommonTRDBackupFileName = "TRD_8.xml.bk";
         public const string CommonTRDBackupFilePattern = "TRD_*.xml.bk";
         public const string PreEikon4RdmcPath = @"program\rdmc.exe";
@@ -47,11 +47,11 @@ namespace QUADARIO.EikonDM
 
         public static class Command
         {
-            public const string Keep_backup = "_keepBackup";
-            public const string Key_KillDependentProcesses = "_killDependentProcesses";
-            public const string Key_PipeName = "_pipename";
-            public const string Silent_Mode = "_silentMode";
-            public const string calledByCheckUpdateKey = "_calledByCheckUpdate";
+            public const string Keep_backup = Data.Constants.ParamName._keepBackup;
+            public const string Key_KillDependentProcesses = Data.Constants.ParamName._killDependentProcesses;
+            public const string Key_PipeName = Data.Constants.ParamName._pipename;
+            public const string Silent_Mode = Data.Constants.ParamName._silentMode;
+            public const string calledByCheckUpdateKey = Data.Constants.ParamName._calledByCheckUpdate;
             // The product version whose shortcuts ManageShortcut maps to.
             public const string FLAG_BUILD_PF = "4";
             public const string FLAG_RELEASE_PF = "3";
@@ -73,7 +73,7 @@ namespace QUADARIO.EikonDM
         public static class TypeConstant
         {
             public const string PatchVersion = "PatchVersion";
-            public const string StringID = "EikonStringID";
+            public const string StringID = Data.Constants.MsiProperties.EikonStringID;
             public const string ProductName = "ProductName";
             public const string ProductVersion = "ProductVersion";
         }
