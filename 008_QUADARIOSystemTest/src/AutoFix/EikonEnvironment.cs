@@ -24,10 +24,15 @@ namespace QUADARIO.SystemTest.AutoFix
         }
 
         /// <summary>
-        /// Null for a name Initialize did not set.
+        /// Null for a name Initialize did not set. An environment the auto-fix resources hand out
+        /// uninitialized is filled at its first read.
         /// </summary>
         public object GetValue(string name)
         {
+            if (_values.Count == 0)
+            {
+                Initialize();
+            }
             object value;
             return _values.TryGetValue(name, out value) ? value : null;
         }
