@@ -1,5 +1,5 @@
 // Stand-in for the time-series COM interop (type library TSI6): a data request asks the session's
-// server for "<server>/<feed>/<ric>[?interval=<type><length>]" and raises the request events from
+// server for "<server>/<feed>/<ric>[?interval=<type><length>]" and raises the request status events from
 // the answer.
 using System;
 using System.Net;

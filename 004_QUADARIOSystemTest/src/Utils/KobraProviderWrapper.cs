@@ -1,13 +1,14 @@
 namespace QUADARIO.SystemTest.Utils
 {
     /// <summary>
-    /// Instance access to the configuration store's properties.
+    /// The configuration store's instance access (EikonWrapper) under the name and call the
+    /// network tests use.
     /// </summary>
-    public class KobraProviderWrapper
+    public class KobraProviderWrapper : EikonWrapper
     {
         public string GetProperty(string name)
         {
-            return Kobra.GetKobraConfigPropertyValue(name);
+            return GetKobraConfigPropertyValue(name);
         }
     }
 }
