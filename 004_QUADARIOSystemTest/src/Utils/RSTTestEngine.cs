@@ -43,6 +43,7 @@ namespace QUADARIO.SystemTest.Utils
                         {
                             cdi.country = c.Element("name").Value;
                             cdi.datacenter = c.Element("dataCenter").Value;
+                            cdi.displayedDatacenter = cdi.datacenter;
                             string geoid = c.Attribute("geoid").Value;
                             // A present but empty geoid becomes 0. A missing attribute, or a
                             // missing name or dataCenter element, throws and is swallowed, ending
