@@ -1,85 +1,104 @@
-using System.Collections.Generic;
+using System;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
+using QUADARIO.SystemTest;
 using QUADARIO.SystemTest.AutoFix;
+using QUADARIO.SystemTest.OpsConsole.Interface;
 using QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware;
+using QUADARIO.SystemTest.Utils;
+using EikonDM.Tests.Part004;
 using Xunit;
 
 namespace EikonDM.Tests.Prerequisite
 {
+    /// <summary>
+    /// The Office add-in entry reads the product from the files beside the exe, so it runs in a
+    /// domain that has one; Mono keeps each domain's registry in memory: the values are written and
+    /// read there.
+    /// </summary>
     public class OfficeAddInRepairTests
     {
         private const string AddInKey = @"HKEY_CURRENT_USER\Software\Solneto\Eikon\AddIn";
 
         /// <summary>
-        /// The add-in entry checks each value of the product's active-setup .reg file against the
-        /// registry and writes back the ones that differ, once Office's bitness matches the product's.
+        /// The OpsConsole collection makes every case with its parameterless constructor and writes
+        /// the line each gives: with no product, the add-in case still gives its line.
         /// </summary>
         [Fact]
-        public void OfficeAddIn_RewritesTheRegFileValuesThatDiffer()
+        public void OfficeAddInCase_OnAMachineWithNoProduct_GivesItsOpsConsoleLine()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "p008-office");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "EXCEL.EXE"), string.Empty);
-            // Flushed: Mono finds a key only in memory under its exact name, not the "...\\" Office's check uses.
-            using (var installRoot = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Office\16.0\Excel\InstallRoot"))
-            {
-                installRoot.SetValue("Path", folder + Path.DirectorySeparatorChar);
-                installRoot.Flush();
-            }
-            var regFile = Path.Combine(folder, "active.reg");
-            File.WriteAllLines(regFile, new[]
-            {
-                "Windows Registry Editor Version 5.00",
-                "",
-                @"[HKEY_CURRENT_USER\Software\Solneto\[ProductName]\AddIn]",
-                "\"LoadBehavior\"=dword:00000003",
-                "\"Manifest\"=\"[PARENTINSTALLDIR]AddIn\\\\addin.manifest\"",
-            });
-            Registry.SetValue(AddInKey, "LoadBehavior", 2);
-            Registry.SetValue(AddInKey, "Manifest", @"C:\Solneto\AddIn\addin.manifest");
-
-            var result = new OfficeAddIn(new Resources(regFile)).DoRepair();
-
-            Assert.Equal(AutoFixStatus.Fixed, result.Status);
-            Assert.Equal(3, Registry.GetValue(AddInKey, "LoadBehavior", null));
-            Assert.Equal(@"C:\Solneto\AddIn\addin.manifest", Registry.GetValue(AddInKey, "Manifest", null));
+            Assert.Contains("\"OFFICEADDIN\"", ExeDomain.Create<Run>().NoProduct());
         }
 
-        private class Resources : IResourceProvider, IEikonEnvironment
+        /// <summary>
+        /// The auto-fix group's add-in entry checks each value of the product's active-setup .reg
+        /// file, in the Registration folder of the setup folder the product's Eikon.xml names, and
+        /// writes back the ones that differ, once Office's bitness matches the product's.
+        /// </summary>
+        [Fact]
+        public void OfficeAddInRepair_RewritesTheValuesOfTheRegFileInTheProductSetupFolder()
         {
-            private readonly string _regFile;
-            private readonly Dictionary<string, object> _environment = new Dictionary<string, object>
-            {
-                { "EXCELTARGET", System.Environment.Is64BitOperatingSystem ? "x64" : "x86" },
-                { "ProductName", "Eikon" },
-                { "PARENTINSTALLDIR", @"C:\Solneto\" },
-            };
+            string[] repair = ExeDomain.Create<Run>().Repair();
 
-            public Resources(string regFile)
+            Assert.Equal(AutoFixStatus.Fixed.ToString(), repair[0]);
+            Assert.Equal("3", repair[1]);
+            Assert.Equal(repair[3] + "\\AddIn\\addin.manifest", repair[2]);
+        }
+
+        public class Run : MarshalByRefObject
+        {
+            public string NoProduct()
             {
-                _regFile = regFile;
+                var addIn = (ITestCase)Activator.CreateInstance(typeof(OfficeAddIn));
+                addIn.Execute(false);
+                return addIn.JsonResult;
             }
 
-            public T Get<T>(string name)
+            public string[] Repair()
             {
-                if (name.EndsWith(".reg"))
+                string root = Path.Combine(Path.GetTempPath(), "p008-product-" + Guid.NewGuid().ToString("N"));
+                string installRoot = Path.Combine(root, "Eikon");
+                string bin = Path.Combine(installRoot, "X", "Bin");
+                string setup = Path.Combine(root, "Eikon Data", "X", "Setup");
+                Directory.CreateDirectory(bin);
+                Directory.CreateDirectory(Path.Combine(setup, "Registration"));
+                File.WriteAllText(Path.Combine(bin, "Eikon.xml"), "<Product><Name>Eikon</Name><InstallFolder>" + Path.Combine(installRoot, "X") +
+                    "</InstallFolder><SetupCacheFolder>" + setup + "</SetupCacheFolder><ExcelTarget>" + (Environment.Is64BitOperatingSystem ? "x64" : "x86") + "</ExcelTarget></Product>");
+                string location = AssemblyLoader.GetFullPath("TRD_Location.xml");
+                File.WriteAllText(location, "<Root><Location>" + Path.Combine(bin, "Eikon.xml") + "</Location></Root>");
+                File.WriteAllLines(Path.Combine(setup, "Registration", "Eikon_CommonOffice_ActiveSetup_full.reg"), new[]
                 {
-                    var file = new RegFile();
-                    file.Load(_regFile);
-                    return (T)(object)file;
+                    "Windows Registry Editor Version 5.00",
+                    "",
+                    @"[HKEY_CURRENT_USER\Software\Solneto\[ProductName]\AddIn]",
+                    "\"LoadBehavior\"=dword:00000003",
+                    "\"Manifest\"=\"[PARENTINSTALLDIR]AddIn\\\\addin.manifest\"",
+                });
+                string office = Path.Combine(root, "Office");
+                Directory.CreateDirectory(office);
+                File.WriteAllText(Path.Combine(office, "EXCEL.EXE"), string.Empty);
+                // Flushed: Mono finds a key only in memory under its exact name, not the "...\\" Office's check uses.
+                using (var installRootKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Office\16.0\Excel\InstallRoot"))
+                {
+                    installRootKey.SetValue("Path", office + Path.DirectorySeparatorChar);
+                    installRootKey.Flush();
                 }
-                object resource = name == "Office" ? new InstalledOffice() : name == "Registry" ? (object)new RegistryResource() : this;
-                return (T)resource;
-            }
-
-            public void Initialize()
-            {
-            }
-
-            public object GetValue(string name)
-            {
-                return _environment[name];
+                Registry.SetValue(AddInKey, "LoadBehavior", 2);
+                Registry.SetValue(AddInKey, "Manifest", @"C:\Solneto\AddIn\addin.manifest");
+                try
+                {
+                    var list = new DisplayableList();
+                    new QUADARIO.SystemTest.Prerequisite.Tests.AutoFix(list, new AutoFixProvider());
+                    var repair = list.OfType<AutoFixTestCase>().Single(item => item.TestId == "4000");
+                    repair.Run();
+                    return new[] { repair.RawValue, Registry.GetValue(AddInKey, "LoadBehavior", null).ToString(), (string)Registry.GetValue(AddInKey, "Manifest", null), installRoot };
+                }
+                finally
+                {
+                    File.Delete(location);
+                    Directory.Delete(root, true);
+                }
             }
         }
     }

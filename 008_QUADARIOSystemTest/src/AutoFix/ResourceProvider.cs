@@ -5,7 +5,8 @@ namespace QUADARIO.SystemTest.AutoFix
 {
     /// <summary>
     /// Serves what repairs work on: "EikonEnvironment", "Office", "Registry", and a .reg file by
-    /// its name, loaded from the Registration folder of the current installation.
+    /// its name, loaded from the Registration folder of the product's setup folder, where the
+    /// deployment manager keeps them.
     /// </summary>
     public class ResourceProvider : IResourceProvider
     {
@@ -36,7 +37,7 @@ namespace QUADARIO.SystemTest.AutoFix
                         throw new ArgumentException("Unknown resource: " + name);
                     }
                     var regFile = new RegFile();
-                    regFile.Load(Path.Combine(SystemTestProxy.Instance.EikonDMInfo.CurrentInstallFolder, "Registration", name));
+                    regFile.Load(Path.Combine((string)_eikonEnvironment.GetValue("SetupCacheFolder"), "Registration", name));
                     resource = regFile;
                     break;
             }
