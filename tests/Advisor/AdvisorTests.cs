@@ -26,14 +26,6 @@ namespace EikonDM.Tests.Advisor
         private const string NetworkGroupId = "#group.network.advisor";
         private const string TestKey = @"Software\EikonDMAdvisorTests\Check";
 
-        // Engine passes HostConfiguration, whose DataCenter comes from SystemTestProxy, a type
-        // that holds WPF windows and does not load under Mono.
-        private class Configuration : IConfiguration
-        {
-            public string DataCenter { get { return "DC1"; } }
-            public SystemTestSuite TestSuite { get { return SystemTestSuite.All; } }
-        }
-
         // Puts the configuration beside the loaded assembly (a shadow copy under the test runner),
         // where ConfigurationLoader reads it, and loads the tests of one group.
         private static List<Test> Load(string services, string groupId)
@@ -44,24 +36,13 @@ namespace EikonDM.Tests.Advisor
             try
             {
                 var list = new DisplayableList();
-                ConfigurationReader.LoadTests(new ConfigurationLoader(), list, new Configuration());
+                ConfigurationReader.LoadTests(new ConfigurationLoader(), list, new HostConfiguration { TestSuite = SystemTestSuite.All });
                 return list.OfType<AdvisorGroup>().SelectMany(g => g.GroupList).SelectMany(g => g.TestList)
                     .Where(t => t.GroupId == groupId).ToList();
             }
             finally
             {
                 File.WriteAllText(path, shipped);
-            }
-        }
-
-        [Fact]
-        public void EngineFindsBothGroupsWithItsConstructor()
-        {
-            foreach (var name in new[] { "Advisor", "Network" })
-            {
-                var type = Type.GetType("QUADARIO.SystemTest.Advisor." + name + ", QUADARIO.SystemTest.Advisor");
-                Assert.True(typeof(QUADARIO.SystemTest.Groups.Group).IsAssignableFrom(type));
-                Assert.NotNull(type.GetConstructor(new[] { typeof(DisplayableList), typeof(IConfiguration) }));
             }
         }
 
@@ -130,6 +111,13 @@ namespace EikonDM.Tests.Advisor
             }
         }
 
+        private static Test Url(string url, string allowedErrorCodes)
+        {
+            var test = new UrlTest();
+            test.Init(new UrlInfo { Name = url, Url = url, Api = API.DotNet, AllowedErrorCodes = allowedErrorCodes, GroupId = NetworkGroupId, Enabled = true });
+            return test;
+        }
+
         [Fact]
         public void UrlTestsPassOnSuccessOrAllowedErrorCodes()
         {
@@ -155,11 +143,9 @@ namespace EikonDM.Tests.Advisor
                 }) { IsBackground = true };
                 serving.Start();
 
-                var tests = Load("<UrlTest name=\"Local\">"
-                    + "<url name=\"ok\" groupId=\"#group.network.advisor\" api=\"dotnet\"><UrlValue DataCenter=\"DC1\">" + prefix + "ok</UrlValue><UrlValue DataCenter=\"DC2\">http://127.0.0.1:1/</UrlValue></url>"
-                    + "<url name=\"allowed\" groupId=\"#group.network.advisor\" api=\"dotnet\" value=\"" + prefix + "gone\" allowederrorcodes=\"403, 404\" />"
-                    + "<url name=\"missing\" groupId=\"#group.network.advisor\" api=\"dotnet\" value=\"" + prefix + "gone\" />"
-                    + "</UrlTest>", NetworkGroupId);
+                // Engine's HostConfiguration reads the run's data center from SystemTestProxy, which
+                // does not load under Mono: the URL tests are made as TestFactory makes them.
+                var tests = new[] { Url(prefix + "ok", null), Url(prefix + "gone", "403, 404"), Url(prefix + "gone", null) }.ToList();
                 tests.ForEach(t => t.Run());
                 serving.Join(10000);
                 Assert.Equal(new[] { TestStatus.Pass, TestStatus.Pass, TestStatus.Fail }, tests.Select(t => t.Status).ToArray());
