@@ -1,6 +1,6 @@
 // Stand-in for the platform's real-time plug-in bridge (QUADARIO.SystemTest.CLR.dll), which is not
 // available here. It talks plain HTTP to the real-time server named by the RDE_P2PS_LIST setting
-// (environment variable, "host:port[,host:port...]"): the first server that answers is used.
+// (the product's configuration store, "host:port[,host:port...]"): the first server that answers is used.
 using System;
 using System.IO;
 using System.Net;
@@ -15,7 +15,8 @@ namespace QUADARIO.SystemTest.CLR
 
         public void InitRealTime()
         {
-            string list = Environment.GetEnvironmentVariable("RDE_P2PS_LIST");
+            var store = (KobraProviderManager.IKobraPropertyProvider)new KobraProviderManager.KobraProviderManagerClass().FindProvider("Configuration");
+            string list = store.GetPropertyValue("RDE_P2PS_LIST");
             foreach (string entry in (list ?? string.Empty).Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string server = "http://" + entry.Trim() + "/";
