@@ -1007,8 +1007,7 @@ namespace QUADARIO.EikonDM
                 if (!this.IsOnePendingElement())
                 {
                     // save new file from scratch
-                    XmlDocument xmlDocument = null;
-                    XmlUtilities.loadDocumentFromString(ref xmlDocument, updates);
+                    XmlDocument xmlDocument = XmlUtilities.loadDocumentFromString(updates);
                     if (xmlDocument != null && !String.IsNullOrWhiteSpace(this.PendingInstallWorkflowPath))
                     {
                         // The path is derived from the workflow file's folder, which is the same

@@ -55,7 +55,7 @@ namespace QUADARIO.EikonDM
                 // steps succeed.
                 if (this.xmlUtilities.loadDocumentFromUrl(ref xmlDoc, updatesFile) == 0 &&
                     this.xmlUtilities.SetNodeChildText(xmlDoc.DocumentElement.SelectSingleNode("//Updates"), "Processes", dependentProcesses) == 0
-                    && this.xmlUtilities.saveDocument(xmlDoc, updatesFile, true) == 0)
+                    && this.xmlUtilities.saveDocument(xmlDoc, updatesFile) == 0)
                     return 0;
             }
             return -2;
@@ -737,8 +737,7 @@ namespace QUADARIO.EikonDM
             {
                 return result;
             }
-            XmlDocument xmlDoc = null;
-            XmlUtilities.loadDocumentFromUrl(ref xmlDoc, trd6xml);
+            XmlDocument xmlDoc = XmlUtilities.loadDocumentFromUrl(trd6xml);
             if (xmlDoc == null)
             {
                 return result;
@@ -748,7 +747,7 @@ namespace QUADARIO.EikonDM
             result = XmlUtilities.SetNodeChildText(xmlDoc.DocumentElement, "KeepBackup", Configuration.Parameters.Instance.GetValue("_keepBackup"));
             if (result == 0)
             {
-                result = XmlUtilities.saveDocument(xmlDoc, trd6xml, true);
+                result = XmlUtilities.saveDocument(xmlDoc, trd6xml);
             }
             return result;
         }
@@ -839,7 +838,7 @@ namespace QUADARIO.EikonDM
                     if (xmlNode != null)
                     {
                         xmlNode.ParentNode.RemoveChild(xmlNode);
-                        if (xmlUtilities.saveDocument(xmlDoc, EikonDM.Instance.EikonRootXMLPath, true) != 0)
+                        if (xmlUtilities.saveDocument(xmlDoc, EikonDM.Instance.EikonRootXMLPath) != 0)
                         {
                             logger.Error("Failed to save file: " + path);
                             return -2;
@@ -979,7 +978,7 @@ namespace QUADARIO.EikonDM
                                 // missing, versionNode is null and RemoveChild throws.
                                 XmlNode versionNode = xmlDoc.SelectSingleNode("/Product/Folders/Folder[@Version='" + versionToRemove + "']");
                                 versionNode.ParentNode.RemoveChild(versionNode);
-                                xmlUtilities.saveDocument(xmlDoc, this.EikonRootXMLPath, true);
+                                xmlUtilities.saveDocument(xmlDoc, this.EikonRootXMLPath);
                             }
                         }
                     }

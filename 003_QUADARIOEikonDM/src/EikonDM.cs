@@ -173,6 +173,8 @@ namespace QUADARIO.EikonDM
         #endregion
 
         #region public instance
+        public static readonly string EikonUpdateServiceName = "EikonUpdateService";
+
         public static EikonDM Instance
         {
             get

@@ -360,7 +360,7 @@ namespace QUADARIO.EikonDM
             ObjectProvider.RegisterFactoryFunc<QUADARIO.EikonDM.Update.IUpdateService>(
                 (args) =>
                 {
-                    return QUADARIO.EikonDM.Update.UpdateService.Instance;
+                    return QUADARIO.EikonDM.Update.UpdateServiceEx.Instance;
                 }, typeof(QUADARIO.EikonDM.Update.IUpdateService), true
             );
 

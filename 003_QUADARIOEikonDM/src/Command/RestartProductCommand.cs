@@ -103,7 +103,7 @@ namespace QUADARIO.EikonDM.Command
                     var xml = new XmlDocument();
                     theEikonDM.xmlUtilities.loadDocumentFromUrl(ref xml, theEikonDM.EikonRootXMLPath);
 
-                    var eikonExeLocation = theEikonDM.xmlUtilities.GetNodeChildText(xml.DocumentElement, "EikonExeLocation", string.Empty);
+                    var eikonExeLocation = theEikonDM.xmlUtilities.GetNodeChildText(xml.DocumentElement, "EikonExeLocation");
                     if (theEikonDM.fileUtilities.FileExists(eikonExeLocation))
                     {
                         var productType = theEikonDM.parameters.GetValue("_product");
@@ -222,7 +222,7 @@ namespace QUADARIO.EikonDM.Command
                                     break;
                             }
 
-                            startupArgument = theEikonDM.xmlUtilities.GetNodeChildText(eikonDnaDoc, xmpath, string.Empty);
+                            startupArgument = theEikonDM.xmlUtilities.GetNodeChildText(eikonDnaDoc, xmpath);
                         }
                         catch (Exception ex)
                         {

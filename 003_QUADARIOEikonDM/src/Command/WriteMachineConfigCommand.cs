@@ -169,8 +169,7 @@ namespace QUADARIO.EikonDM.Command
         private void ParseXmlToDic(string xmlParam, out Dictionary<string, string> settingsDic)
         {
             settingsDic = new Dictionary<string, string>();
-            System.Xml.XmlDocument updateDetailXml = null;
-            XmlUtilities.loadDocumentFromString(ref updateDetailXml, xmlParam);
+            var updateDetailXml = XmlUtilities.loadDocumentFromString(xmlParam);
             if (updateDetailXml != null)
             {
                 var nodes = updateDetailXml.SelectNodes(@"//Setting/Setting");

@@ -464,10 +464,12 @@ namespace QUADARIO.EikonDM.Configuration
                 // Only the two permission-service modes carry a port. The daemon mode gets an
                 // empty string, and the check below then leaves any existing port setting
                 // untouched.
-                var portValue =
-                    permissionModeValue == (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaPermissionProxy ? paramsMgr.GetValue(Constants.ParamName.DACS_PERMISSIONPROXY_PORT) :
-                    permissionModeValue == (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaNetwork        ? paramsMgr.GetValue(Constants.ParamName.DACS_PERMISSIONSERVICE_PORT) :
-                    string.Empty;
+                var portValue = permissionModeValue switch
+                {
+                    (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaPermissionProxy => paramsMgr.GetValue(Constants.ParamName.DACS_PERMISSIONPROXY_PORT),
+                    (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaNetwork        => paramsMgr.GetValue(Constants.ParamName.DACS_PERMISSIONSERVICE_PORT),
+                    _ => string.Empty,
+                };
 
                 if (!string.IsNullOrWhiteSpace(portValue))
                     settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_DACS_PERMISSION_SERVICE_OR_PROXY_PORT, portValue);

@@ -31,6 +31,9 @@ namespace QUADARIO.EikonDM.Configuration
             INTEGER
         };
 
+        public const string ExcelTargetKey = "_excelTarget";
+        public const string VerExcelTargetX64 = "x64";
+
         private string[] commandLine;
 
         /// <summary>

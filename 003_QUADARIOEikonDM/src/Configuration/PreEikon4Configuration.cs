@@ -33,8 +33,7 @@ namespace QUADARIO.EikonDM.Configuration
         {
             if (QUADARIO.EikonDM.Utilities.FileUtilities.FileExists(pathToTRDXML))
             {
-                XmlDocument xml = null;
-                QUADARIO.EikonDM.Utilities.XmlUtilities.loadDocumentFromUrl(ref xml, pathToTRDXML);
+                XmlDocument xml = QUADARIO.EikonDM.Utilities.XmlUtilities.loadDocumentFromUrl(pathToTRDXML);
                 if (xml != null)
                 {
                     // The path is recorded only once the document has loaded, so an empty

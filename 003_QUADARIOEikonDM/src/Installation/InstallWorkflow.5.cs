@@ -31,8 +31,7 @@ namespace QUADARIO.EikonDM.Installation
         /// </returns>
         private int Switch(string componentList = "")
         {
-            using (var bloc = new BlocLog(this.GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name))
-            {
+            using var bloc = new BlocLog(this.GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name);
             // listOfProcesses is filled by CheckForProcess below, so a name left over from an
             // earlier run must not be reported as blocking now.
             this.listOfProcesses = String.Empty;
@@ -751,7 +750,6 @@ namespace QUADARIO.EikonDM.Installation
             }
 
             return (int)ReturnCode.SUCCESSFUL;
-            }
         }
     }
 }

@@ -383,7 +383,7 @@ namespace QUADARIO.EikonDM.Installation
 
                 xmlUtilities.SetNodeAttribute(xmldocPendingWorkflow.DocumentElement.SelectSingleNode("//install/switch"), "ComponentList", componetNew);
                 
-                xmlUtilities.saveDocument(xmldocPendingWorkflow, pendingWorkflowFile, true);
+                xmlUtilities.saveDocument(xmldocPendingWorkflow, pendingWorkflowFile);
             } 
 
             // Update EikonRoot.xml
@@ -418,7 +418,7 @@ namespace QUADARIO.EikonDM.Installation
                 (xmlUtilities.loadDocumentFromUrl(ref xmldocSavedEikonExeXml, sUpperEikonExeXml) == 0))
             {
                 if (xmlUtilities.SetNodeChildText(xmldocSavedEikonExeXml.DocumentElement, "PendingUpdatesPath", theEikonDM.PendingUpdatesPath) == 0)
-                    XmlUtilities.saveDocument(xmldocSavedEikonExeXml, sUpperEikonExeXml, true);
+                    XmlUtilities.saveDocument(xmldocSavedEikonExeXml, sUpperEikonExeXml);
             }
 
             var isUpdateServiceRunning = theEikonDM.IsUpdateServiceRunning();

@@ -344,19 +344,19 @@ namespace QUADARIO.EikonDM.Pages
                 for (int i = 0; i < paramsCount; i++)
                 {
                     param = xmlNodeList[i];
-                    id = theEikonDM.xmlUtilities.GetNodeAttribute(param, "id", "");
-                    description = theEikonDM.xmlUtilities.GetNodeChildText(param, "help", "");
-                    @default = theEikonDM.xmlUtilities.GetNodeChildText(param, "defaultValue", "");
-                    internalUse = theEikonDM.xmlUtilities.GetNodeAttribute(param, "internalUse", "");
-                    obsolete = theEikonDM.xmlUtilities.GetNodeAttribute(param, "obsolete", "");
+                    id = theEikonDM.xmlUtilities.GetNodeAttribute(param, "id");
+                    description = theEikonDM.xmlUtilities.GetNodeChildText(param, "help");
+                    @default = theEikonDM.xmlUtilities.GetNodeChildText(param, "defaultValue");
+                    internalUse = theEikonDM.xmlUtilities.GetNodeAttribute(param, "internalUse");
+                    obsolete = theEikonDM.xmlUtilities.GetNodeAttribute(param, "obsolete");
                     addToList = true;
                     paramValuesList = param.SelectNodes("value");
                     int valuesCount = paramValuesList.Count;
                     for (int j = 0; j < valuesCount; j++)
                     {
                         paramValues = paramValuesList[j];
-                        valueName = theEikonDM.xmlUtilities.GetNodeAttribute(paramValues, "name", "");
-                        msgId = theEikonDM.xmlUtilities.GetNodeAttribute(paramValues, "msgId", "");
+                        valueName = theEikonDM.xmlUtilities.GetNodeAttribute(paramValues, "name");
+                        msgId = theEikonDM.xmlUtilities.GetNodeAttribute(paramValues, "msgId");
 
                         // A value with a msgId takes its text from the message catalogue;
                         // otherwise its inline text is used.

@@ -23,17 +23,17 @@ namespace QUADARIO.EikonDM.SystemTest
         /// </summary>
         private void OnTestCompleteEvent(object sender, QUADARIO.SystemTest.TestCompleteEventArgs e)
         {
-            this.TestCompleteEvent?.Invoke(sender, e);
+            this.TestCompleteEvent(sender, e);
         }
 
         private void OnTestProgressEvent(object sender, QUADARIO.SystemTest.TestProgressEventArgs e)
         {
-            this.TestProgressEvent?.Invoke(sender, e);
+            this.TestProgressEvent(sender, e);
         }
 
         private void OnTestStartEvent(object sender, QUADARIO.SystemTest.TestStartEventArgs e)
         {
-            this.TestStartEvent?.Invoke(sender, e);
+            this.TestStartEvent(sender, e);
         }
 
         public void RunTest()

@@ -27,7 +27,7 @@ using QUADARIO.EikonDM.Utilities;
 
 namespace QUADARIO.EikonDM.Update
 {
-    public class UpdateService : ServiceBase, IUpdateService
+    public class UpdateServiceEx : ServiceBase, IUpdateService
     {
         public static readonly string ARGUMENT = "--service";
         public static readonly string INSTALLARGUMENT = "/installservice";
@@ -52,11 +52,11 @@ namespace QUADARIO.EikonDM.Update
         private Thread namedPipeThread;
         private string _path = string.Empty;
 
-        private static UpdateService _Instance;
+        private static UpdateServiceEx _Instance;
 
         public string Path { set { _path = value; } }
 
-        private UpdateService()
+        private UpdateServiceEx()
         {
             CanPauseAndContinue = true;
             CanShutdown = true;
@@ -74,11 +74,11 @@ namespace QUADARIO.EikonDM.Update
         {
             namedPipeThread.Abort();
         }
-        public static UpdateService Instance
+        public static UpdateServiceEx Instance
         {
             get
             {
-                return _Instance ?? (_Instance = new UpdateService());
+                return _Instance ?? (_Instance = new UpdateServiceEx());
             }
         }
 
@@ -418,7 +418,7 @@ namespace QUADARIO.EikonDM.Update
         {
             ILogger logger = ObjectProvider.GetInstance<ILogger>();
             IRegistryKey regSystem = ObjectProvider.GetInstance<IRegistryKey>().OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-            IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, false);
+            IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, false);
             bool resultDisplayName = false;
             bool resultDescription = false;
             try
@@ -434,8 +434,8 @@ namespace QUADARIO.EikonDM.Update
                         return true;
                     }
                     var registry = ObjectProvider.GetInstance<IRegistryTool>();
-                    resultDisplayName = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, "DisplayName", Instance.displayname, Microsoft.Win32.RegistryValueKind.String, false);
-                    resultDescription = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, "Description", Instance.description, Microsoft.Win32.RegistryValueKind.String, false);
+                    resultDisplayName = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, "DisplayName", Instance.displayname, Microsoft.Win32.RegistryValueKind.String, false);
+                    resultDescription = registry.WriteValue("HKLM\\SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, "Description", Instance.description, Microsoft.Win32.RegistryValueKind.String, false);
 
                     return resultDisplayName && resultDescription;
                 }
@@ -447,7 +447,7 @@ namespace QUADARIO.EikonDM.Update
             }
             catch (Exception)
             {
-                logger.Trace("Some error occur when update " + Instance.servicename + " DisplayName and Descripion.");
+                logger.Trace("Some error occur when update " + EikonDM.EikonUpdateServiceName + " DisplayName and Descripion.");
             }
             return false;
         }
@@ -458,7 +458,7 @@ namespace QUADARIO.EikonDM.Update
             try
             {
                 IRegistryKey regSystem = ObjectProvider.GetInstance<IRegistryKey>().OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Default);
-                IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + Instance.servicename, false);
+                IRegistryKey servicesKey = regSystem.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + EikonDM.EikonUpdateServiceName, false);
                 string eikonUpdateServiceAccount = string.Empty;
                 if (servicesKey != null)
                 {
@@ -467,7 +467,7 @@ namespace QUADARIO.EikonDM.Update
 
                 if (string.IsNullOrEmpty(eikonUpdateServiceAccount))
                 {
-                    logger.Trace("The " + Instance.servicename + " was not installed. ");
+                    logger.Trace("The " + EikonDM.EikonUpdateServiceName + " was not installed. ");
                     return false;
                 }
                 else
@@ -476,12 +476,12 @@ namespace QUADARIO.EikonDM.Update
 
                     if (eikonUpdateServiceAccount.ToLower().Contains("LocalSystem".ToLower()))
                     {
-                        logger.Trace("{0} {1}", "Is account for " + Instance.servicename + " has privilege: ", true);
+                        logger.Trace("{0} {1}", "Is account for " + EikonDM.EikonUpdateServiceName + " has privilege: ", true);
                         return true;
                     }
                     else
                     {
-                        logger.Trace("{0} {1}", "Is account for " + Instance.servicename + " has privilege: ", false);
+                        logger.Trace("{0} {1}", "Is account for " + EikonDM.EikonUpdateServiceName + " has privilege: ", false);
                         return false;
                     }
                 }

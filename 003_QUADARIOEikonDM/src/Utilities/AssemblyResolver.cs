@@ -4,6 +4,7 @@ using System.Reflection;
 using System.IO;
 using AppLibAgentClient;
 using System.Xml;
+using QUADARIO.EikonDM.Utils;
 
 namespace QUADARIO.EikonDM.Utilities
 {
@@ -74,7 +75,7 @@ namespace QUADARIO.EikonDM.Utilities
         // must be maintained manually here, keep sync with file EikonDMAssemblyConfiguration.xml in ResourcesXML folder.
         private static List<AssemblyConfig> AssemblyConfigurationList = new List<AssemblyConfig>();
 
-        public static readonly string CurrentProcessBaseDirectory = Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location);
+        public static readonly string CurrentProcessBaseDirectory = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
 
         /// <summary>
         /// Configuration is loaded before the handler is attached, so the first resolve already
@@ -516,7 +517,7 @@ namespace QUADARIO.EikonDM.Utilities
                 result = 0;
 
                 // Manage eikon dm asm configuration 
-                ManageEikonDMAssemblyConfiguration(FileUtilities.GetParentFolder(FileUtilities.GetParentFolder(path)));
+                ManageEikonDMAssemblyConfiguration(EikonDMUtilities.GetParentFolder(EikonDMUtilities.GetParentFolder(path)));
             }
             catch (Exception)
             {
@@ -568,7 +569,7 @@ namespace QUADARIO.EikonDM.Utilities
 
                 if (!(string.IsNullOrWhiteSpace(rootXMLPathToUse)) && (File.Exists(rootXMLPathToUse)))
                 {
-                    string installedVersion = XmlUtilities.ReadFromXML(rootXMLPathToUse, "Product/InstalledVersions");
+                    string installedVersion = EikonDMUtilities.ReadFromXML(rootXMLPathToUse, "Product/InstalledVersions");
                     // Items are not trimmed, so "1.0, 2.0" yields " 2.0", which must match a
                     // Version attribute exactly or that version's folder is deleted.
                     string[] installedVersionInArray = installedVersion.Split(new Char[] { ',' });
@@ -585,7 +586,7 @@ namespace QUADARIO.EikonDM.Utilities
                          string directoryName = Path.GetFileName(folderPath);
 
                          if (!(Array.Exists<string>(installedVersionInArray,
-                             element => XmlUtilities.GetNodeAttribute(eikonRootXML.DocumentElement.SelectSingleNode("/Product/Folders/Folder[@Version='" + element + "']"), "Name", "") == directoryName)))
+                             element => EikonDMUtilities.GetNodeAttribute(eikonRootXML.DocumentElement.SelectSingleNode("/Product/Folders/Folder[@Version='" + element + "']"), "Name", "") == directoryName)))
                          {
                              try
                              {

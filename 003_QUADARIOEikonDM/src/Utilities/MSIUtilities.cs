@@ -182,15 +182,16 @@ namespace QUADARIO.EikonDM.Utilities
 
         public static bool GetMSIProperty(string msiFile, string msiProperty, ref string returnValue)
         {
-            return GetMSISingleQueryResult(msiFile, "SELECT `Value` FROM `Property` WHERE `Property`='" + msiProperty.Replace("'", "''") + "'", ref returnValue);
+            return GetMSISingleQueryResult(msiFile, "SELECT `Value` FROM `Property` WHERE `Property`=?", ref returnValue, msiProperty);
         }
 
         /// <summary>
-        /// The first field of the first row the query returns from the package.
+        /// The first field of the first row the query returns from the package; the values are
+        /// given to the query's ? markers in order.
         /// </summary>
-        public static bool GetMSISingleQueryResult(string msiFile, string queryString, ref string returnValue)
+        public static bool GetMSISingleQueryResult(string msiFile, string queryString, ref string returnValue, params string[] values)
         {
-            string[] row = QueryFirstRow(msiFile, queryString);
+            string[] row = QueryFirstRow(msiFile, queryString, values);
             if (row == null || row.Length == 0)
             {
                 return false;
@@ -215,15 +216,25 @@ namespace QUADARIO.EikonDM.Utilities
 
         /// <summary>
         /// The fields of the first row, or null when the package cannot be read or the query finds
-        /// nothing.
+        /// nothing. The values are given to the query's ? markers in order.
         /// </summary>
-        public static string[] QueryFirstRow(string msiFile, string queryString)
+        public static string[] QueryFirstRow(string msiFile, string queryString, params string[] values)
         {
             try
             {
-                Database database = CreateInstaller().OpenDatabase(msiFile, MsiOpenDatabaseMode.msiOpenDatabaseModeReadOnly);
+                Installer installer = CreateInstaller();
+                Database database = installer.OpenDatabase(msiFile, MsiOpenDatabaseMode.msiOpenDatabaseModeReadOnly);
                 View view = database.OpenView(queryString);
-                view.Execute();
+                Record parameters = null;
+                if (values != null && values.Length > 0)
+                {
+                    parameters = installer.CreateRecord(values.Length);
+                    for (int field = 1; field <= values.Length; field++)
+                    {
+                        parameters[field] = values[field - 1];
+                    }
+                }
+                view.Execute(parameters);
                 Record record = view.Fetch();
                 view.Close();
                 return record == null ? null : Enumerable.Range(1, record.FieldCount).Select(field => record[field]).ToArray();

@@ -36,6 +36,21 @@ namespace QUADARIO.EikonDM.Utilities
             }
         }
 
+        /// <summary>
+        /// The loaded document, or null when it cannot be read.
+        /// </summary>
+        public static XmlDocument loadDocumentFromUrl(string url)
+        {
+            XmlDocument document = null;
+            return loadDocumentFromUrl(ref document, url) == Ok ? document : null;
+        }
+
+        public static XmlDocument loadDocumentFromString(string xml)
+        {
+            XmlDocument document = null;
+            return loadDocumentFromString(ref document, xml) == Ok ? document : null;
+        }
+
         public static int loadDocumentFromString(ref XmlDocument xmlDocObj, string xml)
         {
             try

@@ -10,6 +10,9 @@ namespace WindowsInstaller
     [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("000C1090-0000-0000-C000-000000000046")]
     public interface Installer
     {
+        [DispId(1)]
+        Record CreateRecord(int Count);
+
         [DispId(4)]
         Database OpenDatabase([MarshalAs(UnmanagedType.BStr)] string DatabasePath, [MarshalAs(UnmanagedType.Struct)] object OpenMode);
 

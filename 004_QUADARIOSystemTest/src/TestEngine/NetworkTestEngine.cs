@@ -17,7 +17,7 @@ namespace QUADARIO.SystemTest.TestEngine
         /// <summary>
         /// Created on first access and reused for the rest of the process.
         /// </summary>
-        public static NetworkTestEngine Instance => _instance ?? (_instance = new NetworkTestEngine());
+        public static NetworkTestEngine Instance => _instance ??= new NetworkTestEngine();
 
         /// <summary>
         /// Builds a request with the connection settings shared by every probe. Returns null when

@@ -3,18 +3,23 @@ using QUADARIO.EikonDM.Data;
 using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.EikonDMException;
 using QUADARIO.EikonDM.Factory;
+using QUADARIO.EikonDM.Backup;
 using QUADARIO.EikonDM.Controller.Executor;
 using QUADARIO.EikonDM.Controller.PackageInstaller.EikRunner;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;
 using QUADARIO.EikonDM.Tools.IO;
+using QUADARIO.EikonDM.Tools.Task;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using System.Security.Principal;
+using QUADARIO.EikonDM.Controller.Executor.InternalCommand;
 using QUADARIO.EikonDM.Tools.Msi;
+using QUADARIO.EikonDM.Controller.Executor.InternalCommand.Xml;
 using QUADARIO.EikonDM.Tools.Shortcut;
 using QUADARIO.EikonDM.Tools.System;
+using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Interface;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller
 {

@@ -22,8 +22,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask {
     /// </summary>
     class DownloadDirectWorkflowTask : PackageInstallerTask {
         internal override int Run() {
-            using (var _ = new BlocLog("DownloadDirectWorkflowTask.Run"))
-            {
+            using var _ = new BlocLog("DownloadDirectWorkflowTask.Run");
 
             // If DirectWorkflow is not --download= format, return 0.
             string directWorkflow = InstallWorkflow.GetPathFromParameter();
@@ -37,7 +36,6 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask {
 
             // Download from URL.
             return DownloadFromHttp(directWorkflowUri);
-            }
         }
 
         /// <summary>
@@ -46,8 +44,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask {
         /// means the path was set.
         /// </summary>
         protected virtual int DownloadFromHttp(Uri uri) {
-            using (var _ = new BlocLog("ValidateDirectWorkflowTask.DownloadFromHttp"))
-            {
+            using var _ = new BlocLog("ValidateDirectWorkflowTask.DownloadFromHttp");
 
             var packageInstallationInfo = ObjectProvider.GetInstance<IPackageInstallationInfo>();
 
@@ -89,7 +86,6 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask {
             // reached, so the level stays raised.
             uiObject.DecreaseProgressLevel();
             return 0;
-            }
         }
 
         private void downloader_DownloadCompleted(object sender, EventArgs e) {

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
+using QUADARIO.EikonDM.Common;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;

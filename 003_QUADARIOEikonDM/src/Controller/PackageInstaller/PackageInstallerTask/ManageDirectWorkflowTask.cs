@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using QUADARIO.EikonDM.Common;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools.IO;

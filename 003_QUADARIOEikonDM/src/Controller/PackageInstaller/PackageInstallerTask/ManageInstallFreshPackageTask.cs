@@ -4,7 +4,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask
 
     using System;
     using EikRunner;
-    using static QUADARIO.EikonDM.Data.Constants;
+    using QUADARIO.EikonDM.Data.Constants;
     using QUADARIO.EikonDM.Data.Xml;
     using QUADARIO.EikonDM.EikonDMException;
     using QUADARIO.EikonDM.Factory;

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Windows;
+using QUADARIO.EikonDM.Common;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;

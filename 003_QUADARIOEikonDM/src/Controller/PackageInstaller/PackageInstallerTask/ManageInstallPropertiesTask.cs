@@ -1,4 +1,5 @@
 using System.Windows;
+using QUADARIO.EikonDM.Common;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Log;
 

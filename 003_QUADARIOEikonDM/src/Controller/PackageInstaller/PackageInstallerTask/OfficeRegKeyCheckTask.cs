@@ -18,8 +18,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask {
 		/// Check whether the registry key HKCR\TypeLib\{2DF8D04C-5BFA-101B-BDE5-00AA0044DE52}\2.8 exists.
 		/// </summary>
 		internal override int Run() {
-			using (var _ = new BlocLog("OfficeRegKeyCheckTask.Run"))
-			{
+			using var _ = new BlocLog("OfficeRegKeyCheckTask.Run");
 
 			var officeRegKeyPath = string.Empty;
 			// The first argument is false and the returned path is never read. A true result means
@@ -34,7 +33,6 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask {
 			}
 						
 			return 0;
-			}
 		}
 	}
 }

@@ -12,8 +12,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 	/// </summary>
 	class ExtractEikPackagesForFreshInstallationTask : ExtractEikPackagesTask {
 		protected override ValidateInstallWorkflowResult ValidateInstallWorkflow(InstallWorkflow installWorkflow) {
-			using (var _ = new BlocLog("ExtractEikPackagesForFreshInstallationTask.ValidateInstallWorkflow"))
-			{
+			using var _ = new BlocLog("ExtractEikPackagesForFreshInstallationTask.ValidateInstallWorkflow");
 
 
 			var result = base.ValidateInstallWorkflow(installWorkflow);
@@ -59,7 +58,6 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 			return new ValidateInstallWorkflowResult {
 				ErrorCode = 0
 			};
-			}
 		}
 
 		/// <summary>

@@ -22,8 +22,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 	/// </summary>
 	class ExtractEikPackagesTask : PackageInstallerTask {
 		internal override int Run() {
-			using (var _ = new BlocLog("ExtractEikPackagesTask.Run"))
-			{
+			using var _ = new BlocLog("ExtractEikPackagesTask.Run");
 
 			# region Extract Basic Information
 
@@ -228,7 +227,6 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 			ObjectProvider.GetInstance<ILogger>().Information("The Extracting process has been completed.");
 
 			return 0;
-			}
 		}
 
 		protected virtual void SetTargetVersionAndExcelTarget() {

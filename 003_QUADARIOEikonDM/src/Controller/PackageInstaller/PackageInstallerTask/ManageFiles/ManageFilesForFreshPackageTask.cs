@@ -163,10 +163,10 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
                 && directory.Move(path.Combine(eikInfo.ExtractedFolder, "Root.XML"), path.Combine(eikonPath4X.SetupFolder, "Root.XML"), true, true))
             {
                 // Move files for specific os build here.
-                string excelTarget = ObjectProvider.GetInstance<IParameters>().GetValue("_excelTarget");
+                string excelTarget = ObjectProvider.GetInstance<IParameters>().GetValue(Parameters.ExcelTargetKey);
                 // Only an exact match with the x64 value selects the 64-bit files; any other or
                 // missing value uses the x86 path.
-                bool x64 = excelTarget == "x64";
+                bool x64 = excelTarget == Parameters.VerExcelTargetX64;
 
                 // Files_x64 is optional: CopyFolderIfExist returns true when the folder is absent.
                 // The setup files for the chosen build are copied only when this check passes.
@@ -193,8 +193,8 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
         {
             IPath path = ObjectProvider.GetInstance<IPath>();
             EikonPath4X eikonPath4X = ObjectProvider.GetInstance<IPackageInstallationInfo>().Path;
-            string excelTarget = ObjectProvider.GetInstance<IParameters>().GetValue("_excelTarget");
-            bool x64 = excelTarget == "x64";
+            string excelTarget = ObjectProvider.GetInstance<IParameters>().GetValue(Parameters.ExcelTargetKey);
+            bool x64 = excelTarget == Parameters.VerExcelTargetX64;
 
             if (CopyFolderIfExist(path.Combine(eikInfo.ExtractedFolder, x64 ? "Setup_x64" : "Setup_x86"), eikonPath4X.SetupFolder)
                 && CopyFolderIfExist(path.Combine(eikInfo.ExtractedFolder, x64 ? "Root.EXE_x64" : "Root.EXE_x86"), path.Combine(eikonPath4X.SetupFolder, "Root.EXE")))

@@ -22,15 +22,5 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
                 return 0;
             }
         }
-
-        protected virtual void ManageInstallPropertiesCore()
-        {
-            throw new System.NotImplementedException();
-        }
-
-        protected virtual void ManageInstallPropertiesAddOns()
-        {
-            throw new System.NotImplementedException();
-        }
     }
 }
