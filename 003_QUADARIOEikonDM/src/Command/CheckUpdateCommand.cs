@@ -156,7 +156,7 @@ namespace QUADARIO.EikonDM.Command
 					theEikonDM.logger.Information("No update available for Citrix environment.");
 					string dummy = string.Empty;
 					Pipe.SendData(@"\\.\pipe\" + pipename, "CheckUpdateDone\0", ref dummy);
-					this._currentError = ErrorCode.Success;
+					this._currentError = ErrorHandling.SUCCEEDED;
 					this._checkupdateInformation.UpgradeBlockedByState = UpgradeBlockedByState.CheckUpdateNoUpdateCitrix;
 					this._checkupdateInformation.ReturnCode = this._currentError;
 					this._checkupdateInformation.IsNoUpdate = true;
@@ -206,7 +206,7 @@ namespace QUADARIO.EikonDM.Command
                                         if (FileUtilities.FileExists(EikonXMl))
                                         {
                                             XmlDocument versionInfo = new XmlDocument();
-                                            if (this._xmlUtilities.loadDocumentFromUrl(ref versionInfo, EikonXMl) == ErrorCode.Success)
+                                            if (this._xmlUtilities.loadDocumentFromUrl(ref versionInfo, EikonXMl) == ErrorHandling.SUCCEEDED)
                                             {
                                                 //Desktop
                                                 XmlNode desktopXmlNode = versionInfo.DocumentElement.SelectSingleNode("/Product/Version/Desktop");
@@ -402,7 +402,7 @@ namespace QUADARIO.EikonDM.Command
                                     workingThread.Start();
                                     _autoEvent.WaitOne();
 
-                                    if (this._currentError != ErrorCode.Success)
+                                    if (this._currentError != ErrorHandling.SUCCEEDED)
                                     {
                                         responseObj.ResponseText = "CheckUpdate|CheckUpdateFailed";
                                         responseObj.ResponseTimestamp = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -476,7 +476,7 @@ namespace QUADARIO.EikonDM.Command
 			if (FileUtilities.FileExists(filePath))
 			{
 				XmlDocument doc = new XmlDocument();
-				if (XmlUtilities.loadDocumentFromUrl(ref doc, filePath) == ErrorCode.Success)
+				if (XmlUtilities.loadDocumentFromUrl(ref doc, filePath) == ErrorHandling.SUCCEEDED)
 				{
 					string componentListKey = string.Empty;
 					XmlNode switchXmlNode = doc.SelectSingleNode("//install/switch");
@@ -639,16 +639,16 @@ namespace QUADARIO.EikonDM.Command
 					{
 						//start rollback process
 						this._theEikonDM.RollbackByCheckUpdate();
-						this._currentError = ErrorCode.Success;
+						this._currentError = ErrorHandling.SUCCEEDED;
 						this._autoEvent.Set();
 						return;
 					}
 					//Is no other update
 					if (e.isNoUpdate)
 					{
-						this._currentError = ErrorCode.Success;
+						this._currentError = ErrorHandling.SUCCEEDED;
 						this._checkupdateInformation.IsNoUpdate = true;
-						this._checkupdateInformation.UpgradeBlockedByState = e.IsBackup ? UpgradeBlockedByState.CheckUpdateNoUpdateBackup : UpgradeBlockedByState.CheckUpdateNoUpdate;
+						this._checkupdateInformation.UpgradeBlockedByState = e.IsBackup ? UpgradeBlockedByState.CheckUpdateNoUpdateButBackup : UpgradeBlockedByState.CheckUpdateNoUpdate;
 
 						if (opsConsoleWrapper != null)
 						{

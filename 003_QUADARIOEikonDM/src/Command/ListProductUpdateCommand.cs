@@ -18,6 +18,7 @@ using QUADARIO.EikonDM.Update;
 using QUADARIO.EikonDM.Utilities;
 
 using QUADARIO.EikonUpdater;
+using QUADARIO.EikonUpdater.Interface;
 using QUADARIO.EikonUpdater.Utilities;
 
 namespace QUADARIO.EikonDM.Command

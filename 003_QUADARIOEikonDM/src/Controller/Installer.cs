@@ -157,8 +157,8 @@ namespace QUADARIO.EikonDM.Controller
                     
                     _logger.Information("InstallUpdate: PerMachine with message {0}", message);
 
-                    // The request runs asynchronously, so the returned code reflects the hand-off
-                    // to the service rather than the finished install.
+                    // The service starts the process without waiting for it, so the returned code
+                    // reflects the hand-off to the service rather than the finished install.
                     errorCode = UpdateService.Instance.ExecuteMessage(message);
                     UpdateService.Instance.StopService();
                 }

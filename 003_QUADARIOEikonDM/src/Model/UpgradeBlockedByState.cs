@@ -51,6 +51,7 @@ namespace QUADARIO.EikonDM.Model
         OverrideEikonExeXmlMissing,
         LowServicePrivilege,
         CheckUpdateNoUpdateBackup,
+        CheckUpdateNoUpdateButBackup = CheckUpdateNoUpdateBackup,
         CheckUpdateNoUpdateProductUpToDate
     }
 }

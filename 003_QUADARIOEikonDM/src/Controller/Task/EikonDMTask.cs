@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using QUADARIO.EikonDM.Controller.PackageInstaller;
+using QUADARIO.EikonDM.Data.Component;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.Log;
 using QUADARIO.EikonDM.Tools;

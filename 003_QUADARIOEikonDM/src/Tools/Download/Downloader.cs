@@ -14,6 +14,7 @@ using QUADARIO.EikonDM.Model;
 using QUADARIO.EikonDM.Tools.IO;
 using QUADARIO.EikonDM.Update;
 using QUADARIO.EikonUpdater;
+using QUADARIO.EikonUpdater.Interface;
 using EikonInfo = QUADARIO.EikonUpdater.DownloadManager.EikonInfo;
 using FileDownloadInfo = QUADARIO.EikonUpdater.DownloadManager.FileDownloadInfo;
 

@@ -5,6 +5,7 @@ namespace QUADARIO.EikonDM.Tools.Download
     using global::System.Threading;
 
     using QUADARIO.EikonUpdater;
+    using QUADARIO.EikonUpdater.Interface;
 
     using QUADARIO.EikonDM.Configuration;
     using QUADARIO.EikonDM.Log;
