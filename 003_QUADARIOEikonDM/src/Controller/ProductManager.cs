@@ -2021,7 +2021,7 @@ namespace QUADARIO.EikonDM.Controller
                     return false;
                 }
 
-                string useMsiArgument = commandLine.FirstOrDefault(x => x.IndexOf("_useMSI", StringComparison.OrdinalIgnoreCase) >= 0);
+                string useMsiArgument = commandLine.FirstOrDefault(x => x.Contains("_useMSI", StringComparison.OrdinalIgnoreCase));
                 if (useMsiArgument == null)
                 {
                     return false;

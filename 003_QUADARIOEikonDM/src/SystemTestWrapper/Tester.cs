@@ -40,6 +40,7 @@ namespace QUADARIO.EikonDM.Communication
                 Engine = new SystemTestEngine();
             }
             _failedCases.Clear();
+            Engine.TestStartEvent += OnTestStart;
             Engine.TestProgressEvent += OnTestProgress;
             Engine.TestCompleteEvent += OnTestComplete;
             try
@@ -51,6 +52,7 @@ namespace QUADARIO.EikonDM.Communication
             }
             finally
             {
+                Engine.TestStartEvent -= OnTestStart;
                 Engine.TestProgressEvent -= OnTestProgress;
                 Engine.TestCompleteEvent -= OnTestComplete;
             }
@@ -77,6 +79,11 @@ namespace QUADARIO.EikonDM.Communication
         public List<string> GetFailedCases()
         {
             return _failedCases;
+        }
+
+        private void OnTestStart(object sender, TestStartEventArgs e)
+        {
+            _theEikonDM.logger.Trace("Prerequisites check started");
         }
 
         private void OnTestProgress(object sender, TestProgressEventArgs e)

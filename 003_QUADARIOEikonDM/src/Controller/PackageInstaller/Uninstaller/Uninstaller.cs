@@ -116,32 +116,6 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
         }
 
         /// <summary>
-        /// The removal steps do nothing here; each subclass overrides the ones its package has.
-        /// </summary>
-        protected virtual void UninstallMsi()
-        {
-        }
-
-        protected virtual void UninstallRegistryKeys()
-        {
-        }
-
-        protected virtual bool UninstallShortcuts()
-        {
-            return true;
-        }
-
-        protected virtual bool UninstallControlPanel()
-        {
-            return true;
-        }
-
-        protected virtual string GetTargetRegistrationFolder()
-        {
-            return string.Empty;
-        }
-
-        /// <summary>
         /// Returns -2 unless a subclass overrides it, so callers can tell this path was not
         /// provided.
         /// </summary>
