@@ -4,6 +4,7 @@ using System.Xml;
 using QUADARIO.EikonDM.Utilities;
 using System;
 using Xunit;
+using EikonDM.Tests.Part004;
 
 namespace EikonDM.Tests.Core003
 {
@@ -19,14 +20,9 @@ namespace EikonDM.Tests.Core003
                 "<Assemblies><Assembly><Name>Lib.A</Name><Filename>Lib.A.dll</Filename>" +
                 "<DefaultPath>libs</DefaultPath><CachePath></CachePath></Assembly></Assemblies>");
 
-            AssemblyResolver.InitializeAssemblyResolver(config, false);
-            // 004's AssemblyLoader finds the resolver by this type name and hands it a group assembly.
-            Type.GetType("QUADARIO.EikonDM.Utilities.AssemblyResolver, QUADARIO.EikonDM")
-                .GetMethod("AddDefaultAssemblyPath", new[] { typeof(string), typeof(string) })
-                .Invoke(null, new object[] { "Group.B", Path.Combine(folder, "Group.B.dll") });
-
+            // The resolver takes its folder from the entry assembly: it runs where there is one.
             string saved = Path.Combine(folder, "saved.xml");
-            Assert.Equal(0, AssemblyResolver.SaveConfiguration(saved, true));
+            Assert.Equal(0, ExeDomain.Create<ResolverRun>().Save(config, Path.Combine(folder, "Group.B.dll"), saved));
 
             var doc = new XmlDocument();
             doc.Load(saved);
@@ -36,6 +32,19 @@ namespace EikonDM.Tests.Core003
             // the embedded defaults are loaded too
             Assert.Contains("Interop.Stubs", names);
             Assert.Equal("libs", doc.SelectSingleNode("//Assembly[Name='Lib.A']/DefaultPath").InnerText);
+        }
+    }
+
+    public class ResolverRun : MarshalByRefObject
+    {
+        public int Save(string config, string groupPath, string saved)
+        {
+            AssemblyResolver.InitializeAssemblyResolver(config, false);
+            // 004's AssemblyLoader finds the resolver by this type name and hands it a group assembly.
+            Type.GetType("QUADARIO.EikonDM.Utilities.AssemblyResolver, QUADARIO.EikonDM")
+                .GetMethod("AddDefaultAssemblyPath", new[] { typeof(string), typeof(string) })
+                .Invoke(null, new object[] { "Group.B", groupPath });
+            return AssemblyResolver.SaveConfiguration(saved, true);
         }
     }
 }

@@ -44,7 +44,7 @@ namespace EikonDM.Tests.HostJobs11
         {
             // The service control manager calls OnStart; it starts the thread that reads the service pipe.
             var service = UpdateService.Instance;
-            typeof(UpdateService).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { new string[0] });
+            typeof(UpdateServiceEx).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { new string[0] });
             string flag = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
             try
             {
@@ -58,7 +58,7 @@ namespace EikonDM.Tests.HostJobs11
             }
             finally
             {
-                typeof(UpdateService).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+                typeof(UpdateServiceEx).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
                 File.Delete(flag);
             }
         }
