@@ -472,7 +472,7 @@ namespace QUADARIO.EikonDM
             }
         }
 
-        public string ReRun(bool copy, bool elevate, string param, bool useSameLog, bool waitForExit = false, string targetFolderName = "")
+        public string ReRun(bool copy, bool elevate, string param = "", bool useSameLog = false, bool waitForExit = false, string targetFolderName = "")
         {
             using (new BlocLog(GetType().Name + "." + MethodInfo.GetCurrentMethod().Name))
             {

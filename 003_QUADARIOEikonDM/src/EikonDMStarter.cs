@@ -370,7 +370,7 @@ namespace QUADARIO.EikonDM
                         {
                             try
                             {
-                                string errorMsg = EikonDM.Instance.ReRun(false, true, string.Empty, false);
+                                string errorMsg = EikonDM.Instance.ReRun(false, true);
                                 // An empty message means the elevated rerun took over, so this
                                 // process ends with success.
                                 if (errorMsg == "")

@@ -67,7 +67,7 @@ namespace QUADARIO.EikonDM
         string ProductID { get; }
         string ExcelTargetToInstall { get; set; }
         string GetThreePartVersion(string inputVersion);
-        string ReRun(bool copy, bool elevate, string param, bool useSameLog, bool waitForExit = false, string targetFolderName = "");
+        string ReRun(bool copy, bool elevate, string param = "", bool useSameLog = false, bool waitForExit = false, string targetFolderName = "");
         int RemovePendingInstallation();
         string LocalCacheFolderExpand { get; }
         int IsThisAddonAlreadyInstalled(string stringIDToCheck, ref string existingStringID);

@@ -356,7 +356,7 @@ namespace QUADARIO.EikonDM.Command
                             if (!theEikonDM.IsRecovered)
                             {
                                 bool canElevate = (theEikonDM.CanElevate() || theEikonDM.UserIsAdmin) && theEikonDM.PerMachine;
-                                string reRunResult = theEikonDM.ReRun(true, canElevate, string.Empty, false);
+                                string reRunResult = theEikonDM.ReRun(true, canElevate);
                                 if (!String.IsNullOrEmpty(reRunResult))
                                 {
                                     theUIObject.SetProgressText(reRunResult);

@@ -397,7 +397,7 @@ namespace QUADARIO.EikonDM.Command
 
                 // msiLogPath must already be set, because Execute fills it before calling this
                 // method.
-                strReturn = theEikonDM.ReRun(true, elevate, "_logFilePath=\"" + msiLogPath + "\" _logFileName=\"" + strLogFileName + "\" _logLevel=5", false);
+                strReturn = theEikonDM.ReRun(true, elevate, "_logFilePath=\"" + msiLogPath + "\" _logFileName=\"" + strLogFileName + "\" _logLevel=5");
                 if (strReturn == "")
                 {
                     // Rerun successed
