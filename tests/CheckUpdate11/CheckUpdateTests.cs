@@ -54,7 +54,8 @@ namespace EikonDM.Tests.CheckUpdate11
             File.WriteAllText(Path.Combine(_serverRoot, "CheckUpdate"), "{\"Packages\":[" + offer + "]}");
             string register = "{\"message\":{\"command\":\"ProductStart\",\"parameter\":{\"cookiename\":\"sess\",\"cookievalue\":\"abc\",\"uuid\":\"uuid-1\",\"updaterserverurl\":\"" + _server.Url + "\",\"enabledownloadresume\":\"" + resume + "\"}}}";
             QUADARIO.EikonDM.Configuration.Parameters.Instance.Build(new[] { "_execute=CHECKUPDATE", "_silentMode=1", "_pipename=" + _pipe, "_registerInformation=" + register });
-            // The mappings ShouldBeActivatedForInstallation switches to when it picks the Ex command.
+            // The mappings ShouldBeActivatedForInstallation switches to when it picks the Ex command; it
+            // switches on its first evaluation in a process only, and the tests share one process.
             NewEikonDmCode.InitializeNewClassMapping();
             var pipe = new NamedPipeServerStream(_pipe, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
             var reader = Task.Run(() => Listen(pipe));

@@ -1,7 +1,7 @@
 using System.IO;
+using System.Runtime.Serialization;
 using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
-using QUADARIO.EikonDM.Controller.PackageInstaller;
 using QUADARIO.EikonDM.Factory;
 using QUADARIO.EikonDM.UI;
 using Xunit;
@@ -11,26 +11,33 @@ namespace EikonDM.Tests.Controllers
     public class InstallTests
     {
         /// <summary>
+        /// INSTALL as CommandExecutor runs it: InstallCommandEx.Execute with the console UI object of
+        /// _silentMode=1. The command is made without its constructor, which initializes the system
+        /// test, whose wrapper is WPF-typed and cannot load under Mono.
+        /// </summary>
+        internal static int ExecuteInstall()
+        {
+            // CommandFactory picks InstallCommandEx once ShouldBeActivatedForInstallation has switched
+            // to these mappings; it does so on its first evaluation in a process only, and the tests
+            // share one process.
+            QUADARIO.EikonDM.NewEikonDmCode.InitializeNewClassMapping();
+            var command = (InstallCommandEx)FormatterServices.GetUninitializedObject(typeof(InstallCommandEx));
+            return command.Execute(QUADARIO.EikonDM.EikonDM.Instance, new ConsoleUIObject());
+        }
+
+        /// <summary>
         /// What InstallCommandEx.Execute does before it asks PackageInstallerManager for the
-        /// installer; its constructor initializes the system test, whose wrapper is WPF-typed and
-        /// cannot load under Mono.
+        /// installer, for a test that must make the installer itself (the manager picks by admin
+        /// rights, which Mono grants root).
         /// </summary>
         internal static void PrepareInstall()
         {
-            // CommandFactory picks InstallCommandEx only once ShouldBeActivatedForInstallation has
-            // switched to these mappings.
             QUADARIO.EikonDM.NewEikonDmCode.InitializeNewClassMapping();
             var ui = new ConsoleUIObject();
             ObjectProvider.RegisterFactoryFunc<IUIObject>(args => ui, typeof(IUIObject), true);
             var configuration = ObjectProvider.GetInstance<IConfigurationManager>();
             configuration.LoadCurrentConfiguration();
             configuration.LoadInputConfiguration();
-        }
-
-        private static int ExecuteInstall()
-        {
-            PrepareInstall();
-            return PackageInstallerManager.GetInstaller().Run();
         }
 
         [Fact]

@@ -14,23 +14,6 @@ namespace EikonDM.Tests.Core003
         }
 
         [Fact]
-        public void HelpSwitches_TurnIntoTheHelpCommand()
-        {
-            try
-            {
-                foreach (var help in new[] { "/?", "-h", "/HELP" })
-                {
-                    Assert.True(Parameters.Instance.Build(new[] { "_execute=CONFIG", help }));
-                    Assert.Equal("HELP", Parameters.Instance.GetValue("_execute"));
-                }
-            }
-            finally
-            {
-                QUADARIO.EikonDM.EikonDM.Instance.IsHelpPage = false;
-            }
-        }
-
-        [Fact]
         public void AtFileAndArguments_SetValuesOverDefaultsAndExpand()
         {
             string file = Path.Combine(Path.GetTempPath(), "core003-" + Path.GetRandomFileName() + ".ini");

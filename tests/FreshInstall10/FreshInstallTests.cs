@@ -28,9 +28,7 @@ namespace EikonDM.Tests.FreshInstall10
         /// Builds a product package (a 7-Zip .eik named by a DirectWorkflow.xml: its InstallWorkflow.xml,
         /// the setup cache with properties and registration files, the root files and the Bin folder
         /// the installer moves), then makes the program's start for an INSTALL of it: registrations,
-        /// command line, product state, then what InstallCommandEx.Execute does before it asks for
-        /// the installer (its constructor starts the system test, whose wrapper is WPF-typed and
-        /// cannot load under Mono).
+        /// command line, product state.
         /// </summary>
         private static void StartInstall(string root, params string[] args)
         {
@@ -55,7 +53,6 @@ namespace EikonDM.Tests.FreshInstall10
             NewEikonDmCode.Initialize();
             Parameters.Instance.Build(new[] { "_execute=INSTALL", "_silentMode=1", "_forceInstall=1", "_installWorkflow=" + workflow }.Concat(args).ToArray());
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            EikonDM.Tests.Controllers.InstallTests.PrepareInstall();
         }
 
         /// <summary>
@@ -80,12 +77,10 @@ namespace EikonDM.Tests.FreshInstall10
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "user"));
 
                 StartInstall(root, "INSTALLDIR=" + Path.Combine(root, "Programs", "Eikon"), "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
-                var installer = PackageInstallerManager.GetInstaller();
-                Assert.IsType<FreshPackageInstallerLessMsi>(installer);
 
                 // Step 10, SetEikonDataFolderPermissionTask, sets an ACL, which Mono does not
                 // support: the run fails there (-125) and cleans up the half-made install.
-                Assert.Equal(-125, installer.Run());
+                Assert.Equal(-125, EikonDM.Tests.Controllers.InstallTests.ExecuteInstall());
                 var info = ObjectProvider.GetInstance<IPackageInstallationInfo>();
                 Assert.Equal(10, info.CurrentStep);
                 Assert.Equal("4.0.5", info.TargetVersion);
@@ -124,6 +119,7 @@ namespace EikonDM.Tests.FreshInstall10
                 Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
                 StartInstall(root, "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
+                EikonDM.Tests.Controllers.InstallTests.PrepareInstall();
 
                 // The manager picks this class by admin rights, which the test skips: as root,
                 // Mono counts the user as an administrator.

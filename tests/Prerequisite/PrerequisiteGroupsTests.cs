@@ -72,7 +72,6 @@ namespace EikonDM.Tests.Prerequisite
             WriteBrowserSettings();
             var support = LoadGroup("QUADARIO.SystemTest.Tests.Prerequisites.PrerequisiteSupport");
 
-            RunNew<EnableProxyHTTP11>();
             RunNew<DeleteBrowsingHistoryOnExit>();
             RunNew<EnableProxyHTTP11>();
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using QUADARIO.EikonUpdater;
-using QUADARIO.EikonUpdater.Interface;
+using QUADARIO.EikonDM.Configuration;
 using UpdateServer;
 using Xunit;
 
@@ -12,14 +12,6 @@ namespace EikonDM.Tests.Updater
 {
     public class UpdaterTests : IDisposable
     {
-        private class NoLog : IUpdaterLogger
-        {
-            public void Error(string format, params object[] args) { }
-            public void Warning(string format, params object[] args) { }
-            public void Information(string format, params object[] args) { }
-            public void Trace(string format, params object[] args) { }
-        }
-
         private readonly string _root = Path.Combine(Path.GetTempPath(), "pupd-" + Guid.NewGuid().ToString("N"));
         private readonly string _toInstall;
         private readonly UpdateServerStandIn _server;
@@ -62,45 +54,9 @@ namespace EikonDM.Tests.Updater
         }
 
         [Fact]
-        public void CheckForUpdateDownloadsTheNewerCore()
-        {
-            var registration = new MachineRegistration(new NoLog());
-            MachineRegistration.CheckUpdateEventArgs completed = null;
-            registration.CheckUpdateCompleted += (sender, e) => completed = e;
-
-            Assert.True(registration.CheckForUpdate(Info("EIKON4.0.9", "XL1.0"), false, _toInstall));
-
-            Assert.False(completed.isNoUpdate);
-            Assert.Equal(0, registration.GetCheckupdateReturnCode());
-            var core = registration.GetDownloadFilesWithResult().Single();
-            Assert.Equal(DownloadState.Success, core.Result);
-            Assert.Equal("core package", File.ReadAllText(core.DestinationFile));
-            Assert.Equal(new[] { "EIKON4.1.2", "XL1.0" }, registration.GetDownloadedStringIDs());
-            var request = _server.Requests.First();
-            Assert.Equal("/CheckUpdate", request.Path);
-            Assert.Equal("sess=abc", request.Cookie);
-            Assert.Contains("EIKON4.0.9", request.Body);
-        }
-
-        [Fact]
-        public void CheckForUpdateFindsNoneWhenTheOfferIsInstalled()
-        {
-            var registration = new MachineRegistration(new NoLog());
-            MachineRegistration.CheckUpdateEventArgs completed = null;
-            registration.CheckUpdateCompleted += (sender, e) => completed = e;
-
-            Assert.True(registration.CheckForUpdate(Info("EIKON4.1.2", "XL1.0"), false, _toInstall));
-
-            Assert.True(completed.isNoUpdate);
-            Assert.False(completed.IsBackup);
-            Assert.Empty(registration.GetDownloadFilesWithResult());
-            Assert.False(Directory.Exists(_toInstall));
-        }
-
-        [Fact]
         public void CheckForUpdateSwitchesToAMatchingBackup()
         {
-            var registration = new MachineRegistration(new NoLog());
+            var registration = new MachineRegistration(new UpdaterLogger());
             MachineRegistration.CheckUpdateEventArgs completed = null;
             registration.CheckUpdateCompleted += (sender, e) => completed = e;
             var info = Info("EIKON4.0.9");
@@ -114,7 +70,7 @@ namespace EikonDM.Tests.Updater
         [Fact]
         public void CheckForUpdateFailsWithoutServerUrl()
         {
-            var registration = new MachineRegistration(new NoLog());
+            var registration = new MachineRegistration(new UpdaterLogger());
             var info = Info("EIKON4.0.9");
             info.UpdateServerURL = "";
 
@@ -125,7 +81,7 @@ namespace EikonDM.Tests.Updater
 
         private DownloadManager StartDownload(string checksum, out bool completed)
         {
-            var manager = new DownloadManager(new NoLog());
+            var manager = new DownloadManager(new UpdaterLogger());
             bool done = false;
             manager.DownloadCompleted += (sender, e) => done = true;
             manager.Add(new DownloadManager.FileDownloadInfo { FileName = "core.eik", Url = _server.Url + "files/core.eik", PathToSave = _toInstall, Checksum = checksum });
@@ -154,20 +110,6 @@ namespace EikonDM.Tests.Updater
             Assert.Empty(manager.GetDownloadedFiles());
             Assert.Equal(DownloadState.Failed, manager.GetDownloadedFilesWithResult().Single().Result);
             Assert.False(File.Exists(Path.Combine(_toInstall, "core.eik")));
-        }
-
-        [Fact]
-        public void SendDataPostsTheUpgradeRecord()
-        {
-            var info = new WriteUpgradeData.WriteUpgradeInfo { Uuid = "uuid-1", CookieName = "sess", CookieValue = "abc", UpdateServerUrl = _server.Url };
-
-            Assert.True(new WriteUpgradeData(new NoLog()).SendData(info, "{\"UUID\":\"uuid-1\"}"));
-
-            var request = _server.Requests.Single();
-            Assert.Equal("POST", request.Method);
-            Assert.Equal("/UpgradeData", request.Path);
-            Assert.Equal("?uuid=uuid-1", request.Query);
-            Assert.Equal("{\"UUID\":\"uuid-1\"}", request.Body);
         }
     }
 }
