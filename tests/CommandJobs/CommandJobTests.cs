@@ -111,6 +111,7 @@ namespace EikonDM.Tests.CommandJobs
             string root = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             string pending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets", "Eikon Data", "PendingUpdates.xml");
+            Assert.Equal(-2, Run("_execute=CHECKRUNNINGPROCESSES", "_silentMode=1"));
             File.WriteAllText(pending, "<Updates />");
             string rdmc = Path.Combine(root, "RDMC");
             File.Copy("/bin/sleep", rdmc);

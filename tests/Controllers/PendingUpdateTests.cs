@@ -1,8 +1,6 @@
 using System.IO;
 using System.Xml;
 using QUADARIO.EikonDM.Command;
-using QUADARIO.EikonDM.Controller;
-using QUADARIO.EikonDM.Factory;
 using Xunit;
 
 namespace EikonDM.Tests.Controllers
@@ -31,37 +29,6 @@ namespace EikonDM.Tests.Controllers
                 root.Load(tree.Data("EikonRoot.xml"));
                 Assert.Null(root.SelectSingleNode("/Product/PreparedVersion"));
                 Assert.Equal("4.0.1", root.SelectSingleNode("/Product/CurrentVersion").InnerText);
-            }
-        }
-
-        [Fact]
-        public void AddDependentProcesses_WritesTheRunningProductProcesses()
-        {
-            using (var tree = new ProductTree("X", "4.0.1", "", "_execute=INSTALL", "_silentMode=1"))
-            {
-                var controller = ObjectProvider.GetInstance<IPendingUpdateXmlController>();
-                Assert.Equal(-2, controller.AddDependentProcesses());
-
-                string excel = Path.Combine(tree.Root, "excel");
-                File.Copy("/bin/sleep", excel);
-                System.Diagnostics.Process.Start("chmod", "+x \"" + excel + "\"").WaitForExit();
-                File.WriteAllText(tree.Data("PendingUpdates.xml"), "<Updates SwitchInterval=\"5\"><Processes>old</Processes></Updates>");
-                using (var process = System.Diagnostics.Process.Start(excel, "30"))
-                {
-                    try
-                    {
-                        Assert.Equal(0, controller.AddDependentProcesses());
-                    }
-                    finally
-                    {
-                        process.Kill();
-                    }
-                }
-
-                var pending = new XmlDocument();
-                pending.Load(tree.Data("PendingUpdates.xml"));
-                Assert.Equal("excel", pending.SelectSingleNode("/Updates/Processes").InnerText);
-                Assert.Equal("5", pending.SelectSingleNode("/Updates/@SwitchInterval").Value);
             }
         }
     }
