@@ -19,6 +19,8 @@ namespace EikonDM.Tests.Updater
 
         public UpdaterTests()
         {
+            // The program's registrations, which the EikonDM logger that UpdaterLogger writes to needs.
+            QUADARIO.EikonDM.NewEikonDmCode.Initialize();
             _toInstall = Path.Combine(_root, "ToInstall");
             Directory.CreateDirectory(Path.Combine(_root, "server", "files"));
             File.WriteAllText(Path.Combine(_root, "server", "files", "core.eik"), "core package");
