@@ -11,9 +11,10 @@ namespace EikonDM.Tests.Controllers
     public class InstallTests
     {
         /// <summary>
-        /// INSTALL as CommandExecutor runs it: InstallCommandEx.Execute with the console UI object of
-        /// _silentMode=1. The command is made without its constructor, which initializes the system
-        /// test, whose wrapper is WPF-typed and cannot load under Mono.
+        /// INSTALL as CommandExecutor runs it once CommandFactory has made InstallCommandEx: the UI
+        /// manager (console for _silentMode=1) executes the command. The command is made without its
+        /// constructor, which initializes the system test, whose wrapper is WPF-typed and cannot load
+        /// under Mono.
         /// </summary>
         internal static int ExecuteInstall()
         {
@@ -22,7 +23,9 @@ namespace EikonDM.Tests.Controllers
             // share one process.
             QUADARIO.EikonDM.NewEikonDmCode.InitializeNewClassMapping();
             var command = (InstallCommandEx)FormatterServices.GetUninitializedObject(typeof(InstallCommandEx));
-            return command.Execute(QUADARIO.EikonDM.EikonDM.Instance, new ConsoleUIObject());
+            var eikonDM = QUADARIO.EikonDM.EikonDM.Instance;
+            command.Initialize(eikonDM);
+            return eikonDM.uiManager.Execute(command, eikonDM);
         }
 
         /// <summary>
