@@ -18,6 +18,7 @@ namespace QUADARIO.SystemTest
         StandaloneStartTest,
         SysTemTestForEikon,
         SystemTestForFXT,
-        OnlyLiteForCheckUpdate
+        OnlyLiteForCheckUpdate,
+        SystemTest
     }
 }

@@ -211,7 +211,7 @@ namespace QUADARIO.SystemTest
 
         private void btnStartTest_Click(object sender, RoutedEventArgs e)
         {
-            SystemTestProxy.Instance.SystemTestRunningMode = FxtButton.IsChecked == true ? SystemTestMode.SystemTestForFXT : SystemTestMode.SysTemTestForEikon;
+            SystemTestProxy.Instance.SystemTestRunningMode = FxtButton.IsChecked == true ? SystemTestMode.SystemTestForFXT : SystemTestMode.SystemTest;
             // In standalone country-selection mode, the FX choice replaces the suite passed to the
             // constructor with FxtPre.
             _suite = (SystemTestProxy.Instance.SystemTestRunningMode == SystemTestMode.SystemTestForFXT

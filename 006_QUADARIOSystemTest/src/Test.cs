@@ -771,14 +771,14 @@ namespace QUADARIO.SystemTest
             {
                 TestCaseState = TestCaseState.RunningDone;
             }
-            switch (_status)
+            switch (_status.DeclaredName().ToLower())
             {
-                case TestStatus.Info: numInfo++; break;
-                case TestStatus.Pass: numPass++; break;
-                case TestStatus.Warning: numWarning++; break;
-                case TestStatus.Alert: numAlert++; break;
-                case TestStatus.Fail: numFail++; break;
-                case TestStatus.Unknown: numUnknown++; break;
+                case "info": numInfo++; break;
+                case "pass": numPass++; break;
+                case "warning": numWarning++; break;
+                case "alert": numAlert++; break;
+                case "fail": numFail++; break;
+                case "unknown": numUnknown++; break;
             }
 
             Logger.Leave("Test.Run");

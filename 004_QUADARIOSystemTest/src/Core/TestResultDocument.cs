@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -457,13 +456,12 @@ namespace QUADARIO.SystemTest.Core
 
         public XElement GenerateTestCase(Test test)
         {
-            // Built without a namespace; callers apply the default namespace afterwards. The
-            // validity is the status's first declared name, as TestStatus has several per value.
+            // Built without a namespace; callers apply the default namespace afterwards.
             var testCaseEle = new XElement(XmlTestCaseElementName
                 , new XAttribute(XmlTestCaseAttributeIdName, test.xmlID)
                 , new XAttribute(XmlTestCaseAttributeTypeName, "normal")
                 , new XElement(XmlTestCaseTitleName, test.Title, GenerateCurrentLangAttribute())
-                , new XElement(XmlTestCaseValidityName, typeof(TestStatus).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => test.Status.Equals(f.GetValue(null))).Name.ToLower())
+                , new XElement(XmlTestCaseValidityName, test.Status.DeclaredName().ToLower())
                 , new XElement(XmlTestCaseValueName, test.RawValue)
                 , new XElement(XmlTestCaseDescriptionName, test.Description, GenerateCurrentLangAttribute())
                 , new XElement(XmlTestCaseRecommendationName, test.Recommendation, GenerateCurrentLangAttribute())

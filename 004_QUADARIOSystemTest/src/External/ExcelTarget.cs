@@ -13,6 +13,14 @@ namespace QUADARIO.SystemTest.External
 		Unknown,
 		x86,
 		x64,
-		Noexcel
+		Noexcel,
+
+		/// <summary>
+		/// Other spellings callers use for the targets above.
+		/// </summary>
+		X86 = x86,
+		X64 = x64,
+		Excel32Only = x86,
+		Excel64Only = x64
 	}
 }

@@ -5,6 +5,7 @@ namespace QUADARIO.SystemTest.Tests.Information
     using Microsoft.Win32;
     using QUADARIO.SystemTest.Messages;
     using QUADARIO.SystemTest.OpsConsole.Core;
+    using Status = QUADARIO.SystemTest.TestStatus;
     using QUADARIO.SystemTest.Tests.Prerequisites;
     using QUADARIO.SystemTest.Utils;
 
@@ -97,11 +98,11 @@ namespace QUADARIO.SystemTest.Tests.Information
         private void CreateResultsList()
         {
             // Every outcome passes; "*" catches any value not listed before it.
-            this.AddTestResult(new TestResult("not_install", "tr.29.not_installed", TestStatus.Pass, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_NOT_INSTALLED));
-            this.AddTestResult(new TestResult("error", "tr.29.error", TestStatus.Pass, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_ERROR));
-            this.AddTestResult(new TestResult("sxs", "tr.29.sxs", TestStatus.Pass, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_SXS));
-            this.AddTestResult(new TestResult("unknown", "tr.29.unknown", TestStatus.Pass, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_UNKNOWN));
-            this.AddTestResult(new TestResult("*", "tr.29.valid", TestStatus.Pass, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_VALID));
+            this.AddTestResult(new TestResult("not_install", "tr.29.not_installed", Status.PASSED, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_NOT_INSTALLED));
+            this.AddTestResult(new TestResult("error", "tr.29.error", Status.PASSED, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_ERROR));
+            this.AddTestResult(new TestResult("sxs", "tr.29.sxs", Status.PASSED, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_SXS));
+            this.AddTestResult(new TestResult("unknown", "tr.29.unknown", Status.PASSED, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_UNKNOWN));
+            this.AddTestResult(new TestResult("*", "tr.29.valid", Status.PASSED, Messages.TESTMSG_RUN_DESCRIPTION_TO_29_VALID));
         }
         #endregion Private Methods
 

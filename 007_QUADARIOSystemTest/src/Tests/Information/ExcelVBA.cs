@@ -73,11 +73,11 @@ namespace QUADARIO.SystemTest.Tests.Information
                 // 365 when a VBA version is found and the CLR is present.
                 if (
                         (excelVersion < 14) ||
-                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel64Bit, ExcelTarget.x64)) ||
+                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel64Bit, ExcelTarget.X64)) ||
                         (
                         excelVersion == 15
                         &&
-                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel64BitC2R, ExcelTarget.x64))
+                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel64BitC2R, ExcelTarget.X64))
                         ) ||
                         (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && !isSystemCLRMissing)
                     )
@@ -89,12 +89,12 @@ namespace QUADARIO.SystemTest.Tests.Information
                 // is missing.
                 if (
                         (excelVersion < 12) ||
-                        (excelVersion == 12 && !vbaVersion.IsVersionSupported(minAccessVersion32Bit, ExcelTarget.x86)) ||
-                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel32Bit, ExcelTarget.x86)) ||
+                        (excelVersion == 12 && !vbaVersion.IsVersionSupported(minAccessVersion32Bit, ExcelTarget.X86)) ||
+                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel32Bit, ExcelTarget.X86)) ||
                         (
                         excelVersion == 15
                         &&
-                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel32BitC2R, ExcelTarget.x86))
+                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel32BitC2R, ExcelTarget.X86))
                         ) ||
                         (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && isSystemCLRMissing != false)
                     )

@@ -1,3 +1,4 @@
+using Status = QUADARIO.SystemTest.TestStatus;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -39,7 +40,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            _status = TestStatus.Pass;
+            _status = Status.PASSED;
         }
 
         #endregion Protected Methods

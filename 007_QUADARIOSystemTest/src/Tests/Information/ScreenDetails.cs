@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using QUADARIO.SystemTest.OpsConsole.Core;
+using Status = QUADARIO.SystemTest.TestStatus;
 
 namespace QUADARIO.SystemTest.Tests.Information
 {
@@ -55,7 +56,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         /// </summary>
         protected override void ProcessValue()
         {
-            this._status = TestStatus.Pass;
+            this._status = Status.PASSED;
             this._description = _screenDetailsDescription;
         }
 

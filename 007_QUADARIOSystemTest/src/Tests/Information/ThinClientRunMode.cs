@@ -1,5 +1,6 @@
 using System.Globalization;
 using QUADARIO.SystemTest.OpsConsole.Core;
+using Status = QUADARIO.SystemTest.TestStatus;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -74,7 +75,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = TestStatus.Pass;
+            this._status = Status.PASSED;
 
             // "0" means a local session; any other value counts as remote.
             switch (this.RawValue)

@@ -1,4 +1,5 @@
 using QUADARIO.SystemTest.OpsConsole.Core;
+using Status = QUADARIO.SystemTest.TestStatus;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -56,7 +57,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         /// </summary>
         protected override void ProcessValue()
         {
-            this._status = TestStatus.Pass;
+            this._status = Status.PASSED;
             switch (RawValue)
             {
                 case "xp-limited":

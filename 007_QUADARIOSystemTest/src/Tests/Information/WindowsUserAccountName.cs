@@ -2,6 +2,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 {
     using QUADARIO.SystemTest.Messages;
     using QUADARIO.SystemTest.OpsConsole.Core;
+    using Status = QUADARIO.SystemTest.TestStatus;
     using QUADARIO.SystemTest.Utils;
 
     #region Windows Server Control DH
@@ -55,7 +56,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = TestStatus.Pass;
+            this._status = Status.PASSED;
         }
     }
 

@@ -1,4 +1,5 @@
 using QUADARIO.SystemTest.OpsConsole.Core;
+using Status = QUADARIO.SystemTest.TestStatus;
 using QUADARIO.SystemTest.Utils;
 
 namespace QUADARIO.SystemTest.Tests.Information
@@ -43,7 +44,7 @@ namespace QUADARIO.SystemTest.Tests.Information
         protected override void ProcessValue()
         {
             // Purely informational, so any value passes.
-            this._status = TestStatus.Pass;
+            this._status = Status.PASSED;
             // Placeholder that the framework fills in with the raw value.
             this._description = "%(runPropertyURI='value')";
         }

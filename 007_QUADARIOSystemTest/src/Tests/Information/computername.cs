@@ -4,6 +4,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 {
     using QUADARIO.SystemTest.Messages;
     using QUADARIO.SystemTest.OpsConsole.Core;
+    using Status = QUADARIO.SystemTest.TestStatus;
 
     #region Windows Server Control DH
 
@@ -53,7 +54,7 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            this._status = TestStatus.Pass;
+            this._status = Status.PASSED;
             // Placeholder that is filled in with the raw value.
             this._description = "%(runPropertyURI='value')";
         }

@@ -75,9 +75,9 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             {
                 /// For 64 bit
                 if (n < 14
-                    || (n == 14 && !vbaVersion.IsVersionSupported(minVBA64For2010, ExcelTarget.x64))
-                    || (n == 15 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2013, ExcelTarget.x64))
-                    || (n == 16 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2016, ExcelTarget.x64))
+                    || (n == 14 && !vbaVersion.IsVersionSupported(minVBA64For2010, ExcelTarget.Excel64Only))
+                    || (n == 15 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2013, ExcelTarget.Excel64Only))
+                    || (n == 16 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2016, ExcelTarget.Excel64Only))
                     || (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(VBA7_VersionPath3) && !isOffice365Version)
                 )
                 {
@@ -88,10 +88,10 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             {
                 /// For 32 bit
                 if (n < 12
-                    || (n == 12 && !vbaVersion.IsVersionSupported(minVBA32, ExcelTarget.x86))
-                    || (n == 14 && !vbaVersion.IsVersionSupported(minVBA32For2010, ExcelTarget.x86))
-                    || (n == 15 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2013, ExcelTarget.x86))
-                    || (n == 16 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2016, ExcelTarget.x86))
+                    || (n == 12 && !vbaVersion.IsVersionSupported(minVBA32, ExcelTarget.Excel32Only))
+                    || (n == 14 && !vbaVersion.IsVersionSupported(minVBA32For2010, ExcelTarget.Excel32Only))
+                    || (n == 15 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2013, ExcelTarget.Excel32Only))
+                    || (n == 16 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2016, ExcelTarget.Excel32Only))
                     || (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(VBA7_VersionPath3) && isOffice365Version != false)
                    )
                 {

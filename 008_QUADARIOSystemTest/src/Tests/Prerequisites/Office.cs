@@ -86,7 +86,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             // A mock target overrides both targets. The pre-install target is lowercased so it can
             // match "x86" or "x64".
             var excelTargetPre = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo.ExcelTargetToInstall.ToLower();
-            var excelTargetPost = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo.Product.ExcelTarget.ToString();
+            var excelTargetPost = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo.Product.ExcelTarget.DeclaredName();
             var isProductInstalled = SystemTestProxy.Instance.EikonDMInfo != null && SystemTestProxy.Instance.EikonDMInfo.IsProductInstalled;
             var preInstall = false;
             if(_preInstallMock != null)
