@@ -34,7 +34,7 @@ namespace QUADARIO.SystemTest
 
         /// <summary>
         /// Other spellings callers use for the statuses above. Several names share one value, so
-        /// ToString of such a value may give any of its names.
+        /// ToString of such a value may give any of its names; DeclaredName gives the first.
         /// </summary>
         UNKNOWN = Unknown,
         Inconclusive = Unknown,

@@ -16,7 +16,7 @@ namespace QUADARIO.SystemTest.External
 		Noexcel,
 
 		/// <summary>
-		/// Other spellings callers use for the targets above.
+		/// Other spellings callers use for the targets above; DeclaredName gives the first name.
 		/// </summary>
 		X86 = x86,
 		X64 = x64,
