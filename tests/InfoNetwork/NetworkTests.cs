@@ -33,8 +33,7 @@ namespace EikonDM.Tests.InfoNetwork
                 File.WriteAllText(store, "<Configuration><TIMESERIES><TSI><Server>" + server.Url + "ts</Server></TSI></TIMESERIES></Configuration>");
                 try
                 {
-                    // The stand-in's connect info is no COM object: the release after Connect throws here.
-                    Assert.Throws<TargetInvocationException>(() => CallHelper("Initialize", Kobra.GetKobraConfigXMLValue("TIMESERIES/TSI")));
+                    Assert.True((bool)CallHelper("Initialize", Kobra.GetKobraConfigXMLValue("TIMESERIES/TSI")));
                     Assert.Contains("/ts", asked);
                 }
                 finally

@@ -257,8 +257,9 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.NetworkTimeSeries
                 _mSPConnectRequest = new TsiConnectRequest();
                 _mSPTsiSession = _mSPConnectRequest.Connect(mSPConnectInfo);
                 // The connect info is only needed for the Connect call, so its COM reference is
-                // released right after.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(mSPConnectInfo);
+                // released right after (a managed stand-in has no COM reference to release).
+                if (System.Runtime.InteropServices.Marshal.IsComObject(mSPConnectInfo))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mSPConnectInfo);
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
