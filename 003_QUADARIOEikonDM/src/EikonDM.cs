@@ -774,8 +774,8 @@ namespace QUADARIO.EikonDM
             // JIRA REEIGA-464 : Same Behavior as Eikon 4.25.043795964 because site prepared in the previous version forced to reset the path when running a new DM
             if (IsEikon3xInstalled)
             {
-                string progFile = fileUtilities.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86), "Contoso");
-                string localAppDataTR = fileUtilities.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Contoso");
+                string progFile = fileUtilities.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86), "Minerex Calleria");
+                string localAppDataTR = fileUtilities.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria");
 
                 //REU-63520, REEIGA-464
                 if (path.StartsWith(progFile, StringComparison.OrdinalIgnoreCase) || path.StartsWith(localAppDataTR, StringComparison.OrdinalIgnoreCase))
@@ -907,9 +907,9 @@ namespace QUADARIO.EikonDM
 
         /// <summary>
         /// Admins get Program Files (x86), others LocalAppData, followed by
-        /// Contoso\&lt;TRDFolderName&gt;\&lt;slot&gt;. For a non-admin with TRDFolderName "Eikon"
-        /// and slot S this gives &lt;LocalAppData&gt;\Contoso\Eikon\S. Without a target version the
-        /// slot is empty, so the path ends in "Contoso\Eikon\".
+        /// Minerex Calleria\&lt;TRDFolderName&gt;\&lt;slot&gt;. For a non-admin with TRDFolderName "Eikon"
+        /// and slot S this gives &lt;LocalAppData&gt;\Minerex Calleria\Eikon\S. Without a target version the
+        /// slot is empty, so the path ends in "Minerex Calleria\Eikon\".
         /// </summary>
         public string DefaultInstallFolder()
         {
@@ -926,7 +926,7 @@ namespace QUADARIO.EikonDM
             return Path.Combine(
                 userIsAdmin 
                     ? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86) 
-                    : Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Contoso\\" + TRDFolderName + "\\" + folderName);
+                    : Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria\\" + TRDFolderName + "\\" + folderName);
         }
 
         /// <param name="version">Version string</param>
@@ -1065,7 +1065,7 @@ namespace QUADARIO.EikonDM
         {
             get
             {
-                string localCache =Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Contoso\Eikon User");
+                string localCache =Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Minerex Calleria\Eikon User");
                 return localCache;
             }
         }
@@ -1187,8 +1187,8 @@ namespace QUADARIO.EikonDM
         }
 
         /// <summary>
-        /// Follows installType: per machine gives &lt;CommonApplicationData&gt;\Contoso, anything
-        /// else gives &lt;LocalApplicationData&gt;\Contoso. An empty installType, as after Reset,
+        /// Follows installType: per machine gives &lt;CommonApplicationData&gt;\Minerex Calleria, anything
+        /// else gives &lt;LocalApplicationData&gt;\Minerex Calleria. An empty installType, as after Reset,
         /// counts as per-user. EikonRootXMLPath, UpdatesHistoryXmlLocation and DefaultLogFolder all
         /// move with it.
         /// </summary>
@@ -1199,11 +1199,11 @@ namespace QUADARIO.EikonDM
                 if (PerMachine)
                 {
                     // The vendor's entire folder must exist in Local Machine rather than the root that can differ from one user to the other
-                    return fileUtilities.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso");
+                    return fileUtilities.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Minerex Calleria");
                 }
                 else
                 {
-                    return fileUtilities.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Contoso");
+                    return fileUtilities.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria");
                 }
             }
         }

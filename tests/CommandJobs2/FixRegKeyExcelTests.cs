@@ -21,7 +21,6 @@ namespace EikonDM.Tests.CommandJobs2
             {
                 using (var tree = new EikonDM.Tests.Controllers.ProductTree("X", "4.0.40000", "", "_execute=FIXREGKEY_EXCEL", "_silentMode=1", "_runByService=1", "_forceFixRegKey=1"))
                 {
-                    tree.LinkEikonDMRoots();
                     Console.SetOut(new StringWriter());
                     int result = CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance);
 

@@ -18,7 +18,6 @@ namespace EikonDM.Tests.CommandJobs2
             using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=REMOVEBACKUP", "_silentMode=1"))
             {
                 tree.AddBackupVersion("Y", "4.0.30000");
-                tree.LinkEikonDMRoots();
                 string rootXml = tree.Data("EikonRoot.xml");
                 try
                 {

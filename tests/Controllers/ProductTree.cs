@@ -11,8 +11,7 @@ namespace EikonDM.Tests.Controllers
 {
     /// <summary>
     /// A per-user 4.x product in a temp folder that serves as LocalApplicationData (XDG_DATA_HOME under
-    /// Mono). ProductManager finds EikonRoot.xml under "Fabrikam\Eikon Data" while EikonPath4X derives
-    /// the data folders under "Northwind Markets\Eikon Data": the first is a link to the second.
+    /// Mono), under "Minerex Calleria\Eikon Data".
     /// </summary>
     internal sealed class ProductTree : IDisposable
     {
@@ -20,7 +19,7 @@ namespace EikonDM.Tests.Controllers
         private readonly bool _sessionManagerMade = Registry.LocalMachine.OpenSubKey(SessionManager) == null;
         private readonly string _oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly string _currentFolder;
-        private bool _linked;
+        private readonly string[] _args;
 
         public string Root { get; }
         public string DataRoot { get; }
@@ -31,13 +30,12 @@ namespace EikonDM.Tests.Controllers
             _currentFolder = currentFolder;
             Root = Path.Combine(Path.GetTempPath(), "t10-" + Path.GetRandomFileName());
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
-            string company = Path.Combine(Root, "Northwind Markets");
+            string company = Path.Combine(Root, "Minerex Calleria");
             DataRoot = Path.Combine(company, "Eikon Data");
             InstallRoot = Path.Combine(company, "Eikon");
             string bin = Path.Combine(InstallRoot, currentFolder, "Bin");
             Directory.CreateDirectory(DataRoot);
             Directory.CreateDirectory(bin);
-            System.Diagnostics.Process.Start("ln", "-s \"" + company + "\" \"" + Path.Combine(Root, "Fabrikam") + "\"").WaitForExit();
 
             File.WriteAllText(Path.Combine(bin, "Eikon.xml"),
                 "<Product><Name>Desk</Name><EikonRootXMLLocation>" + Path.Combine(DataRoot, "EikonRoot.xml") +
@@ -55,27 +53,25 @@ namespace EikonDM.Tests.Controllers
             // The machine key every Windows host has (pending renames at reboot are read there).
             Registry.LocalMachine.CreateSubKey(SessionManager).Dispose();
 
-            // The program's own start: registrations, then the command line, then the product state.
+            _args = args;
+            Start();
+        }
+
+        /// <summary>
+        /// The program's own start on the tree as it stands: registrations, EikonDM (made first within
+        /// Parameters.Build), the command line, then the product state.
+        /// </summary>
+        private void Start()
+        {
             NewEikonDmCode.Initialize();
-            Parameters.Instance.Build(args);
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            Parameters.Instance.Build(_args);
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
         }
 
         public string Data(string name)
         {
             return Path.Combine(DataRoot, name);
-        }
-
-        /// <summary>
-        /// EikonDM's own root search finds EikonRoot.xml under "Minerex Calleria\Eikon Data" and writes it
-        /// under "Contoso\Eikon Data": links to the same tree, then EikonDM rebuilt on it.
-        /// </summary>
-        public void LinkEikonDMRoots()
-        {
-            foreach (var company in new[] { "Minerex Calleria", "Contoso" })
-                System.Diagnostics.Process.Start("ln", "-s \"" + Path.GetDirectoryName(DataRoot) + "\" \"" + Path.Combine(Root, company) + "\"").WaitForExit();
-            _linked = true;
-            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
         }
 
         /// <summary>
@@ -99,6 +95,7 @@ namespace EikonDM.Tests.Controllers
             File.WriteAllText(Path.Combine(InstallRoot, folder, "Bin", "Eikon.xml"), File.ReadAllText(Path.Combine(InstallRoot, _currentFolder, "Bin", "Eikon.xml"))
                 .Replace(current, version).Replace(Path.Combine(InstallRoot, _currentFolder), Path.Combine(InstallRoot, folder)));
             Directory.CreateDirectory(Data(folder));
+            Start();
         }
 
         /// <summary>
@@ -137,8 +134,7 @@ namespace EikonDM.Tests.Controllers
                 "Windows Registry Editor Version 5.00\r\n\r\n[HKEY_CURRENT_USER\\" + controlPanelKey + "]\r\n\"DisplayName\"=\"" + name + "\"\r\n");
             Registry.CurrentUser.CreateSubKey(controlPanelKey).SetValue("DisplayName", name);
 
-            ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            NewEikonDmCode.InitializeNewClassMapping();
+            Start();
             return declared;
         }
 
@@ -147,8 +143,7 @@ namespace EikonDM.Tests.Controllers
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldDataHome);
             NewEikonDmCode.Initialize();
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            if (_linked)
-                QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
             if (_sessionManagerMade)
                 Registry.LocalMachine.DeleteSubKeyTree(SessionManager);
             try { Directory.Delete(Root, true); } catch (IOException) { }

@@ -81,7 +81,6 @@ namespace EikonDM.Tests.HostJobs11
                 System.Diagnostics.Process.Start("chmod", "+x \"" + eikonExe + "\"").WaitForExit();
                 File.WriteAllText(Path.Combine(tree.InstallRoot, "Eikon.exe.xml"),
                     "<Eikon><components><component><Name>Solneto Eikon</Name><Arg>-desk</Arg></component><component><Name>Configuration Manager</Name><Arg>-config</Arg></component></components></Eikon>");
-                tree.LinkEikonDMRoots();
 
                 Assert.Equal(0, CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance));
                 for (int i = 0; i < 50 && (!File.Exists(started) || new FileInfo(started).Length == 0); i++)

@@ -52,7 +52,6 @@ namespace EikonDM.Tests.Rollback10
         private static int Run(ProductTree tree)
         {
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            tree.LinkEikonDMRoots();
             var stdout = Console.Out;
             try
             {

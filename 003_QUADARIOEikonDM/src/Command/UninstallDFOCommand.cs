@@ -81,6 +81,8 @@ namespace QUADARIO.EikonDM.Command
                 ObjectProvider.RegisterFactoryFunc<IUIObject>(args => theUIObject, typeof(IUIObject), true);
                 theUIObject.SetData("UNINSTALLDFO", "");
 
+                // The PackageInstaller runs on the new class mapping (cleanup and recovery managers).
+                NewEikonDmCode.InitializeNewClassMapping();
                 PackageInstaller packageInstaller = PackageInstallerManager.GetAddonUninstaller();
                 if (packageInstaller != null)
                 {

@@ -6,9 +6,9 @@ namespace QUADARIO.EikonDM.Communication
     public enum ResultCode
     {
         ResultSuccess = 0,
-        ResultFailure = 1,
-        ResultProcessingError = 2,
-        ResultUserCancelation = 3,
-        ResultSwitchOverToolNotPerMachineVersion = 4
+        ResultFailure = -2,
+        ResultProcessingError = -504,
+        ResultUserCancelation = -954,
+        ResultSwitchOverToolNotPerMachineVersion = -901
     }
 }

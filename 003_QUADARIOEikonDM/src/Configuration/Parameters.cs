@@ -845,7 +845,7 @@ namespace QUADARIO.EikonDM.Configuration
                 else
                     path = Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
 
-                path = Path.Combine(path, "Contoso", "Eikon Data");
+                path = Path.Combine(path, "Minerex Calleria", "Eikon Data");
                 DefaultLogsPath = Path.Combine(path, "Logs");
 
                 LogsPath = EikonDM.Instance.LogFolder;
@@ -1473,7 +1473,7 @@ namespace QUADARIO.EikonDM.Configuration
                 string eikonDataPath = environment.GetFolderPath(
                     systemTool.IsAdministrator() ? Environment.SpecialFolder.CommonApplicationData : Environment.SpecialFolder.LocalApplicationData
                     );
-                eikonDataPath = path.Combine(eikonDataPath, @"Contoso", @"Eikon Data", @"EikonRoot.xml");
+                eikonDataPath = path.Combine(eikonDataPath, @"Minerex Calleria", @"Eikon Data", @"EikonRoot.xml");
 
                 // If EikonRoot does not exist this is an RIA installation. No need to worry about keeping a backup
                 if (!file.Exists(eikonDataPath))

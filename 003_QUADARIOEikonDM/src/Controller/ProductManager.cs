@@ -177,7 +177,7 @@ namespace QUADARIO.EikonDM.Controller
             {
                 bool eikon3XExists = false;
                 bool per_machine = false;
-                string[] eikon3XPaths = _fileTool.SearchFileByPattern(_pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Fabrikam"), trdXmlSearchPattern, false);
+                string[] eikon3XPaths = _fileTool.SearchFileByPattern(_pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Minerex Calleria"), trdXmlSearchPattern, false);
                 if (eikon3XPaths.Length > 0)
                 {
                     per_machine = true;
@@ -186,7 +186,7 @@ namespace QUADARIO.EikonDM.Controller
                 }
                 else
                 {
-                    eikon3XPaths = _fileTool.SearchFileByPattern(_pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fabrikam"), trdXmlSearchPattern, false);
+                    eikon3XPaths = _fileTool.SearchFileByPattern(_pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria"), trdXmlSearchPattern, false);
                     if (eikon3XPaths.Length > 0)
                     {
                         eikon3XExists = true;
@@ -1545,8 +1545,8 @@ namespace QUADARIO.EikonDM.Controller
                 string localAppDataFolderPath = "%APPDATA%";
                 parameter.Expand(ref localAppDataFolderPath);
                 string tools64Path =
-                    pathTool.Combine(localAppDataFolderPath, "Fabrikam",
-                                     "Fabrikam Office Switchover Tool",
+                    pathTool.Combine(localAppDataFolderPath, "Minerex Calleria",
+                                     "Minerex Calleria Office Switchover Tool",
                                      Filename.SwitchToolExe);
                 if (!fileTool.Exists(tools64Path))
                 {
@@ -1631,7 +1631,7 @@ namespace QUADARIO.EikonDM.Controller
                     string userLocalAppdata = localAppData.Replace(userProfile, userPath);
 
                     // filename is different according to version
-                    var files = (eikonMajorVersion == "4") ? _fileTool.SearchFileByPattern(_pathTool.Combine(userLocalAppdata, "Fabrikam", "Eikon Data"), "EikonRoot.xml", false) : _fileTool.SearchFileByPattern(_pathTool.Combine(userLocalAppdata, "Fabrikam"), "TRD_*.xml", false);
+                    var files = (eikonMajorVersion == "4") ? _fileTool.SearchFileByPattern(_pathTool.Combine(userLocalAppdata, "Minerex Calleria", "Eikon Data"), "EikonRoot.xml", false) : _fileTool.SearchFileByPattern(_pathTool.Combine(userLocalAppdata, "Minerex Calleria"), "TRD_*.xml", false);
                     if (files.Length > 0)
                     {
                         // Only the first matching file per user is returned.
@@ -1667,7 +1667,7 @@ namespace QUADARIO.EikonDM.Controller
             // The per-machine EikonRoot.xml under the common application data folder is checked
             // before the per-user copy. When both exist, the per-machine install wins and
             // perMachine is true.
-            string eikonRootXmlPath = _pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Fabrikam", "Eikon Data", "EikonRoot.xml");
+            string eikonRootXmlPath = _pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Minerex Calleria", "Eikon Data", "EikonRoot.xml");
             if (_fileTool.Exists(eikonRootXmlPath))
             {
                 perMachine = true;
@@ -1675,7 +1675,7 @@ namespace QUADARIO.EikonDM.Controller
             }
             else
             {
-                eikonRootXmlPath = _pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fabrikam", "Eikon Data", "EikonRoot.xml");
+                eikonRootXmlPath = _pathTool.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data", "EikonRoot.xml");
                 if (_fileTool.Exists(eikonRootXmlPath))
                 {
                     eikon4XExists = true;

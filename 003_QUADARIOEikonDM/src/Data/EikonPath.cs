@@ -123,17 +123,17 @@ namespace QUADARIO.EikonDM.Data
             var pathProvider = Factory.ObjectProvider.GetInstance<IPath>();
             IsPerMachine = isPerMachine;
             InstallName = string.Empty;
-            UserDataRootFolder = pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets");
+            UserDataRootFolder = pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria");
             EikonUserFolder = pathProvider.Combine(UserDataRootFolder, "TRD 6");
             // A non-empty cachePath, installPath or logPath replaces the matching default folder.
             CacheFolder = !string.IsNullOrEmpty(cachePath) ? cachePath : pathProvider.Combine(EikonUserFolder, "Cache");
 
             if (isPerMachine)
             {
-                ProductDataRootFolder = pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Northwind Markets");
+                ProductDataRootFolder = pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Minerex Calleria");
                 // Per-machine installs default to the 32-bit Program Files folder. Per-user
                 // installs keep everything under local app data.
-                ProductInstallRootFolder = !string.IsNullOrEmpty(installPath) ? installPath : pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Northwind Markets");
+                ProductInstallRootFolder = !string.IsNullOrEmpty(installPath) ? installPath : pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Minerex Calleria");
             }
             else
             {
@@ -191,7 +191,7 @@ namespace QUADARIO.EikonDM.Data
             IsPerMachine = isPerMachine;
             InstallName = sxsName;
 
-            UserDataRootFolder = pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets");
+            UserDataRootFolder = pathProvider.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria");
             EikonUserFolder = pathProvider.Combine(UserDataRootFolder, "Eikon User");
 
             // Machine-wide folders come through IEnvironment, while the user folder is read from
@@ -200,10 +200,10 @@ namespace QUADARIO.EikonDM.Data
 
             if (isPerMachine)
             {
-                ProductDataRootFolder = pathProvider.Combine(environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Northwind Markets");
+                ProductDataRootFolder = pathProvider.Combine(environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Minerex Calleria");
                 // An explicit installPath is treated as the install root itself, so its parent
                 // becomes the product install root.
-                ProductInstallRootFolder = !string.IsNullOrWhiteSpace(installPath) ? pathProvider.GetDirectoryName(installPath) : pathProvider.Combine(environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Northwind Markets");
+                ProductInstallRootFolder = !string.IsNullOrWhiteSpace(installPath) ? pathProvider.GetDirectoryName(installPath) : pathProvider.Combine(environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "Minerex Calleria");
             }
             else
             {
@@ -242,7 +242,7 @@ namespace QUADARIO.EikonDM.Data
             {
                 // If it does not specify cache folder, try to get it from xmlserializer, then use default if it fails to get from xmlserializer.
                 var defaultCachePath =
-                    pathProvider.Combine("%LOCALAPPDATA%", "Northwind Markets", "Eikon User", "Cache");
+                    pathProvider.Combine("%LOCALAPPDATA%", "Minerex Calleria", "Eikon User", "Cache");
                 // AppTempFolder from Eikon.xml overrides the default when it holds a non-empty
                 // value.
                 string cacheFolderInEikonXml = GetCacheFolderFromEikonXml(EikonXmlFile);

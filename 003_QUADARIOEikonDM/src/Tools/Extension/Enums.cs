@@ -29,8 +29,8 @@ namespace QUADARIO.EikonDM.Tools.Extension
     {
         Success = 0,
         RerunStarted = 1,
-        FailedInRerun = 2,
-        FailedToElevate = 3
+        FailedInRerun = -801,
+        FailedToElevate = -954
     }
 
     /// <summary>
