@@ -110,7 +110,7 @@ namespace EikonDM.Tests.CommandJobs
         {
             string root = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
-            string pending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets", "Eikon Data", "PendingUpdates.xml");
+            string pending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data", "PendingUpdates.xml");
             File.WriteAllText(pending, "<Updates />");
             string rdmc = Path.Combine(root, "RDMC");
             File.Copy("/bin/sleep", rdmc);
@@ -133,13 +133,13 @@ namespace EikonDM.Tests.CommandJobs
         private static void WriteProductTree(string root, string eikonExe, string version)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
-            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fabrikam", "Eikon Data");
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
             Directory.CreateDirectory(data);
             string eikonXml = Path.Combine(data, "Eikon.xml");
             File.WriteAllText(eikonXml, "<Product><AppTempFolder>" + Path.Combine(root, "temp") + "</AppTempFolder><LogFolder>" + Path.Combine(root, "log") + "</LogFolder></Product>");
             File.WriteAllText(Path.Combine(data, "EikonRoot.xml"), "<Product><CurrentVersion>" + version + "</CurrentVersion><InstalledVersions>" + version
                 + "</InstalledVersions><EikonXMLLocation>" + eikonXml + "</EikonXMLLocation><EikonExeLocation>" + eikonExe + "</EikonExeLocation><InstallType>USER</InstallType></Product>");
-            string history = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Northwind Markets", "Eikon Data");
+            string history = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
             Directory.CreateDirectory(history);
             File.WriteAllText(Path.Combine(history, "UpdatesHistory.xml"), "<UpdateHistory />");
             NewEikonDmCode.Initialize();

@@ -17,7 +17,7 @@ namespace EikonDM.Tests.Controllers
                 string declared = tree.AddAddon("TRADING", "Trading", "1.0", out addonFile, out key);
                 try
                 {
-                    int result = new UninstallAddonCommandEx().Execute(QUADARIO.EikonDM.EikonDM.Instance, new ConsoleUIObject());
+                    int result = CommandExecutor.Instance.ExecuteCommandString("UNINSTALLADDON", QUADARIO.EikonDM.EikonDM.Instance);
 
                     var eikon = new XmlDocument();
                     eikon.Load(Path.Combine(tree.InstallRoot, "X", "Bin", "Eikon.xml"));

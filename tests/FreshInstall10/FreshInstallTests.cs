@@ -60,26 +60,24 @@ namespace EikonDM.Tests.FreshInstall10
 
         /// <summary>
         /// As root the program picks the per-machine installer without MSI. Its data root is
-        /// CommonApplicationData (fixed at /usr/share under Mono: linked to a temp folder here), its
-        /// install root INSTALLDIR. The .eik packages are 7-Zip archives that the program extracts
+        /// CommonApplicationData (fixed at /usr/share under Mono, where the default log folder of
+        /// other runs stands too), its install root INSTALLDIR. The .eik packages are 7-Zip archives that the program extracts
         /// with the 7z.exe beside it (here the system's 7z, from p7zip-full).
         /// </summary>
         [Fact]
         public void Install_FreshWithoutMsi_ExtractsAndPlacesThePackageUntilTheDataFolderAcl()
         {
             string root = Path.Combine(Path.GetTempPath(), "fresh10-" + Path.GetRandomFileName());
-            const string machineData = "/usr/share/Northwind Markets";
+            const string machineData = "/usr/share/Minerex Calleria/Eikon Data";
             string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
             string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-            Assert.False(Directory.Exists(machineData));
+            var before = Directory.Exists(machineData) ? Directory.GetFileSystemEntries(machineData) : new string[0];
             try
             {
-                Directory.CreateDirectory(Path.Combine(root, "machine"));
-                Run("ln", "-s \"" + Path.Combine(root, "machine") + "\" \"" + machineData + "\"");
                 Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "user"));
 
-                StartInstall(root, "INSTALLDIR=" + Path.Combine(root, "Programs", "Eikon"), "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
+                StartInstall(root, "INSTALLDIR=" + Path.Combine(root, "Programs", "Eikon"), "USERCONFIGFOLDER=" + Path.Combine(root, "config"), "_logFilePath=" + Path.Combine(root, "logs"));
                 var installer = PackageInstallerManager.GetInstaller();
                 Assert.IsType<FreshPackageInstallerLessMsi>(installer);
 
@@ -91,12 +89,11 @@ namespace EikonDM.Tests.FreshInstall10
                 Assert.Equal("4.0.5", info.TargetVersion);
                 Assert.Equal(Path.Combine(root, "Programs", "Eikon", "X"), info.Path.InstallFolder);
                 Assert.False(Directory.Exists(Path.Combine(root, "Programs")));
-                Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(root, "machine", "Eikon Data")));
+                Assert.Equal(before, Directory.Exists(machineData) ? Directory.GetFileSystemEntries(machineData) : new string[0]);
             }
             finally
             {
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
-                File.Delete(machineData);
                 File.Delete(sevenZip);
                 NewEikonDmCode.Initialize();
                 ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
@@ -106,21 +103,18 @@ namespace EikonDM.Tests.FreshInstall10
 
         /// <summary>
         /// The per-user installer without MSI that the manager hands a non-administrator: its data
-        /// and install roots are under LocalApplicationData (XDG_DATA_HOME). ProductManager looks
-        /// for EikonRoot.xml under "Fabrikam" while EikonPath4X writes under "Northwind Markets":
-        /// the first is a link to the second, as in ProductTree.
+        /// and install roots are under LocalApplicationData (XDG_DATA_HOME).
         /// </summary>
         [Fact]
         public void Install_FreshPerUserWithoutMsi_WritesTheProductEikonRootAndUpdatesHistory()
         {
             string root = Path.Combine(Path.GetTempPath(), "pu10-" + Path.GetRandomFileName());
-            string company = Path.Combine(root, "Northwind Markets");
+            string company = Path.Combine(root, "Minerex Calleria");
             string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
             string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             try
             {
                 Directory.CreateDirectory(company);
-                Run("ln", "-s \"" + company + "\" \"" + Path.Combine(root, "Fabrikam") + "\"");
                 Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
                 StartInstall(root, "USERCONFIGFOLDER=" + Path.Combine(root, "config"));

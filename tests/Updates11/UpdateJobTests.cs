@@ -61,7 +61,6 @@ namespace EikonDM.Tests.Updates11
             File.WriteAllText(Path.Combine(_serverRoot, "CheckUpdate"), "{\"Packages\":[{\"StringID\":\"EIKON4.0.50000\",\"PackageType\":\"Core\"}]}");
             using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=LISTPRODUCTUPDATE", "_silentMode=1", "_pipename=" + _pipe, RegisterInformation()))
             {
-                tree.LinkEikonDMRoots();
                 Assert.Equal(0, RunWithPipe("LISTPRODUCTUPDATE"));
                 Assert.Equal("ListProductUpdateDone|EIKON|4.0.50000", _received);
                 Assert.Equal("/CheckUpdate", _server.Requests[0].Path);
@@ -122,7 +121,6 @@ namespace EikonDM.Tests.Updates11
                 File.WriteAllText(Path.Combine(bin, "TRD_location.xml"), "<Root><Location>" + Path.Combine(bin, "Eikon.xml") + "</Location></Root>");
                 File.WriteAllText(Path.Combine(tree.InstallRoot, "Eikon.exe.xml"), "<Eikon><BinFolder>" + bin + "</BinFolder></Eikon>");
                 ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-                tree.LinkEikonDMRoots();
 
                 Assert.Equal(0, CommandExecutor.Instance.ExecuteCommandString("INSTALL_LOCALIZATION_ADDON", QUADARIO.EikonDM.EikonDM.Instance));
 
