@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.IO.Pipes;
+using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Text;
 
 namespace QUADARIO.EikonDM.Communication
@@ -46,7 +48,15 @@ namespace QUADARIO.EikonDM.Communication
         {
             try
             {
-                using (var server = new NamedPipeServerStream(GetPipeName(pipePath), PipeDirection.InOut, 1))
+                // The update service (LocalSystem) reads requests of processes without admin rights
+                // (not Windows: pipes take no security).
+                PipeSecurity security = null;
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    security = new PipeSecurity();
+                    security.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null), PipeAccessRights.ReadWrite, AccessControlType.Allow));
+                }
+                using (var server = new NamedPipeServerStream(GetPipeName(pipePath), PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.None, 0, 0, security))
                 {
                     server.WaitForConnection();
                     message = Read(server);
