@@ -255,6 +255,7 @@ namespace QUADARIO.EikonDM
 
 
             ObjectProvider.RegisterImplType<QUADARIO.EikonDM.SystemTest.ISystemTest>(typeof(QUADARIO.EikonDM.SystemTest.SystemTestWrapper), false);
+            ObjectProvider.RegisterImplType<QUADARIO.EikonDM.SystemTest.ISystemTester>(typeof(QUADARIO.EikonDM.SystemTest.SystemTestWrapper), false);
 
             ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Tools.IO.IDiffTool>(typeof(QUADARIO.EikonDM.Tools.IO.DiffTool), true);
             ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Tools.IO.IDirectory>(typeof(QUADARIO.EikonDM.Tools.IO.DirectoryWrapper), true);

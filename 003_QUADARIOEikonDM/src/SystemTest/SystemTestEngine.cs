@@ -2,7 +2,7 @@ namespace QUADARIO.EikonDM.SystemTest
 {
     using System;
 
-    internal class SystemTestEngine : ISystemTestEngine
+    internal class SystemTestEngine : ISystemTestEngine, IDisposable
     {
         private readonly QUADARIO.SystemTest.Engine _testEngine = new QUADARIO.SystemTest.Engine();
 
@@ -55,5 +55,13 @@ namespace QUADARIO.EikonDM.SystemTest
         public event EventHandler<QUADARIO.SystemTest.TestCompleteEventArgs> TestCompleteEvent;
 
         public event EventHandler<QUADARIO.SystemTest.TestProgressEventArgs> TestProgressEvent;
+
+        /// <summary>
+        /// Ends the engine, with the thread a non-silent run keeps after Done.
+        /// </summary>
+        public void Dispose()
+        {
+            _testEngine.Dispose();
+        }
     }
 }

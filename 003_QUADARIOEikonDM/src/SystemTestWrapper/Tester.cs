@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -53,6 +54,9 @@ namespace QUADARIO.EikonDM.Communication
             {
                 Engine.TestProgressEvent -= OnTestProgress;
                 Engine.TestCompleteEvent -= OnTestComplete;
+                // A non-silent run keeps the engine's thread after Done: the check ends it.
+                ((IDisposable)Engine).Dispose();
+                Engine = null;
             }
 
             var result = new PrerequisitesResult(_completeArgs.ResultSortByStatus, _completeArgs.ResultSortByGroup);

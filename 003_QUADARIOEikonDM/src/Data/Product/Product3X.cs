@@ -1,12 +1,11 @@
-using System;
 using QUADARIO.EikonDM.Data.Component.Eikon3X;
 using QUADARIO.EikonDM.Data.Xml;
 
 namespace QUADARIO.EikonDM.Data.Product
 {
     /// <summary>
-    /// Eikon 3.x product: only its information is read (to detect, back up and clean it up);
-    /// this deployment manager does not install or uninstall it.
+    /// Eikon 3.x product: its information is read (to detect, back up and clean it up); install
+    /// and uninstall go through its core component.
     /// </summary>
     public class Product3X : Product
     {
@@ -22,14 +21,25 @@ namespace QUADARIO.EikonDM.Data.Product
             IsInstalled = EikonXml != null;
         }
 
+        /// <summary>
+        /// As Product4X: -1 when the core install fails, else 0.
+        /// </summary>
         public override int Install()
         {
-            throw new NotSupportedException();
+            if (!CoreComponent.Install())
+            {
+                return -1; //-1 : core install fails
+            }
+            return 0;
         }
 
+        /// <summary>
+        /// As Product4X, the core uninstall runs and its result is ignored.
+        /// </summary>
         public override int UnInstall()
         {
-            throw new NotSupportedException();
+            CoreComponent.Uninstall();
+            return 0;
         }
     }
 }
