@@ -8,7 +8,6 @@ using EikonDM.Tests.Controllers;
 using Microsoft.Win32;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Controller;
-using QUADARIO.EikonDM.Controller.PackageInstaller;
 using QUADARIO.EikonDM.Factory;
 using Xunit;
 
@@ -20,15 +19,14 @@ namespace EikonDM.Tests.Upgrade10
 
         /// <summary>
         /// The start the program makes (registrations, command line, product state), then what
-        /// InstallCommandEx.Execute does.
+        /// InstallCommandEx.Execute as the UI manager runs it.
         /// </summary>
         private static int ExecuteInstall(params string[] args)
         {
             QUADARIO.EikonDM.NewEikonDmCode.Initialize();
             Parameters.Instance.Build(args);
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-            InstallTests.PrepareInstall();
-            return PackageInstallerManager.GetInstaller().Run();
+            return InstallTests.ExecuteInstall();
         }
 
         private static void Run(string file, string args, string folder)
