@@ -245,7 +245,7 @@ namespace QUADARIO.EikonDM.Command
                                 }
                                 else
                                 {
-                                    theUIObject.SetData(Constant.UIAction.CLOSE, "");
+                                    theUIObject.SetData(Constant.UIAction.CLOSE);
                                     // REBOOT_NEEDED is returned as the exit code of this launcher
                                     // instance after a successful relaunch; the relaunched process
                                     // performs the actual rollback.
@@ -266,7 +266,7 @@ namespace QUADARIO.EikonDM.Command
 
 
                             theUIObject.SetProgressText(theEikonDM.GetMessage("CHECKINGPROCESS_MSG"));
-                            theUIObject.SetData(Constant.UIAction.SHOW_PROGRESSBAR, "");
+                            theUIObject.SetData(Constant.UIAction.SHOW_PROGRESSBAR);
 
                             // A per-machine rollback by a non-admin stops here, before any process
                             // is killed or anything is uninstalled.
@@ -319,7 +319,7 @@ namespace QUADARIO.EikonDM.Command
                     // CanInstall runs before anything else in the 4.x path, and any result other
                     // than ALL_OK aborts the rollback with its message.
                     result = theEikonDM.CanInstall(ref canInstallMessage);
-                    theUIObject.SetData(Constant.UIAction.HIDE_PROGRESSBAR, "");
+                    theUIObject.SetData(Constant.UIAction.HIDE_PROGRESSBAR);
 
                     if (result != (int)Constant.ErrorCode.ALL_OK)
                     {
@@ -360,14 +360,14 @@ namespace QUADARIO.EikonDM.Command
                                 if (!String.IsNullOrEmpty(reRunResult))
                                 {
                                     theUIObject.SetProgressText(reRunResult);
-                                    theUIObject.SetData(Constant.UIAction.HIDE_DETAILS, "");
+                                    theUIObject.SetData(Constant.UIAction.HIDE_DETAILS);
                                     theUIObject.FinishExecution(currentStep, totalSteps, (int)Constant.ErrorCode.ERROR_WHILE_RERUN);
                                     logger.Error("Failed to run the rerun mode.");
                                     return (int)Constant.ErrorCode.ERROR_IN_COMMAND_LINE;
                                 }
                                 else
                                 {
-                                    theUIObject.SetData(Constant.UIAction.CLOSE, "");
+                                    theUIObject.SetData(Constant.UIAction.CLOSE);
                                     return (int)Constant.ErrorCode.REBOOT_NEEDED;
                                 }
                             }
@@ -376,7 +376,7 @@ namespace QUADARIO.EikonDM.Command
 
                     currentStep++;
                     theUIObject.StartProcessing(currentStep, totalSteps, theEikonDM.GetMessage("CheckingBackupStep_MSG"));
-                    theUIObject.SetData(Constant.UIAction.SHOW_PROGRESSBAR, "");
+                    theUIObject.SetData(Constant.UIAction.SHOW_PROGRESSBAR);
 
                     // Without a selectable backup version the install steps are skipped, and the
                     // command finishes with CANT_ROLLBACK_WITH_NO_BACKUP.
@@ -619,7 +619,7 @@ namespace QUADARIO.EikonDM.Command
                 if (imResult == (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_NO_BACKUP)
                 {
                     theUIObject.SetProgressText(theEikonDM.GetMessage("NoBackup_MSG"));
-                    theUIObject.SetData(Constant.UIAction.HIDE_DETAILS, "");
+                    theUIObject.SetData(Constant.UIAction.HIDE_DETAILS);
                     // The UI receives ERROR_WHILE_RERUN here, while the method returns
                     // CANT_ROLLBACK_WITH_NO_BACKUP.
                     theUIObject.FinishExecution(currentStep, totalSteps, (int)Constant.ErrorCode.ERROR_WHILE_RERUN);
@@ -738,7 +738,7 @@ namespace QUADARIO.EikonDM.Command
                         && !dict.ContainsKey(addon))
                     {
                         theUIObject.SetProgressText(theEikonDM.GetMessage("NoBackup_MSG"));
-                        theUIObject.SetData(Constant.UIAction.HIDE_DETAILS, "");
+                        theUIObject.SetData(Constant.UIAction.HIDE_DETAILS);
                         theUIObject.FinishExecution(currentStep, totalSteps, (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_NO_BACKUP);
                         logger.Trace("Cannot find msi backup for add-on [{0}]", addon);
                         return (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_NO_BACKUP;
@@ -748,7 +748,7 @@ namespace QUADARIO.EikonDM.Command
                 if (!dict.ContainsKey(downgradeVersion))
                 {
                     theUIObject.SetProgressText(theEikonDM.GetMessage("NoBackup_MSG"));
-                    theUIObject.SetData(Constant.UIAction.HIDE_DETAILS, "");
+                    theUIObject.SetData(Constant.UIAction.HIDE_DETAILS);
                     theUIObject.FinishExecution(currentStep, totalSteps, (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_NO_BACKUP);
                     logger.Trace("Cannot find msi backup for [{0}]", downgradeVersion);
                     return (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_NO_BACKUP;
@@ -998,7 +998,7 @@ namespace QUADARIO.EikonDM.Command
 
             if (shouldContinue)
             {
-                theUIObject.SetData(Constant.UIAction.HIDE_PROCESS_RUNNING, "");  // Hide controls which can inform user that there are any running process
+                theUIObject.SetData(Constant.UIAction.HIDE_PROCESS_RUNNING);  // Hide controls which can inform user that there are any running process
             }
             else
             {

@@ -30,25 +30,25 @@ namespace QUADARIO.EikonDM.Configuration
                 var sp = ObjectProvider.GetInstance<ISettingProvider>();
 
                 var dbuHostname = parameters.GetValue("DBU_HOSTNAME");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_HOST_NAME, dbuHostname);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_HOST_NAME, dbuHostname);
 
                 var dbuFailover = parameters.GetValue("DBU_FAILOVER");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_HOST_NAME_2, dbuFailover);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_HOST_NAME_2, dbuFailover);
                 
                 var dbuPort = parameters.GetValue("DBU_PORT");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_SERVICE_NAME, dbuPort);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_SERVICE_NAME, dbuPort);
 
                 var dbuClientId = parameters.GetValue("DBU_CLIENTID");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_CLIENT_ID, dbuClientId);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_RNET_CLIENT_ID, dbuClientId);
 
                 var dbuNumSources = parameters.GetValue("DBU_NUMSOURCES");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_MERGE_INFO_NUM_SOURCES, dbuNumSources);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_MERGE_INFO_NUM_SOURCES, dbuNumSources);
 
                 var dbuSourceIdStart = parameters.GetValue("DBU_SOURCEIDSTART");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_MERGE_INFO_SOURCE_ID_START, dbuSourceIdStart);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_DBU_CONNECTIONS_DBU_MERGE_INFO_SOURCE_ID_START, dbuSourceIdStart);
                 
                 var idnFeedName = parameters.GetValue("IDN_FEEDNAME");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.TIMESERIES_TSI_TSI_FEEDS_IDN_SOURCE_NAME, idnFeedName);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.TIMESERIES_TSI_TSI_FEEDS_IDN_SOURCE_NAME, idnFeedName);
 
                 return (int)RETVAL.OK;
             }
@@ -74,14 +74,14 @@ namespace QUADARIO.EikonDM.Configuration
                 var proxy_user = parameters.GetValue("RUS_ProxyUserName", "");
                 var proxy_serv = parameters.GetValue("RUS_ProxyServer", "");
 
-                sp.SetValue(Constants.SettingSourceName.Machine, Constants.SettingName.RDMC_RDMCSCHEDULER_UPDATE_PROXYPASSWORD  , proxy_pw);
-                sp.SetValue(Constants.SettingSourceName.Machine, Constants.SettingName.RDMC_RDMCSCHEDULER_UPDATE_PROXYUSERNAME  , proxy_user);
-                sp.SetValue(Constants.SettingSourceName.Machine, Constants.SettingName.RDMC_RDMCSCHEDULER_UPDATE_PROXYSERVER    , proxy_serv);
+                sp.SetValue(Constants.Store.Machine, Constants.SettingName.RDMC_RDMCSCHEDULER_UPDATE_PROXYPASSWORD  , proxy_pw);
+                sp.SetValue(Constants.Store.Machine, Constants.SettingName.RDMC_RDMCSCHEDULER_UPDATE_PROXYUSERNAME  , proxy_user);
+                sp.SetValue(Constants.Store.Machine, Constants.SettingName.RDMC_RDMCSCHEDULER_UPDATE_PROXYSERVER    , proxy_serv);
 
                 // Written at machine level even when empty, which clears any earlier sign-on
                 // address.
                 var clientSsoUrl = parameters.GetValue("CLIENTSSO_URL", ""); // might be empty for some products.
-                sp.SetValue(Constants.SettingSourceName.Machine, Constants.SettingName.EIKON_SSO_CLIENT_URL, clientSsoUrl);
+                sp.SetValue(Constants.Store.Machine, Constants.SettingName.EIKON_SSO_CLIENT_URL, clientSsoUrl);
 
                 return (int)RETVAL.OK;
             }
@@ -371,13 +371,13 @@ namespace QUADARIO.EikonDM.Configuration
                 }
 
                 var sp = ObjectProvider.GetInstance<ISettingProvider>();
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, KOBRA_ALIASES,
+                sp.SetValue(Constants.Store.LocalOverride, KOBRA_ALIASES,
                     "<ALIASES>" + Environment.NewLine + sBuffRS + "</ALIASES>");
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, POWERLINK_ALIASES,
+                sp.SetValue(Constants.Store.LocalOverride, POWERLINK_ALIASES,
                     "<ALIASES>" + Environment.NewLine + sBuffAlias + "</ALIASES>");
 
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.KOBRA_KERNEL_ENVIRONMENTS_EFFIXEXTKEY, a_res);
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_SERVICES_IDNFEEDNAME, a_idn_feedName_s);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.KOBRA_KERNEL_ENVIRONMENTS_EFFIXEXTKEY, a_res);
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_SERVICES_IDNFEEDNAME, a_idn_feedName_s);
 
                 return (int)RETVAL.OK;
             }
@@ -455,10 +455,10 @@ namespace QUADARIO.EikonDM.Configuration
                 var settingsMgr = ObjectProvider.GetInstance<ISettingProvider>();
 
                 //Writes PermissionMode regardless of ExpertInstaller's success
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_DACS_MODE_TO_RETRIEVE_PERMISSION,
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_DACS_MODE_TO_RETRIEVE_PERMISSION,
                     permissionModeValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_DACS_PERMISSIONSERVICE,    // may no longer be necessary with ExSettingsChecker
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_DACS_PERMISSIONSERVICE,    // may no longer be necessary with ExSettingsChecker
                     paramsMgr.GetValue("DACS_PERMISSIONSERVICE_SERVICESLIST"));
 
                 // Only the two permission-service modes carry a port. The daemon mode gets an
@@ -466,19 +466,19 @@ namespace QUADARIO.EikonDM.Configuration
                 // untouched.
                 var portValue = permissionModeValue switch
                 {
-                    (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaPermissionProxy => paramsMgr.GetValue(Constants.ParamName.DACS_PERMISSIONPROXY_PORT),
-                    (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaNetwork        => paramsMgr.GetValue(Constants.ParamName.DACS_PERMISSIONSERVICE_PORT),
+                    (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaPermissionProxy => paramsMgr.GetValue(Constants.Parameter.DACS_PERMISSIONPROXY_PORT),
+                    (int)Enums.DacsPermissionMode.UseDacsPermissionServiceViaNetwork        => paramsMgr.GetValue(Constants.Parameter.DACS_PERMISSIONSERVICE_PORT),
                     _ => string.Empty,
                 };
 
                 if (!string.IsNullOrWhiteSpace(portValue))
-                    settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_DACS_PERMISSION_SERVICE_OR_PROXY_PORT, portValue);
+                    settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_DACS_PERMISSION_SERVICE_OR_PROXY_PORT, portValue);
 
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_AUTHENTICATION_STANDARD_USERNAME,
-                    paramsMgr.GetValue(Constants.ParamName.DACS_USERNAME));
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_AUTHENTICATION_STANDARD_USERNAME,
+                    paramsMgr.GetValue(Constants.Parameter.DACS_USERNAME));
 
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_AUTHENTICATION_STANDARD_POSITION,
-                    paramsMgr.GetValue(Constants.ParamName.DACS_POSITION));
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_AUTHENTICATION_STANDARD_POSITION,
+                    paramsMgr.GetValue(Constants.Parameter.DACS_POSITION));
 
                 int retVal;
                 // dacs.env is only updated when dacs_snkd.exe is present in the product's bin
@@ -499,17 +499,17 @@ namespace QUADARIO.EikonDM.Configuration
                     retVal = (int)RETVAL.OK;
                 }
 
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACSENVFILE,
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACSENVFILE,
                     "%RDE_INSTALL_PATH_CONFIG%" + Path.DirectorySeparatorChar + "dacs.env");    // final use unknown
 
-                var autoSnkdValue = paramsMgr.GetValue(Constants.ParamName.DACS_AUTO_SNKD);
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACS_AUTO_SNKD, autoSnkdValue);   // final use unknown
+                var autoSnkdValue = paramsMgr.GetValue(Constants.Parameter.DACS_AUTO_SNKD);
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACS_AUTO_SNKD, autoSnkdValue);   // final use unknown
 
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACS_AUTO_TIMEOUT,
-                    paramsMgr.GetValue(Constants.ParamName.DACS_AUTO_TIMEOUT));
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACS_AUTO_TIMEOUT,
+                    paramsMgr.GetValue(Constants.Parameter.DACS_AUTO_TIMEOUT));
 
-                settingsMgr.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACS_FORCE_LOWERCASE,
-                    paramsMgr.GetValue(Constants.ParamName.DACS_FORCE_LOWERCASE).GetNotLocalizedBooleanValue("False", "True"));
+                settingsMgr.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_DACS_DACS_FORCE_LOWERCASE,
+                    paramsMgr.GetValue(Constants.Parameter.DACS_FORCE_LOWERCASE).GetNotLocalizedBooleanValue("False", "True"));
 
                 return retVal;
             }
@@ -533,7 +533,7 @@ namespace QUADARIO.EikonDM.Configuration
                 var siteIdValue = parameters.GetValue("DACS_SITEID");
                 dacsEnvParser.SetKey("DACS_SITE_ID", siteIdValue);
 
-                var serversValue = parameters.GetValue(Constants.ParamName.DACS_SERVERS);
+                var serversValue = parameters.GetValue(Constants.Parameter.DACS_SERVERS);
                 dacsEnvParser.SetKey("DACSSERVERS", serversValue);
 
                 // following logic was hand-ported, with adaptation, from return_method() of ProcessDACS()
@@ -652,12 +652,12 @@ namespace QUADARIO.EikonDM.Configuration
 
             var dacsGroup = 
                 new string[] {
-                    Constants.ParamName.DACS_SITEID, 
-                    Constants.ParamName.DACS_SERVERS, 
-                    Constants.ParamName.DACS_USERV, 
-                    Constants.ParamName.DACS_SERVICE, 
-                    Constants.ParamName.DACS_NETWORK, 
-                    Constants.ParamName.DACS_DAEMON
+                    Constants.Parameter.DACS_SITEID, 
+                    Constants.Parameter.DACS_SERVERS, 
+                    Constants.Parameter.DACS_USERV, 
+                    Constants.Parameter.DACS_SERVICE, 
+                    Constants.Parameter.DACS_NETWORK, 
+                    Constants.Parameter.DACS_DAEMON
                 };
 
             string varName;
@@ -689,9 +689,9 @@ namespace QUADARIO.EikonDM.Configuration
             }
 
             var uservGroup = new string[] { 
-                Constants.ParamName.DACS_AUTO_SNKD, 
-                Constants.ParamName.DACS_AUTO_TIMEOUT, 
-                Constants.ParamName.DACS_FORCE_LOWERCASE 
+                Constants.Parameter.DACS_AUTO_SNKD, 
+                Constants.Parameter.DACS_AUTO_TIMEOUT, 
+                Constants.Parameter.DACS_FORCE_LOWERCASE 
             }; 
                 
             // These three parameters feed the product settings and not dacs.env, so changes to
@@ -889,7 +889,7 @@ namespace QUADARIO.EikonDM.Configuration
                 session_omm_s_ = p2ps_lb_s.GetNotLocalizedBooleanValue("False", "True");
 
                 var sp = ObjectProvider.GetInstance<ISettingProvider>();
-                sp.SetValue(Constants.SettingSourceName.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_RFA_P2PSLOADBALANCINGACTIVATED,
+                sp.SetValue(Constants.Store.LocalOverride, Constants.SettingName.COMMON_PIXL_CUSTOMERMANAGED_DEFAULT_RFA_P2PSLOADBALANCINGACTIVATED,
                     session_omm_s_);
                 /*********************************************************/
 

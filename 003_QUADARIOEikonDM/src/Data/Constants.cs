@@ -5,7 +5,7 @@ namespace QUADARIO.EikonDM.Data
     /// <summary>
     /// This class contains EikonDM constants value
     /// </summary>
-    public static class Constants
+    public static partial class Constants
     {
         /// <summary>
         /// The is X64 view for product registration

@@ -45,7 +45,7 @@ namespace QUADARIO.EikonDM.UI
         /// <summary>
         /// Data is stored under a name for the UI to read later.
         /// </summary>
-        void SetData(String name, Object data);
+        void SetData(String name, Object data = null);
 		/// <summary>
 		/// Increase and Decrease progress level must be called in pairs to keep the nesting depth
 		/// balanced.
