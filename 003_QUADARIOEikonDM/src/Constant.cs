@@ -34,17 +34,6 @@ namespace QUADARIO.EikonDM
             REBOOT_NEEDED = 3010
         }
 
-        /// <summary>
-        /// Results of the uninstallation, as the uninstallation window reads them.
-        /// </summary>
-        public static class ConstProcessError
-        {
-            public const int EXIT_RERUN = 1;
-            public const int UNINSTALL_NOT_ADMIN = -501;
-            public const int UNINSTALL_ABORTED = -701;
-            public const int RUN_WITH_ERROR = -801;
-        }
-
         public static class Command
         {
             public const string Keep_backup = Data.Constants.ParamName._keepBackup;
@@ -91,6 +80,26 @@ namespace QUADARIO.EikonDM
         public static class UIPage
         {
             public const string PROCESS_CHECK = "PROCESS_CHECK";
+        }
+    }
+
+    internal partial class EikonDM
+    {
+        /// <summary>
+        /// Constants the uninstall command reads as EikonDM.Constant.
+        /// </summary>
+        internal static class Constant
+        {
+            /// <summary>
+            /// Results of the uninstallation, as the uninstallation window reads them.
+            /// </summary>
+            public static class ConstProcessError
+            {
+                public const int EXIT_RERUN = 1;
+                public const int UNINSTALL_NOT_ADMIN = -501;
+                public const int UNINSTALL_ABORTED = -701;
+                public const int RUN_WITH_ERROR = -801;
+            }
         }
     }
 }

@@ -206,10 +206,10 @@ namespace QUADARIO.EikonDM.Command
                                 {
                                     theUIObject.SetProgressText(theEikonDM.GetMessage("ERROR_WHILE_RERUN"), false);
                                     theUIObject.SetData(UIConstant.SHOW_DETAILS, "");
-                                    theUIObject.FinishExecution(this.currentStep, this.totalSteps, Constant.ConstProcessError.RUN_WITH_ERROR);
+                                    theUIObject.FinishExecution(this.currentStep, this.totalSteps, EikonDM.Constant.ConstProcessError.RUN_WITH_ERROR);
                                 }
                                 logger.Error("Failed to run the rerun mode.");
-                                return Constant.ConstProcessError.RUN_WITH_ERROR;
+                                return EikonDM.Constant.ConstProcessError.RUN_WITH_ERROR;
                             }
 
                             //Eventually log error
@@ -217,22 +217,22 @@ namespace QUADARIO.EikonDM.Command
                             {
                                 theUIObject.SetProgressText(strMsg, true);
                                 theUIObject.SetData(UIConstant.HIDE_DETAILS, "");
-                                theUIObject.FinishExecution(this.currentStep, this.totalSteps, Constant.ConstProcessError.UNINSTALL_NOT_ADMIN);
+                                theUIObject.FinishExecution(this.currentStep, this.totalSteps, EikonDM.Constant.ConstProcessError.UNINSTALL_NOT_ADMIN);
                             }
                             logger.Error("Failed to run the rerun mode.");
-                            return Constant.ConstProcessError.UNINSTALL_NOT_ADMIN;
+                            return EikonDM.Constant.ConstProcessError.UNINSTALL_NOT_ADMIN;
                         }
                     }
                     else
                     {
                         logger.Warning("User aborted the uninstallation");
-                        return Constant.ConstProcessError.UNINSTALL_ABORTED;
+                        return EikonDM.Constant.ConstProcessError.UNINSTALL_ABORTED;
                     }
 
                     theUIObject.SetData(UIConstant.CLOSE, "");
                     // The relaunched copy does the actual work. This instance closes its window
                     // and returns EXIT_RERUN, so the caller must not treat that code as a failure.
-                    return Constant.ConstProcessError.EXIT_RERUN;
+                    return EikonDM.Constant.ConstProcessError.EXIT_RERUN;
                 }
 
                 theUIObject.SetProgressText(theEikonDM.GetMessage("CHECKINGPROCESS_MSG"), true);

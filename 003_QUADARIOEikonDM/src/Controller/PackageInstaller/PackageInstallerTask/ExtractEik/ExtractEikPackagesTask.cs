@@ -15,6 +15,7 @@ using QUADARIO.EikonDM.Tools.System;
 using QUADARIO.EikonDM.UI;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ExtractEik {
+	using Task = global::System.Threading.Tasks.Task;
 	/// <summary>
 	/// Extracts every .eik package listed in the workflow file on a worker thread, validates each
 	/// one through ValidateInstallWorkflow and fills EikInfos and InstallWorkflowsInfos. Failures
@@ -88,7 +89,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 
 			// Runs on a worker thread while this thread drives the progress bar below. The shared
 			// results are read only after Task.WaitAll.
-			var taskResult = global::System.Threading.Tasks.Task.Factory.StartNew(() => {
+			var taskResult = Task.Factory.StartNew(() => {
 				foreach (InstallWorkflowTask task in runEikTaskList) {
 					if (task is RunTask runTask) {
 						// Each package gets its own random subfolder, so two packages with the
@@ -198,7 +199,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Extr
 				}
 				count += 1;
 			}
-			global::System.Threading.Tasks.Task.WaitAll(taskResult);
+			Task.WaitAll(taskResult);
 			uiObject.DecreaseProgressLevel();
 
 			// The order matters: an extraction failure wins over an add-on mismatch, and that wins
