@@ -32,6 +32,7 @@ namespace EikonDM.Tests.CommandJobs
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", xdgDataHome);
             NewEikonDmCode.Initialize();
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
             Console.SetOut(stdout);
             QUADARIO.EikonDM.EikonDM.Instance.IsHelpPage = false;
             QUADARIO.EikonDM.EikonDM.Instance.IsReturnCodePage = false;
