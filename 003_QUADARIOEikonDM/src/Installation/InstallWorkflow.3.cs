@@ -71,7 +71,7 @@ namespace QUADARIO.EikonDM.Installation
                     if (false == QUADARIO.EikonDM.Utilities.MSIUtilities.msiUninstallProduct(theEikonDM.PreEikon4Config.MSIProductCode, eikon3xMSILogFile, "CALLEDBYDM=1"))
                     {
                         this.logger.Error("Unable to uninstall " + theEikonDM.PreEikon4Config.Name + theEikonDM.PreEikon4Config.MSIProductVersion);
-                        theUIObject.Error(theEikonDM.GetMessage1("FAILEDTOUNINSTALLPRODUCT_MSG ", theEikonDM.PreEikon4Config.Name + theEikonDM.PreEikon4Config.MSIProductVersion));
+                        theUIObject.Error(theEikonDM.GetMessage1("FAILEDTOUNINSTALLPRODUCT_MSG", theEikonDM.PreEikon4Config.Name + theEikonDM.PreEikon4Config.MSIProductVersion));
                         return -2;
                     }
 
