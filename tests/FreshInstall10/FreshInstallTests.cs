@@ -55,6 +55,16 @@ namespace EikonDM.Tests.FreshInstall10
             ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
         }
 
+        /// <summary>The machine as it was: the data home, no 7z beside the exe, the product state re-read.</summary>
+        private static void CleanUp(string root, string sevenZip, string oldDataHome)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
+            File.Delete(sevenZip);
+            NewEikonDmCode.Initialize();
+            ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+            Directory.Delete(root, true);
+        }
+
         /// <summary>
         /// As root the program picks the per-machine installer without MSI. Its data root is
         /// CommonApplicationData (fixed at /usr/share under Mono, where the default log folder of
@@ -88,11 +98,7 @@ namespace EikonDM.Tests.FreshInstall10
             }
             finally
             {
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
-                File.Delete(sevenZip);
-                NewEikonDmCode.Initialize();
-                ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-                Directory.Delete(root, true);
+                CleanUp(root, sevenZip, oldDataHome);
             }
         }
 
@@ -135,11 +141,7 @@ namespace EikonDM.Tests.FreshInstall10
             }
             finally
             {
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldDataHome);
-                File.Delete(sevenZip);
-                NewEikonDmCode.Initialize();
-                ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
-                Directory.Delete(root, true);
+                CleanUp(root, sevenZip, oldDataHome);
             }
         }
     }

@@ -8,7 +8,6 @@ namespace QUADARIO.EikonDM.Update
         public static readonly string ARGUMENT = UpdateServiceEx.ARGUMENT;
         public static readonly string INSTALLARGUMENT = UpdateServiceEx.INSTALLARGUMENT;
         public static readonly string UNINSTALLARGUMENT = UpdateServiceEx.UNINSTALLARGUMENT;
-        public static readonly string MESSAGETOSERVICE = UpdateServiceEx.MESSAGETOSERVICE;
 
         public static UpdateServiceEx Instance
         {
