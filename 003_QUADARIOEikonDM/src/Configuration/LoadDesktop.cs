@@ -1023,7 +1023,7 @@ namespace QUADARIO.EikonDM.Configuration
                 //load Default settings from default resource.
                 try
                 {
-                    using (StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("TR.EikonDM.Configuration.ResourcesXML.Traces.Light.xml")))
+                    using (StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("QUADARIO.EikonDM.Configuration.ResourcesXML.Traces.Light.xml")))
                     {
                         confDoc.LoadXml(sr.ReadToEnd());
                     }
@@ -1092,7 +1092,7 @@ namespace QUADARIO.EikonDM.Configuration
                 //load Default settings from default resource.
                 try
                 {
-                    using (StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("TR.EikonDM.Configuration.ResourcesXML.Traces.Light.xml")))
+                    using (StreamReader sr = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("QUADARIO.EikonDM.Configuration.ResourcesXML.Traces.Light.xml")))
                     {
                         confDoc.LoadXml(sr.ReadToEnd());
                     }
