@@ -159,5 +159,38 @@ namespace EikonDM.Tests.CommandJobs
             Assert.Equal(-2, Run("_execute=CONFIG", "_silentMode=1"));
             Assert.Equal(1, Run("_execute=SAVECONFIG", "_silentMode=1", "_configFileName=" + Path.GetTempPath() + "t11.ini"));
         }
+
+        [Fact]
+        public void ConfigAndSaveConfig_OnAnInstalledProduct_WriteTheTracesThePlatformFileAndTheIni()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
+            WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
+            string machine = Path.Combine(data, "4.0.1", "ConfigMachine"), ini = Path.Combine(root, "saved.ini");
+            // Eikon.xml names the machine config folder, as INSTALL writes it; EikonDM reads the product again.
+            File.WriteAllText(Path.Combine(data, "Eikon.xml"), File.ReadAllText(Path.Combine(data, "Eikon.xml")).Replace("</Product>", "<ConfigMachineFolder>" + machine + "</ConfigMachineFolder></Product>"));
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            bool keyMade = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex Calleria") == null;
+            try
+            {
+                Assert.Equal(0, Run("_execute=CONFIG", "_silentMode=1", "MANAGE_LOGS_LOCALLY=true", "KOBRA_TRACES_LEVEL=3", "_platformConfig=BETA"));
+                var doc = new System.Xml.XmlDocument();
+                doc.Load(Path.Combine(machine, "Traces.xml"));
+                Assert.Equal("3", doc.SelectSingleNode("/*/TraceSourcesList/DefaultFilter/Level").InnerText);
+                Assert.Contains("BETA", File.ReadAllText(Path.Combine(machine, "SSOConfig.xml")));
+
+                // SAVECONFIG saves what the product now holds: the values CONFIG was given (true as -1).
+                Assert.Equal(0, Run("_execute=SAVECONFIG", "_silentMode=1", "_configFileName=" + ini));
+                doc.Load(ini);
+                Assert.Equal("3", doc.SelectSingleNode("//param[@id='KOBRA_TRACES_LEVEL']/value").InnerText);
+                Assert.Equal("-1", doc.SelectSingleNode("//param[@id='MANAGE_LOGS_LOCALLY']/value").InnerText);
+            }
+            finally
+            {
+                if (keyMade)
+                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Minerex Calleria", false);
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
