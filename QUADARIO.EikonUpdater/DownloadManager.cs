@@ -210,6 +210,8 @@ namespace QUADARIO.EikonUpdater
             if (answer == null || answer.Packages.Count == 0)
             {
                 ReturnCode = answer == null ? _server.ReturnCode : 1;
+                // The package downloads' callers wait for an event; DownLoadAddon's signal themselves on false.
+                if (action != "Addon") DownloadStopped?.Invoke(this, EventArgs.Empty);
                 return false;
             }
             Add(answer.Packages, folder);

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using QUADARIO.EikonDM.Factory;
@@ -60,6 +62,21 @@ namespace EikonDM.Tests.Controllers
                 root.Load(tree.Data("EikonRoot.xml"));
                 Assert.Equal("4.0.1", root.SelectSingleNode("/Product/CurrentVersion").InnerText);
                 Assert.Single(Directory.GetDirectories(tree.InstallRoot));
+            }
+        }
+
+        [Fact]
+        public void Install_FromTheWebWithoutTheUpdateServerSetting_EndsInItsErrorCode()
+        {
+            using (var tree = new ProductTree("X", "4.0.1", "", "_execute=INSTALL", "_silentMode=1", "_forceInstall=1", "_product=EIKON64"))
+            {
+                // No DirectWorkflow.xml there: the package is asked of the UpdateServerURL setting, which the test host has not.
+                Parameters.Instance.SetValue("_webStartPath", tree.Root, "n/a");
+                Parameters.Instance.SetValue("USERCONFIGFOLDER", Path.Combine(tree.Root, "config"), Variable.FROMCOMMANDLINE);
+
+                var install = Task.Run(() => ExecuteInstall());
+                Assert.True(install.Wait(TimeSpan.FromSeconds(60)));
+                Assert.Equal(-2, install.Result);
             }
         }
     }
