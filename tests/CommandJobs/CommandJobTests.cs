@@ -74,6 +74,7 @@ namespace EikonDM.Tests.CommandJobs
 
             var task = EikonDMTaskAnalyzer.GetTask("EikonDM.exe _execute=HELP _silentMode=1");
             Assert.Equal(0, task.Run());
+            Assert.True(reader.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, reader.Result);
             Assert.Equal("ReturnCode : 0", received);
         }

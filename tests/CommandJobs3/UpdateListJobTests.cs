@@ -44,6 +44,7 @@ namespace EikonDM.Tests.CommandJobs3
             Thread.Sleep(500);
             Parameters.Instance.Build(new[] { "_execute=" + execute, "_silentMode=1", "_pipename=" + _pipe, "_registerInformation=" + registerInformation });
             int result = CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance);
+            Assert.True(reader.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, reader.Result);
             return result;
         }

@@ -51,6 +51,7 @@ namespace EikonDM.Tests.Updates11
             var reader = Task.Run(() => Pipe.ReadData(@"\\.\pipe\" + _pipe, ref _received));
             Thread.Sleep(500);
             int result = CommandExecutor.Instance.ExecuteCommandString(execute, QUADARIO.EikonDM.EikonDM.Instance);
+            Assert.True(reader.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, reader.Result);
             return result;
         }
