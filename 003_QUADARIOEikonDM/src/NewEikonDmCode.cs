@@ -308,7 +308,7 @@ namespace QUADARIO.EikonDM
 
             ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Tools.IEikon>(typeof(QUADARIO.EikonDM.Tools.EikonWrapper), true);
             ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Tools.IEikExtractor>(typeof(QUADARIO.EikonDM.Tools.EikExtractor), true);
-            ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Update.IUpdateService>(typeof(QUADARIO.EikonDM.Update.UpdateService), true);
+            ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Update.IUpdateService>(typeof(QUADARIO.EikonDM.Update.UpdateServiceEx), true);
             ObjectProvider.RegisterImplType<QUADARIO.EikonDM.Updater.IEikonUpdater>(typeof(QUADARIO.EikonDM.Updater.EikonUpdaterWrapper), true);
 
             ObjectProvider.RegisterFactoryFunc<IEnvVariablesUtilities>((args) =>
