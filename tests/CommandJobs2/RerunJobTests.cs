@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Xml;
 using EikonDM.Tests.Controllers;
+using EikonDM.Tests.Part004;
 using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using Xunit;
@@ -10,24 +11,31 @@ using Xunit;
 namespace EikonDM.Tests.CommandJobs2
 {
     /// <summary>
-    /// A job started without _rerun=1, run as from 001's build output: in a domain based there that
-    /// runs no exe, the running program is that folder's QUADARIO.EikonDM.dll.
+    /// A job started without _rerun=1, run as from a copy of 001's build output (its exe folder and
+    /// Config): in a domain whose entry assembly is saved in the copied exe folder, that folder is
+    /// the running program's.
     /// </summary>
     public class RerunJobTests
     {
         [Fact]
         public void UninstallAddon_WithoutRerun_CopiesTheShippedListToTempAndStartsTheCopy()
         {
-            string testAssembly = new Uri(typeof(RerunJobTests).Assembly.CodeBase).LocalPath, testFolder = Path.GetDirectoryName(testAssembly);
-            string exeFolder = Path.GetFullPath(Path.Combine(testFolder, "..", "..", "..", "001_QUADARIO", "bin", Path.GetFileName(testFolder)));
+            string testFolder = Path.GetDirectoryName(new Uri(typeof(RerunJobTests).Assembly.CodeBase).LocalPath);
+            string built = Path.GetFullPath(Path.Combine(testFolder, "..", "..", "..", "001_QUADARIO", "bin"));
             string temp = Path.Combine(Path.GetTempPath(), "rerun-" + Path.GetRandomFileName());
+            string program = Path.Combine(temp, "program"), exeFolder = Path.Combine(program, Path.GetFileName(testFolder));
             string oldTemp = Environment.GetEnvironmentVariable("TEMP");
-            Directory.CreateDirectory(temp);
-            var domain = AppDomain.CreateDomain("Rerun", null, new AppDomainSetup { ApplicationBase = exeFolder });
+            foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+            {
+                string target = program + file.Substring(built.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            var domain = ExeDomain.New(exeFolder, "RerunHost");
             try
             {
                 Environment.SetEnvironmentVariable("TEMP", temp);
-                var runner = (Runner)domain.CreateInstanceFromAndUnwrap(testAssembly, typeof(Runner).FullName);
+                var runner = (Runner)domain.CreateInstanceAndUnwrap(typeof(Runner).Assembly.FullName, typeof(Runner).FullName);
                 Assert.Equal(1, runner.Run());
 
                 string copy = Directory.GetDirectories(temp, "EikonDM_*")[0];
@@ -54,8 +62,11 @@ namespace EikonDM.Tests.CommandJobs2
                 using (new ProductTree("X", "4.0.40000", "", "_execute=UNINSTALLADDON", "_silentMode=1", "_stringId=X"))
                 {
                     int result = CommandExecutor.Instance.ExecuteCommandString(Parameters.Instance.GetValue("_execute"), QUADARIO.EikonDM.EikonDM.Instance);
-                    try { Process.GetProcessById(int.Parse(Parameters.Instance.GetValue("_rerunPID"))).WaitForExit(30000); }
-                    catch (ArgumentException) { }
+                    if (int.TryParse(Parameters.Instance.GetValue("_rerunPID"), out int pid))
+                    {
+                        try { Process.GetProcessById(pid).WaitForExit(30000); }
+                        catch (ArgumentException) { }
+                    }
                     return result;
                 }
             }

@@ -20,8 +20,9 @@ namespace EikonDM.Tests.Core003
                 "<Assemblies><Assembly><Name>Lib.A</Name><Filename>Lib.A.dll</Filename>" +
                 "<DefaultPath>libs</DefaultPath><CachePath></CachePath></Assembly></Assemblies>");
 
+            // saved as the program keeps it, in a version folder: the cache cleanup after saving looks at its parent
+            string saved = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "4.0")).FullName, "saved.xml");
             // The resolver takes its folder from the entry assembly: it runs where there is one.
-            string saved = Path.Combine(folder, "saved.xml");
             Assert.Equal(0, ExeDomain.Create<ResolverRun>().Save(config, Path.Combine(folder, "Group.B.dll"), saved));
 
             var doc = new XmlDocument();

@@ -22,18 +22,29 @@ namespace EikonDM.Tests.Part004
                 {
                     string folder = Path.Combine(Path.GetTempPath(), "p004-host-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(folder);
-                    var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("SystemTestHost"), AssemblyBuilderAccess.Save, folder);
-                    var type = assembly.DefineDynamicModule("SystemTestHost", "SystemTestHost.exe").DefineType("Program", TypeAttributes.Public);
-                    var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-                    main.GetILGenerator().Emit(OpCodes.Ret);
-                    type.CreateType();
-                    assembly.SetEntryPoint(main);
-                    assembly.Save("SystemTestHost.exe");
-                    _domain = AppDomain.CreateDomain("SystemTestHost", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(new Uri(typeof(ExeDomain).Assembly.CodeBase).LocalPath) });
-                    _domain.ExecuteAssembly(Path.Combine(folder, "SystemTestHost.exe"));
+                    _domain = New(folder, "SystemTestHost");
                 }
                 return (T)_domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
             }
+        }
+
+        /// <summary>
+        /// A new domain based in the test folder (Mono shares an assembly loaded by name between
+        /// domains, so every domain takes the program from there) whose entry assembly is an empty
+        /// program saved in the folder given, under a name of its own.
+        /// </summary>
+        public static AppDomain New(string folder, string name)
+        {
+            var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Save, folder);
+            var type = assembly.DefineDynamicModule(name, name + ".exe").DefineType("Program", TypeAttributes.Public);
+            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+            main.GetILGenerator().Emit(OpCodes.Ret);
+            type.CreateType();
+            assembly.SetEntryPoint(main);
+            assembly.Save(name + ".exe");
+            var domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(new Uri(typeof(ExeDomain).Assembly.CodeBase).LocalPath) });
+            domain.ExecuteAssembly(Path.Combine(folder, name + ".exe"));
+            return domain;
         }
     }
 }
