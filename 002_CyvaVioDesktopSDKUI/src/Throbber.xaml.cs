@@ -20,12 +20,12 @@ namespace CyvaVio.Desktop.SDK.UI
         /// <summary>
         /// The stroke brush for the animation.
         /// </summary>
-        public static readonly DependencyProperty AnimationStrokeProperty = DependencyProperty.Register("AnimationStroke", typeof(SolidColorBrush), typeof(Throbber), new UIPropertyMetadata(new BrushConverter().ConvertFrom("#E2E2E2"), null));
+        public static readonly DependencyProperty AnimationStrokeProperty = DependencyProperty.Register("AnimationStroke", typeof(Brush), typeof(Throbber), new UIPropertyMetadata(new BrushConverter().ConvertFrom("#E2E2E2"), null));
 
         /// <summary>
         /// The default background brush used for the animation.
         /// </summary>
-        public static readonly DependencyProperty AnimationBackgroundProperty = DependencyProperty.Register("AnimationBackground", typeof(SolidColorBrush), typeof(Throbber), new UIPropertyMetadata(new BrushConverter().ConvertFrom("#E2E2E2")));
+        public static readonly DependencyProperty AnimationBackgroundProperty = DependencyProperty.Register("AnimationBackground", typeof(Brush), typeof(Throbber), new UIPropertyMetadata(new BrushConverter().ConvertFrom("#E2E2E2")));
 
         /// <summary>
         /// The size of the animation.
@@ -67,8 +67,8 @@ namespace CyvaVio.Desktop.SDK.UI
             {
                 return (Brush)GetValue(AnimationBackgroundProperty);
             }
-            // The property is registered as SolidColorBrush, so assigning any other Brush type
-            // fails despite this signature. The same applies to AnimationStroke.
+            // The property is registered as Brush, so any Brush type matching this signature
+            // may be assigned. The same applies to AnimationStroke.
             set { SetValue(AnimationBackgroundProperty, value); }
         }
 
