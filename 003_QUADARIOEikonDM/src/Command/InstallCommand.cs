@@ -298,7 +298,7 @@ namespace QUADARIO.EikonDM.Command
 
                         // Default value for _useMSI is 1 which indicates using MSI
                         // If users pass _useMSi as 0, it means Eikon is going to be installed directly to AppData
-                        bool isPerUserInstall = (p.GetValue("_useMSI") == "1");
+                        bool isPerUserInstall = (p.GetValue("_useMSI") == "0");
 
                         //Per-user scenario user has no privileges - block
                         if (theEikonDM.PerMachine)
@@ -612,7 +612,7 @@ namespace QUADARIO.EikonDM.Command
                                 IDirectory directory = ObjectProvider.GetInstance<IDirectory>();
                                 string minerexFolder = directory.GetParent(theEikonDM.InstallFolder).FullName;
 
-                                systemTool.SetDirectoryForAccount(minerexFolder, "authenticateduser", SearchOption.TopDirectoryOnly, FileSystemRights.FullControl);
+                                systemTool.SetDirectoryForAccount(minerexFolder, "authenticateduser", SearchOption.TopDirectoryOnly, FileSystemRights.ReadAndExecute);
 
                                 String updateServiceAccount = ObjectProvider.GetInstance<IParameters>().GetValue("_updateServiceAccount");
                                 if (!String.IsNullOrEmpty(updateServiceAccount))
