@@ -336,6 +336,14 @@ namespace QUADARIO.EikonDM.Command
                                                 theUIObject.FinishExecution(currentStep, totalSteps, currentError);
 
                                             }
+                                            else
+                                            {
+                                                currentError = ErrorCode.Error;
+                                                logger.Error("No *.eik file found in {0}.", theEikonDM.ToInstallFolder);
+                                                // Remove download folder.
+                                                fileUtilities.RemoveFolder(theEikonDM.ToInstallFolder, true);
+                                                theUIObject.FinishExecution(currentStep, totalSteps, currentError);
+                                            }
                                         }
                                         else
                                         {
