@@ -221,7 +221,7 @@ namespace QUADARIO.EikonDM.Command
                                 {
                                     if (p != null)
                                     {
-                                        string argument = (p.GetMainModuleFileName()).ToLower();
+                                        string argument = (p.GetMainModuleFileName() ?? string.Empty).ToLower();
                                         if (!string.IsNullOrEmpty(argument))
                                         {
                                             if (argument.Contains("eikon.exe") ||
