@@ -231,7 +231,10 @@ namespace QUADARIO.EikonDM.Command
                 Communication.Pipe.SendData(string.Format(@"\\.\pipe\{0}", PipeName), outputpath + "\0", ref result);
 
             }
-            _currentError = AutomatedInstallManager.SUCC;
+            if (response.ResponseText != "NotEnoughPrivilege")
+            {
+                _currentError = AutomatedInstallManager.SUCC;
+            }
         }
     }
 }
