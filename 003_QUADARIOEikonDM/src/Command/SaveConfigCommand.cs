@@ -59,7 +59,7 @@ namespace QUADARIO.EikonDM.Command
         /// <returns>Example</returns>
         public string GetExample()
         {
-            return "_execute=SAVECONFIG _configFilePath=\"[path_to_config_file]\"";
+            return "_execute=SAVECONFIG _configFileName=\"[path_to_config_file]\"";
         }
 
         /// <summary>
@@ -112,8 +112,8 @@ namespace QUADARIO.EikonDM.Command
                     return (int)ErrorCode.GeneralError;
                 }
 
-                // The value is read under the key "_configFileName", although the usage text and
-                // the error message name "_configFilePath". It is expanded in place, so an empty
+                // The value is read under the key "_configFileName", as named by the usage text and
+                // the error message. It is expanded in place, so an empty
                 // result means the parameter is missing.
                 string configFile = Parameters.Instance.GetValue("_configFileName", string.Empty);
                 parameters.Expand(ref configFile);
@@ -189,7 +189,7 @@ namespace QUADARIO.EikonDM.Command
                 else
                 {
                     result = (int)ErrorCode.GeneralError;
-                    logger.Error("Required parameter is missing: _configFilePath");
+                    logger.Error("Required parameter is missing: _configFileName");
                 }
                 return result;
             }
