@@ -441,7 +441,7 @@ namespace QUADARIO.EikonDM.Command
                         string fileName = Path.GetFileName(installationSearchResult[i]);
                         string unzipTempAddOnForUninstalling = Path.Combine(this.theEikonDM.TempPath, fileName);
                         // The xml is copied to the temp folder first because the cache folder, the
-                        // original location, is deleted at the end of each pass. The copy is then
+                        // original location, is deleted at the end of the last pass. The copy is then
                         // used for the history entry.
                         File.Copy(installationSearchResult[i], unzipTempAddOnForUninstalling, true);
 
@@ -708,11 +708,13 @@ namespace QUADARIO.EikonDM.Command
                                 // Remove Add-on files
                                 currentStep++;
                                 theUIObject.StartProcessing(currentStep, totalSteps, "Remove cache");
-                                // The whole cache folder for the ID is deleted inside the loop.
-                                // The search results for the later iterations are still handled
-                                // from the temp copies.
-                                fileUtilities.RemoveFolder(fileUtilities.Combine(addOnCacheFolder, id), true);
-                                fileUtilities.RemoveEmptyFolders(fileUtilities.Combine(addOnCacheFolder, id), true);
+                                // The whole cache folder for the ID is deleted on the last pass of
+                                // the loop, once every add-on xml found in it has been handled.
+                                if (i + 1 == numberOfAddon)
+                                {
+                                    fileUtilities.RemoveFolder(fileUtilities.Combine(addOnCacheFolder, id), true);
+                                    fileUtilities.RemoveEmptyFolders(fileUtilities.Combine(addOnCacheFolder, id), true);
+                                }
                                 continue;
                             }
                             else
