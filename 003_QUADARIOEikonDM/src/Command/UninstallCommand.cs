@@ -90,8 +90,8 @@ namespace QUADARIO.EikonDM.Command
 
         /// <summary>
         /// Returns a process code. EXIT_RERUN means a relaunched copy has taken over. On the normal
-        /// path it returns SUCCESS even when Run_Uninstall failed; that failure only reaches the UI
-        /// through FinishExecution.
+        /// path it returns the Run_Uninstall result, which is also passed to the UI through
+        /// FinishExecution.
         /// </summary>
         public int Execute(IEikonDM theEikonDM, IUIObject theUIObject)
         {
@@ -313,7 +313,7 @@ namespace QUADARIO.EikonDM.Command
 
                     theUIObject.FinishExecution(this.currentStep, this.totalSteps, nReturn);
                 }
-                return (int)ReturnCode.SUCCESS;
+                return nReturn;
             }
         }
 
@@ -856,15 +856,15 @@ namespace QUADARIO.EikonDM.Command
 
         /// <summary>
         /// Uninstalls every add-on found as "Add-on*Installation.xml" under SetupCacheFolder. One
-        /// failing add-on does not stop the others. The overall result holds only the last add-on's
-        /// outcome, except that an XML load failure sets false, which a later success can
-        /// overwrite. With no XML files found it returns true.
+        /// failing add-on does not stop the others. The overall result is false if any add-on
+        /// failed to load or uninstall. With no XML files found it returns true.
         /// </summary>
         private bool UninstallAddonMSI()
         {
             using (new BlocLog(this.GetType().Name + "." + MethodBase.GetCurrentMethod().Name))
             {
                 var bReturn = true;
+                var bAllRemoved = true;
                 var filePaths = fileUtilities.SearchFileByPattern(theEikonDM.SetupCacheFolder, "Add-on*Installation.xml", true);
                 if (filePaths.Length > 0)
                 {
@@ -882,6 +882,7 @@ namespace QUADARIO.EikonDM.Command
                         {
                             logger.Warning("Cannot load : {0}", filePaths[i]);
                             bReturn = false;
+                            bAllRemoved = false;
                         }
                         else
                         {
@@ -975,10 +976,12 @@ namespace QUADARIO.EikonDM.Command
                             if (!bReturn)
                             {
                                 logger.Warning("Failed to uninstall Add-on : {0}", addonId);
+                                bAllRemoved = false;
                             }
                         }
                     }
                 }
+                bReturn = bAllRemoved;
                 logger.Trace("UninstallAddonMSI() -> {0}", bReturn);
                 return bReturn;
             }
