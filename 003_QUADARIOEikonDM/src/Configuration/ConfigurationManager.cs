@@ -770,6 +770,7 @@ namespace QUADARIO.EikonDM.Configuration
                 uint flexChain = 0;
                 uint others = 0;
             if (level != "custom")
+            {
                 switch (level)
                 {
                     case "none":
@@ -825,6 +826,7 @@ namespace QUADARIO.EikonDM.Configuration
                 {
                     res = ErrorCode.CIP_BAD_INSTALL_NOT_SET;
                 }
+            }
                 Logger.Instance.Trace("[Rplus Logs Level] Change configuration to [" + level + "] => OrderBk\\EnableLogging=[" + orderBk + "], IdxMov\\EnableLogging=[" + idxMov + "], FlexQuote\\EnableLogging=[" + flexQuote + "], FlexChain\\EnableLogging=[" + flexChain + "], Others\\EnableLogging=[" + others + "]");
             
 
@@ -1682,7 +1684,7 @@ namespace QUADARIO.EikonDM.Configuration
                                 if (foundKeyletter || foundAlias)
                                     break;
                             }
-                            if (!foundKeyletter || !foundAlias)
+                            if (!foundKeyletter && !foundAlias)
                             {
                                 tableaufeednames.Add(new List<string>());
                                 tableaufeednames[addIndex].Add(myFeedname);
