@@ -351,8 +351,8 @@ namespace QUADARIO.EikonDM.Configuration
             uint flexChainValue = 0;
             uint othersValue = 0;
 
-            // With "custom", no level is mapped and all five keys are written as 0. This differs
-            // from Charts, TAS and Calculators, which skip the registry entirely for "custom".
+            // With "custom", no level is mapped and the registry is left untouched, as for
+            // Charts, TAS and Calculators.
             if (level != "custom")
             {
                 switch (level)
@@ -405,6 +405,11 @@ namespace QUADARIO.EikonDM.Configuration
                         logger.Error("[Rplus Logs Level] Unexpected value: " + level);
                         return -2;
                 }
+            }
+
+            if (level == "custom")
+            {
+                return output;
             }
 
             var registryTool = ObjectProvider.GetInstance<IRegistryTool>();
