@@ -332,7 +332,7 @@ namespace QUADARIO.EikonDM.Configuration
                             break;
                     }
 
-                    if (!fFoundKeyLetter || !fFoundAlias)
+                    if (!fFoundKeyLetter && !fFoundAlias)
                     {
                         feedNames.Add(new System.Collections.Generic.List<string>());
                         feedNames[nFeeds].Add(realService);
