@@ -603,9 +603,9 @@ namespace QUADARIO.EikonDM.Configuration
                     return ret;
                 }
 
-                // The false flag marks this as not the install folder. With "DEFAULT", an existing
-                // SSO config file in the machine folder is therefore left in place.
-                var result = this.WriteConfigPlatform(product.ProductInfo.Paths.ConfigMachineFolder, platformConfig, false);
+                // The true flag marks this as the install folder. With "DEFAULT", an existing
+                // SSO config file in the machine folder is therefore removed.
+                var result = this.WriteConfigPlatform(product.ProductInfo.Paths.ConfigMachineFolder, platformConfig, true);
 
                 if (!result)
                 {
