@@ -1172,10 +1172,10 @@ namespace QUADARIO.EikonDM.Configuration
         /// <returns> Kobra style log level</returns>
         private String LogsPlinkLevel2EikonDM(String levelValue)
         {
-            // levelValue must be a decimal integer within Int16 range, because Int16.Parse throws
-            // otherwise. Only 4, 6, 7, 15 and 31 are recognised; any other number is logged and
-            // maps to "I".
-            Int16 levelNumValue = Int16.Parse(levelValue);
+            // levelValue that is not a decimal integer within Int16 range is treated as 0. Only
+            // 4, 6, 7, 15 and 31 are recognised; any other value is logged and maps to "I".
+            Int16 levelNumValue;
+            Int16.TryParse(levelValue, out levelNumValue);
             String levelReturn = "I";
 
             switch (levelNumValue)
