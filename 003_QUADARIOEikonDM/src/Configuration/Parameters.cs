@@ -474,6 +474,7 @@ namespace QUADARIO.EikonDM.Configuration
             var datatraitement = data;
 
             bool stop = true;
+            bool expanded = false;
 
             try
             {
@@ -498,6 +499,8 @@ namespace QUADARIO.EikonDM.Configuration
 
                         datatraitement = result;
                     }
+                    if (stop)
+                        expanded = true;
                 }
             }
             catch (Exception ex)
@@ -505,8 +508,8 @@ namespace QUADARIO.EikonDM.Configuration
                 Logger.Instance.Trace("Execption in Parameters.Expand: ", ex.Message);
             }
 
-            data = result;
-            return stop;
+            data = datatraitement;
+            return expanded;
         }
 
         /// <summary>
@@ -712,6 +715,7 @@ namespace QUADARIO.EikonDM.Configuration
                     if (FileUtilities.FileExists(defaultPath))
                     {
                         Logger.Instance.Trace(@"Defaults file [{0}] found.", defaultPath);
+                        StoreDefaultValues();
                         LoadConfigFile(defaultPath);
                     }
                     else
@@ -918,10 +922,11 @@ namespace QUADARIO.EikonDM.Configuration
 
             string inputPath = Directory.GetParent(exePath).FullName;  // Parent path of Exec
 
-            FindTRDValues(); // LogsPath and ConfigMachinePath
-
             SetValue(@"_inputPath", inputPath, Variable.FROMDEFAULT);
             SetValue(@"_exePath", exePath, Variable.FROMDEFAULT);
+
+            FindTRDValues(); // LogsPath and ConfigMachinePath
+
             // Stored unexpanded, so it follows _inputPath each time it is expanded. For example,
             // C:\App gives C:\App\Config.
             SetValue(@"_configFilePath", @"[_inputPath]\Config", Variable.FROMDEFAULT);
