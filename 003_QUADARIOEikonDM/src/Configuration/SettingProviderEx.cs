@@ -370,7 +370,7 @@ namespace QUADARIO.EikonDM.Configuration
 		}
 
 		/// <summary>
-		/// Reloads both configuration files, but only when both exist. Otherwise nothing is loaded
+		/// Reloads each configuration file that exists. When neither exists, nothing is loaded
 		/// and -2 is returned. Loaded entries overwrite existing keys; other keys stay.
 		/// </summary>
 		public int RecoverSource()
@@ -389,7 +389,7 @@ namespace QUADARIO.EikonDM.Configuration
 				string machineconfigFile = pathTools.Combine(p.ProductInfo.Paths.ConfigMachineFolder,
 				                                             Constants.Filename.MachineConfigurationXml);
 				string[] listConfigFiles = new[] {overrideconfigFile, machineconfigFile};
-				if (fileTools.Exists(overrideconfigFile) && fileTools.Exists(machineconfigFile))
+				if (fileTools.Exists(overrideconfigFile) || fileTools.Exists(machineconfigFile))
 				{
 					foreach (string configFile in listConfigFiles)
 						{
