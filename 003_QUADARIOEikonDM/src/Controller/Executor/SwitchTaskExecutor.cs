@@ -128,9 +128,8 @@ namespace QUADARIO.EikonDM.Controller.Executor
                 else
                 {
                     this._installInfo.EikonRootXml.InstalledVersions = this._target.Info.Version + "," + this._current.Info.Version;
-                    // Ordinal string comparison, not numeric: "4.10.0" sorts below "4.9.0", so the
-                    // highest version can be the wrong one once a part has more digits.
-                    string highestVersion = string.CompareOrdinal(this._current.Info.Version, this._target.Info.Version) < 0 ? this._target.Info.Version : this._current.Info.Version;
+                    // Version parts are compared numerically, so "4.10.0" sorts above "4.9.0".
+                    string highestVersion = Utilities.SystemUtilities.CompareVersion(this._current.Info.Version, this._target.Info.Version) < 0 ? this._target.Info.Version : this._current.Info.Version;
                     this._installInfo.EikonRootXml.HighestVersion = highestVersion;
                 }
             }
