@@ -170,17 +170,29 @@ namespace QUADARIO.EikonDM.Controller.Executor
                         _logger.Information("Check output in:{0}", logFullFileName);
                         return iErrExec;
                     }
-                    // Output is read only after the process has exited, in a single ReadToEnd.
+                    // Output is read in full, in a single ReadToEnd, before waiting for the process to exit.
+                    StreamReader reader = process.StandardOutput;
+                    string output = null;
+                    if (reader != null)
+                    {
+                        try
+                        {
+                            output = reader.ReadToEnd();
+                        }
+                        catch (Exception e)
+                        {
+                            _logger.Error(e.Message);
+                        }
+                    }
                     process.WaitForExit();
                     returnCode = process.ExitCode;
-                    StreamReader reader = process.StandardOutput;
-                    if (reader != null)
+                    if (reader != null && output != null)
                     {
                         try
                         {
                             // No newline separates the output from the return code. Output ending
                             // in "done" with exit code 0 is logged as "donereturncode = 0".
-                            string reProcess = reader.ReadToEnd() + "returncode = " + returnCode;
+                            string reProcess = output + "returncode = " + returnCode;
                             _file.AppendAllText(logFullFileName, reProcess);
                             reader.Close();
                         }
@@ -381,8 +393,10 @@ namespace QUADARIO.EikonDM.Controller.Executor
         {
             using (BlocLog bloc = new BlocLog("RunTaskExecutor.RunMSI()"))
             {
-                // Checks the configured filename as given, not the path resolved in Execute.
-                if ((null == _runTask) || !_file.Exists(_runTask.Filename)) return false;
+                // Checks the path resolved the same way as in Execute.
+                if (null == _runTask) return false;
+                string msiPath = GetFullPath();
+                if (!_file.Exists(msiPath)) return false;
 
                 string msiCommand = string.Empty;
 
@@ -414,7 +428,7 @@ namespace QUADARIO.EikonDM.Controller.Executor
                 }
 
                 string logsPath = _parameters.GetLogsPath();
-                using (IMsiPackage msi = ObjectProvider.GetInstance<IMsiTool>().GetMsiPackage(_runTask.Filename, logsPath))
+                using (IMsiPackage msi = ObjectProvider.GetInstance<IMsiTool>().GetMsiPackage(msiPath, logsPath))
                 {
 
                     bool isProduct;
