@@ -49,10 +49,10 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask
             var pathFromDirectWorkflowParameter = Data.Xml.InstallWorkflow.GetPathFromParameter();
             Uri httpUri;
 
-            // Only the plain http scheme qualifies, so https and file URIs fall through to the web
+            // Only the http and https schemes qualify, so file URIs fall through to the web
             // start checks.
             bool isHttpUriForInstall = Uri.TryCreate(pathFromDirectWorkflowParameter, UriKind.Absolute, out httpUri)
-                                       && httpUri.Scheme == Uri.UriSchemeHttp;
+                                       && (httpUri.Scheme == Uri.UriSchemeHttp || httpUri.Scheme == Uri.UriSchemeHttps);
 
             if (!string.IsNullOrEmpty(pathFromDirectWorkflowParameter))
             {
