@@ -460,11 +460,11 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
                 // Walks up from each folder, deleting it if empty, until the install root is
                 // reached; the root itself is never deleted. The loop stops only on an exact
                 // string match with targetInstallPath, so the paths must have the same form.
-                do
+                while (sCurrentFolder != targetInstallPath)
                 {
                     directory.DeleteIfEmpty(sCurrentFolder);
                     sCurrentFolder = directory.GetParentDirectory(sCurrentFolder);
-                } while (sCurrentFolder != targetInstallPath);
+                }
 
             }
         }
