@@ -38,7 +38,8 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
         protected bool IsOnePendingElement()
         {
             var productManager = ObjectProvider.GetInstance<IProductManager>();
-            string currentVersion = productManager.GetCurrentProduct().Info.Version;
+            Product currentProduct = productManager.GetCurrentProduct();
+            string currentVersion = currentProduct == null ? null : currentProduct.Info.Version;
             string targetVersion = GetInstallationInfo().TargetVersion;
             // A null or empty version counts as meeting the 4.0.27000 bound, so a missing current
             // version does not block this.
