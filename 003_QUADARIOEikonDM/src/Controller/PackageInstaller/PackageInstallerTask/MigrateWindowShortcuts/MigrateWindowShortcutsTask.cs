@@ -320,7 +320,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Migr
             try
             {
                 string destinationProduct = this.GetDestinationProduct();
-                string target = sourceLink.Target.ToLowerInvariant();
+                string target = ObjectProvider.GetInstance<IPath>().GetFileName(sourceLink.Target).ToLowerInvariant();
 
                 if (target.Equals("RDMC.exe".ToLowerInvariant()) && destinationProduct.Equals("3"))
                 {
