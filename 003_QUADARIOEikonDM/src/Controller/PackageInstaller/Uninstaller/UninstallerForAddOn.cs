@@ -77,19 +77,21 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.Uninstaller
             }
 
             var directoryCheck = ObjectProvider.GetInstance<IDirectory>();
+            var installRoot = targetInstallPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var directory in directories.Distinct())
             {
                 var folderToDelete = directory;
                 // Walks from each file's folder up through its parents, deleting each one that is
-                // empty. The loop stops only when the parent equals targetInstallPath by exact
-                // string comparison, so the install folder itself is never deleted. The loop body
-                // runs at least once, even for a file directly in the install folder.
-                do
+                // empty. The loop continues only while the folder lies inside targetInstallPath,
+                // compared ignoring case and trailing separators, so the install folder itself is
+                // never deleted.
+                while (folderToDelete != null && (folderToDelete.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar).Length > installRoot.Length
+                       && folderToDelete.StartsWith(installRoot, StringComparison.OrdinalIgnoreCase))
                 {
                     this.OnBeforeRemoveFolder(new BeforeRemoveFolderEventArgs(folderToDelete));
                     directoryCheck.DeleteIfEmpty(folderToDelete);
                     folderToDelete = directoryCheck.GetParentDirectory(folderToDelete);
-                } while (folderToDelete != targetInstallPath);
+                }
             }
         }
 
