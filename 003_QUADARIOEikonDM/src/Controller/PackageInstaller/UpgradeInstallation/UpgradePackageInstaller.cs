@@ -166,7 +166,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.UpgradeInstallation
                             // A folder found free may still be queued for deletion at reboot;
                             // cancelling that queue stops the new install from being removed after
                             // a restart.
-                            if (!systemTool.CancelToBeDeletedAfterRebootFile(new List<string>() { folderPath1, installBackupFolderPath }))
+                            if (!systemTool.CancelToBeDeletedAfterRebootFile(new List<string>() { installFolderPath, installBackupFolderPath }))
                             {
                                 throw new UpgradeException(-70, "Failed to cancel the ToBeDeletedAfterReboot file.")
                                                 {
