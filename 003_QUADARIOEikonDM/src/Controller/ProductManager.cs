@@ -262,7 +262,7 @@ namespace QUADARIO.EikonDM.Controller
                     return GetEikon3BackupProduct();
                 }
 
-                string backupVersion = versions[1];
+                string backupVersion = versions[1].Trim();
                 // Compare version location only for 4.0.23000 > version
                 int compareVersion;
                 // CompareVersion fails on an unparsable version, and then no backup is reported.
@@ -506,6 +506,11 @@ namespace QUADARIO.EikonDM.Controller
                     {
                         return null;
                     }
+                }
+
+                if (_pendingProduct == null)
+                {
+                    return null;
                 }
 
                 // Feature settings are copied from the current product so that the pending update
