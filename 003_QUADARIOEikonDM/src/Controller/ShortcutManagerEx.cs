@@ -592,11 +592,11 @@ namespace QUADARIO.EikonDM.Controller
 
                 foreach (var newOne in componentSetting.Components)
                 {
-                    // Processing stops at the first component without shortcuts, which skips the
-                    // save, so earlier replacements are not written.
+                    // A component without shortcuts is skipped, and the others are still processed
+                    // and saved.
                     if (newOne.Shortcuts == null)
                     {
-                        return true;
+                        continue;
                     }
 
                     foreach (var shortcut in newOne.Shortcuts)
@@ -739,11 +739,11 @@ namespace QUADARIO.EikonDM.Controller
 
                 foreach (var newOne in componentSetting.Components)
                 {
-                    // As in SetShortcutsInfo, a component with no shortcuts ends the method as
-                    // success without saving.
+                    // As in SetShortcutsInfo, a component with no shortcuts is skipped, and the
+                    // others are still processed and saved.
                     if (newOne.Shortcuts == null)
                     {
-                        return true;
+                        continue;
                     }
 
                     foreach (var shortcut in newOne.Shortcuts)
