@@ -23,7 +23,7 @@ namespace QUADARIO.EikonDM.Controller.Task {
                         finalArgument += (i == 0 ? string.Empty : " ")+_commands[i];
                     }
                 }
-                var arg = "messagetoservice=<StartProcess><Path>EikonDM.exe</Path><Argument>" + finalArgument + "</Argument></StartProcess>";
+                var arg = "messagetoservice=<StartProcess><Path>EikonDM.exe</Path><Argument>" + System.Security.SecurityElement.Escape(finalArgument) + "</Argument></StartProcess>";
                 Update.UpdateService.Instance.ProcessCommands(new string[] { arg });
             }
             else {
