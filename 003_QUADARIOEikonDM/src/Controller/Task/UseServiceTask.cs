@@ -87,11 +87,11 @@ namespace QUADARIO.EikonDM.Controller.Task
                     Logger.Instance.Warning("Cannot get the current sid {0}", securityException.Message);
                 }
 
-                // Path and arguments are inserted into the XML unescaped, so a value containing
-                // markup characters changes the message.
+                // Path and arguments are escaped before they are inserted into the XML, so
+                // markup characters in a value stay text within its element.
                 var requestRunNormalAppText = "<StartProcess>";
-                requestRunNormalAppText += "<Path>" + selfPath + "</Path>";
-                requestRunNormalAppText += "<Argument>" + arguments + "</Argument>";
+                requestRunNormalAppText += "<Path>" + SecurityElement.Escape(selfPath) + "</Path>";
+                requestRunNormalAppText += "<Argument>" + SecurityElement.Escape(arguments) + "</Argument>";
                 requestRunNormalAppText += "</StartProcess>";
 
                 var result = UpdateService.Instance.ExecuteMessage(requestRunNormalAppText, true);
