@@ -118,10 +118,10 @@ namespace QUADARIO.EikonDM.Data.Component.Eikon4X
             // The shared Datastream root keys are left out so that only their subkeys are removed
             // one by one; the root key is removed later by UninstallRegistry.
             var keyPaths = keys.Select(key => key.FullPath).Where(path =>
-                !path.Equals(@"HKEY_CURRENT_USER\\Software\\Datastream", StringComparison.OrdinalIgnoreCase) &&
-                !path.Equals(@"HKEY_CURRENT_USER\\SOFTWARE\\Wow6432Node\\Datastream", StringComparison.OrdinalIgnoreCase) &&
-                !path.Equals(@"HKEY_LOCAL_MACHINE\\SOFTWARE\\Datastream", StringComparison.OrdinalIgnoreCase) &&
-                !path.Equals(@"HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Datastream", StringComparison.OrdinalIgnoreCase));
+                !path.Equals(@"HKEY_CURRENT_USER\Software\Datastream", StringComparison.OrdinalIgnoreCase) &&
+                !path.Equals(@"HKEY_CURRENT_USER\SOFTWARE\Wow6432Node\Datastream", StringComparison.OrdinalIgnoreCase) &&
+                !path.Equals(@"HKEY_LOCAL_MACHINE\SOFTWARE\Datastream", StringComparison.OrdinalIgnoreCase) &&
+                !path.Equals(@"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Datastream", StringComparison.OrdinalIgnoreCase));
 
             foreach (var keyPath in keyPaths)
             {
