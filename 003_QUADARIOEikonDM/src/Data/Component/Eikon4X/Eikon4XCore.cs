@@ -195,6 +195,11 @@ namespace QUADARIO.EikonDM.Data.Component.Eikon4X
 
             using (var msi = MsiTool.GetMsiPackage(MsiFilePath, Product.Info.Paths.LogsFolder))
             {
+                if (msi == null)
+                {
+                    return false;
+                }
+
                 var argument = new StringBuilder();
                 argument.Append(msi.IsInstalled() ? "REINSTALL=ALL REINSTALLMODE=vomus CALLEDBYDM=1" : " REBOOT=ReallySuppress CALLEDBYDM=1");
                 argument.Append(" INSTALLDIR=\"");
@@ -285,7 +290,7 @@ namespace QUADARIO.EikonDM.Data.Component.Eikon4X
             }
 
             SystemTool.GetSystemEnvironmentVariable("path", out var oldPath);
-            var newPath = string.Empty;
+            var newPath = oldPath;
 
             var eikonPath = Product.Info.Paths.BinFolder;
             // Both names point to BinFolder, so the second pair of removals below finds nothing
@@ -293,14 +298,13 @@ namespace QUADARIO.EikonDM.Data.Component.Eikon4X
             var eikonPath64 = Product.Info.Paths.BinFolder;
 
             // A bare "bin" value is skipped so that short, generic text is not stripped from PATH.
-            // If the guard fails, newPath stays empty, and on uninstall the comparison with
-            // oldPath then writes an empty PATH.
+            // If the guard fails, newPath keeps the value of oldPath.
             if (!string.IsNullOrEmpty(eikonPath64) && eikonPath64.ToLower() != "bin")
             {
                 // This clears the folder whether it sits in the middle, at the start or at the end
                 // of PATH. For example, "A;B;C" minus "B" gives "A;C". Removing it first means a
                 // reinstall does not add a duplicate.
-                newPath = oldPath.Replace(eikonPath64 + ";", "");
+                newPath = newPath.Replace(eikonPath64 + ";", "");
                 newPath = newPath.Replace(";" + eikonPath64, "");
             }
 
