@@ -974,10 +974,11 @@ namespace QUADARIO.EikonDM
                                 {
                                     xmlUtilities.SetNodeChildText(xmlDoc.DocumentElement, "//HighestVersion", this.CurrentVersion);
                                 }
-                                // This assumes a Folder entry exists for the version. If it is
-                                // missing, versionNode is null and RemoveChild throws.
+                                // The Folder entry for the version is removed when present. If it
+                                // is missing, the rest of the record is still saved.
                                 XmlNode versionNode = xmlDoc.SelectSingleNode("/Product/Folders/Folder[@Version='" + versionToRemove + "']");
-                                versionNode.ParentNode.RemoveChild(versionNode);
+                                if (versionNode != null)
+                                    versionNode.ParentNode.RemoveChild(versionNode);
                                 xmlUtilities.saveDocument(xmlDoc, this.EikonRootXMLPath);
                             }
                         }
