@@ -622,6 +622,7 @@ namespace QUADARIO.EikonDM
                     {
                         fileUtilities.RemoveFile(shortcut.FullName);
                         logger.Trace("This file is no longer in newer version [{0}]. Shortcut file has been removed [{1}].", targetFileName, shortcut.FullName);
+                        return true;
                     }
                     // Default way to generate the shortcut
                     else
