@@ -313,9 +313,9 @@ namespace QUADARIO.EikonDM
                 }
 
                 // CompareVersion is taken to return 1 when the first version is newer, so this is
-                // true when the version in use is at or below 4.0.24000.0, and false only when it
-                // is newer.
-                return !(systemUtilities.CompareVersion(myTarget, "4.0.24000.0") == 1);
+                // true when the version in use is at or above 4.0.24000.0, and false only when it
+                // is older.
+                return systemUtilities.CompareVersion(myTarget, "4.0.24000.0") >= 0;
             }
         }
 
