@@ -1040,7 +1040,7 @@ namespace QUADARIO.EikonDM
 
         public void SetTRDFolderName(string name)
         {
-            if (name.Length > 0)
+            if (name.Length == 0)
             {
                 // REU-24628: [SECUIRITY] Untrusted Search Path of EikonDM.exe.xml
                 // that File is supposed to be placed next to EikonDM.exe in Eikon root folter, in this case we ignore it,
