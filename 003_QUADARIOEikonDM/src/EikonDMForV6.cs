@@ -339,7 +339,7 @@ namespace QUADARIO.EikonDM
 
         public bool ForceSideBySide()
         {
-            return (Parameters.Instance.GetValue("_sideBySide") == "false");
+            return (Parameters.Instance.GetValue("_sideBySide") == "true");
         }
 
         public bool CanElevate()
@@ -610,7 +610,7 @@ namespace QUADARIO.EikonDM
                         {
                             // A Folder element needs both Version and Name attributes to be kept.
                             // Names are unique keys, so for a duplicate Name the first entry wins.
-                            while (reader.Name == "Folder")
+                            if (reader.Name == "Folder")
                             {
                                 var version = string.Empty;
                                 var name = string.Empty;
