@@ -149,9 +149,8 @@ namespace QUADARIO.EikonDM
                                             + SecurityElement.Escape(newArgs)
                                             + "</Argument>"
                                             + "</StartProcess>";
-                        // The service result is ignored here, so this branch returns the success
-                        // value set at the start.
-                        UpdateService.Instance.ProcessCommands(new[] { xml });
+                        // The service result is returned by this branch.
+                        result = UpdateService.Instance.ProcessCommands(new[] { xml });
                     }
                     else
                     {
@@ -610,7 +609,7 @@ namespace QUADARIO.EikonDM
                     else
                     {
                         // run product using RDMC Lib in silent mode
-                        RDMC.Instance.Execute(args);
+                        result = RDMC.Instance.Execute(args);
                     }
                 }
                 Logger.Instance.Information("The EikonDM exits with the success code {0}", result);
