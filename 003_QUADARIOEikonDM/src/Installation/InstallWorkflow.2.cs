@@ -574,8 +574,9 @@ namespace QUADARIO.EikonDM.Installation
                             {
                                 logger.Warning("Switch to new version in the next start.");
                                 toSwitchLater = true;
-                                // theUIObject is not null-checked here, unlike the other UI calls.
-                                theUIObject.SetData("SWITCHLATER", "");
+                                // theUIObject is null-checked here, like the other UI calls.
+                                if (theUIObject != null)
+                                    theUIObject.SetData("SWITCHLATER", "");
                                 if (!string.IsNullOrWhiteSpace(packageInstallName) && !string.IsNullOrWhiteSpace(packageInstallVersion))
                                 {
                                     theEikonDM.AddInstallPackage(packageInstallName, packageInstallVersion, false);
