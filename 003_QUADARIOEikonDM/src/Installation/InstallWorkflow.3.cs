@@ -738,6 +738,11 @@ namespace QUADARIO.EikonDM.Installation
 
                 // Update target folders
                 hr = UpdateTargetFoldersForAddon(targInstPath, targProgDataPath);
+                if (hr != 0)
+                {
+                    logger.Trace("PrepareAddon return with ({0})", hr);
+                    return hr;
+                }
 
                 // Update target folders
                 addOnManager.RemoveFoldersInAddOnInstallationXmlFile(targetTemporarySetupRootDir, targInstPath, packageStringID);
