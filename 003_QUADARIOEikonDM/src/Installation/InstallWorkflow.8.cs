@@ -172,6 +172,11 @@ namespace QUADARIO.EikonDM.Installation
                                     theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
                                     // Copy active-x controls
                                     returnCode = UpdateTargetFoldersForAddon(targetInstallFolder, targetProgramData);
+                                    if (returnCode != 0)
+                                    {
+                                        logger.Trace("PrepareAddon return with ({0})", returnCode);
+                                        return returnCode;
+                                    }
                                     subStep++;
                                     theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
                                     // Eikon.xml is updated only after the files have been moved
