@@ -409,9 +409,9 @@ namespace QUADARIO.EikonDM.Installation
 
                 string theWatchDogFilePath = fileUtilities.Combine(targetInstallDir, theEikonDM.watchDogFileName);
                 subStep++;
-                // theUIObject is checked for null above but not from here on, so the progress
-                // calls assume it is set.
-                theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
+                // theUIObject may be null, as checked above, so the progress calls are skipped when
+                // it is not set.
+                theUIObject?.SetProgressValueSubStep(subStep, totalSubSteps);
 
                 // 1.1 prepare the setup folder
                 string theSetupFolderPath = fileUtilities.Combine(pathRoot, "Files");
@@ -545,7 +545,7 @@ namespace QUADARIO.EikonDM.Installation
                 // Adds 9 in total: one tick for each of the eight preceding copy or move steps
                 // plus the usual single tick.
                 subStep = subStep + 8 + 1;
-                theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
+                theUIObject?.SetProgressValueSubStep(subStep, totalSubSteps);
 
                 // 3. copy files to target folder
                 bool isLasAllowedLegacy = false;                         
@@ -559,7 +559,7 @@ namespace QUADARIO.EikonDM.Installation
                 }
 
                 subStep++;
-                theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);                
+                theUIObject?.SetProgressValueSubStep(subStep, totalSubSteps);                
 
                 switch (packagebinarytype)
                 {
@@ -660,7 +660,7 @@ namespace QUADARIO.EikonDM.Installation
                 }
 
                 subStep++; 
-                theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
+                theUIObject?.SetProgressValueSubStep(subStep, totalSubSteps);
 
                 theEikonDM.ClearEikonExcelShortcut();
 
@@ -674,7 +674,7 @@ namespace QUADARIO.EikonDM.Installation
 
                 // 4. generate watch dog
                 subStep ++;
-                theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
+                theUIObject?.SetProgressValueSubStep(subStep, totalSubSteps);
 
                 // The watchdog file is empty. Only its presence matters here. If it cannot be
                 // written, the staged folder is removed.
@@ -687,7 +687,7 @@ namespace QUADARIO.EikonDM.Installation
                 }
                 theWatchDogFilepath = theWatchDogFilePath;
                 subStep++;
-                theUIObject.SetProgressValueSubStep(subStep, totalSubSteps);
+                theUIObject?.SetProgressValueSubStep(subStep, totalSubSteps);
 
 
                 retValue = (int)ExitCode.OK;
