@@ -105,6 +105,10 @@ namespace QUADARIO.EikonDM.Log
 
             try
             {
+                if (hFile != null)
+                {
+                    hFile.Flush();
+                }
                 FileInfo info = new FileInfo(filename);
                 position = info.Length;
             }
