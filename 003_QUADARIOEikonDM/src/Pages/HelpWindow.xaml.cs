@@ -81,6 +81,11 @@ namespace QUADARIO.EikonDM.Pages
 
             // Reached only after the window closes; ExitCode stays -2 unless the command has
             // returned.
+            // Keep the dispatcher pumping so the command's Dispatcher.Invoke calls can complete,
+            // also once closing the last window has started the application's shutdown.
+            var waitFrame = new System.Windows.Threading.DispatcherFrame(false);
+            displayTask.ContinueWith(t => waitFrame.Continue = false);
+            System.Windows.Threading.Dispatcher.PushFrame(waitFrame);
             Task.WaitAll(displayTask);
         }
 
