@@ -167,6 +167,11 @@ namespace QUADARIO.EikonDM.Pages
             // wait that follows lets the command finish writing ExitCode before the caller reads
             // it.
             ShowDialog();//Open installation window ,and diplay ExitCode
+            // Keep processing dispatcher work while the command finishes, so its UI updates can run,
+            // also once closing the last window has started the application's shutdown.
+            System.Windows.Threading.DispatcherFrame frame = new System.Windows.Threading.DispatcherFrame(false);
+            myWindow.ContinueWith(t => { frame.Continue = false; });
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
             Task.WaitAll(myWindow);
         }
 
