@@ -144,6 +144,12 @@ namespace QUADARIO.EikonDM.Pages
             Task task = Task.Factory.StartNew(() =>
                                               { _exitCode = _theCommand.Execute(_theEikonDM, this); });
             ShowDialog();
+            // The window can close while the command still runs (Exit or Continue at a prompt), so
+            // dispatcher work keeps being processed until it ends, also once closing the last
+            // window has started the application's shutdown.
+            var frame = new System.Windows.Threading.DispatcherFrame(false);
+            task.ContinueWith(t => { frame.Continue = false; });
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
             Task.WaitAll(task);
         }
 
@@ -970,6 +976,7 @@ namespace QUADARIO.EikonDM.Pages
                 else
                 {
                     _shouldContinue = false;
+                    _finishFlag = true;
                     _theEvent.Set();
                     Close();
                 }
@@ -1137,9 +1144,10 @@ namespace QUADARIO.EikonDM.Pages
                 {
                     var theSystem = ObjectProvider.GetInstance<ISystemTool>();
                     var runningProcesses = theSystem.GetRunningProcesses(string.Empty, true, true);
-                    // When the older product is installed and this one is not, the running-process
-                    // check is skipped and the flow continues as if Continue had been clicked.
-                    if (_theEikonDM.IsEikon3xInstalled && !_theEikonDM.IsInstalled)
+                    // Before the finish, when the older product is installed and this one is not,
+                    // the running-process check is skipped and the flow continues as if Continue
+                    // had been clicked.
+                    if (_theEikonDM.IsEikon3xInstalled && !_theEikonDM.IsInstalled && !_finishFlag)
                     {
                         Dispatcher.Invoke(new Action(() =>
                         {
