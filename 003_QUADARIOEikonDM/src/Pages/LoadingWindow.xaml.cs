@@ -144,7 +144,7 @@ namespace QUADARIO.EikonDM.Pages
                     Dispatcher.Invoke(new Action(() => Close()));
                     break;
                 case "SHOW":
-                    Dispatcher.Invoke(new Action(() => Display()));
+                    Dispatcher.BeginInvoke(new Action(() => Display()));
                     break;
             };
         }
