@@ -58,6 +58,10 @@ namespace QUADARIO.EikonDM.Pages
             // Returns once the window closes; the Exit button is one way to close it.
             ShowDialog();
 
+            // Release a worker still waiting for a choice when the window was closed another way.
+            shouldContinue = false;
+            theEvent.Set();
+
             // Waits for the command to finish so that ExitCode is set before GetExitCode is read.
             Task.WaitAll(new Task[] { task });
         }
