@@ -616,7 +616,8 @@ namespace QUADARIO.EikonDM.Pages
                     this.theProgressText.Foreground = new BrushConverter().ConvertFromString("#EAEAEA") as SolidColorBrush;
                     this.ProcessPanel.Margin = new System.Windows.Thickness(60, 190, 60, 65);
                     this.myProcessUserControlView.RefreshProcessList();
-                    this.ContinueButton_Click(null, null);
+                    if (!this.finishFlag)
+                        this.ContinueButton_Click(null, null);
                     return;
                 }
                 string symbol = Factory.ObjectProvider.GetInstance<ISystemTool>().GetRunningProcesses(string.Empty, true, true);
