@@ -96,7 +96,12 @@ namespace QUADARIO.EikonDM.Pages
             // request.
             this.ShowDialog();
             // This waits for the command to end even after the dialog has gone, so GetExitCode
-            // afterwards sees the command's result rather than -2.
+            // afterwards sees the command's result rather than -2. The dispatcher keeps running
+            // meanwhile, also once closing the last window has started the application's shutdown,
+            // so the worker's Dispatcher.Invoke calls can still complete.
+            DispatcherFrame waitFrame = new DispatcherFrame(false);
+            theTask1.ContinueWith(t => waitFrame.Continue = false);
+            Dispatcher.PushFrame(waitFrame);
             Task.WaitAll(theTask1);
         }
 
