@@ -11,6 +11,7 @@ using QUADARIO.EikonDM.UI;
 using QUADARIO.EikonDM.Utilities;
 using System.Windows.Media;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 
 namespace QUADARIO.EikonDM.Pages
 {
@@ -104,7 +105,12 @@ namespace QUADARIO.EikonDM.Pages
             // FinishExecution, Exit_Click or the "CLOSE" data item.
             this.ShowDialog();
             // Waits for the command to return so ExitCode holds its result, not the -2
-            // placeholder, before GetExitCode is called.
+            // placeholder, before GetExitCode is called. Messages keep being pumped meanwhile so the
+            // worker's Dispatcher.Invoke calls can still run, also once closing the last window has
+            // started the application's shutdown.
+            DispatcherFrame waitFrame = new DispatcherFrame(false);
+            probeTask.ContinueWith(t => waitFrame.Continue = false);
+            Dispatcher.PushFrame(waitFrame);
             Task.WaitAll(probeTask);            
         }
 
