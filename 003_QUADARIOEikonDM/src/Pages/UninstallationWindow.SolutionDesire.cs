@@ -95,7 +95,16 @@ namespace QUADARIO.EikonDM.Pages
             // change from the command must go through the Dispatcher.
             Task taskWorker = Task.Factory.StartNew(() =>
             {
-                ExitCode = theCommand.Execute(theEikonDM, this);
+                try
+                {
+                    ExitCode = theCommand.Execute(theEikonDM, this);
+                }
+                catch (Exception)
+                {
+                    // Shows the failure screen so Exit is offered and the dialog can close.
+                    FinishExecution(_currentStep, _allTotalSteps, -1);
+                    throw;
+                }
             });
             this.ShowDialog();
             // ShowDialog returns only after Close, which ClosedWindow allows only once finishFlag
@@ -242,9 +251,9 @@ namespace QUADARIO.EikonDM.Pages
                 // Each main step owns an equal slice of the bar; e.g. Maximum 100, 4 steps, step
                 // 2, sub-step 3 of 6 gives 25 + 3 * (25 / 6) = 37.5.
                 double valueForTask = theProgressBar.Maximum / _allTotalSteps;
-                // subtotalSteps of zero divides a double by zero and yields infinity or NaN;
-                // infinity is clamped below, NaN passes through to the bar.
-                double value = (_currentStep - 1) * valueForTask + valueStep * (valueForTask / subtotalSteps);
+                // A subtotalSteps of zero adds no sub-step share, so the bar stays at the start of
+                // the step's slice.
+                double value = (_currentStep - 1) * valueForTask + (subtotalSteps != 0 ? valueStep * (valueForTask / subtotalSteps) : 0);
 
                 if (value > theProgressBar.Maximum)
                 {
