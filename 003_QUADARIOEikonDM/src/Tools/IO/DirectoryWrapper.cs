@@ -181,9 +181,10 @@ namespace QUADARIO.EikonDM.Tools.IO
                 }
                 else // copy + delete source
                 {
-                    // The results of Copy and Delete are not checked here, so a partly failed
-                    // cross-volume move still returns true.
-                    Copy(source, destination, overWrite, true);
+                    // The source is deleted only after a complete copy; a failed copy returns
+                    // false and keeps the source. The result of Delete is not checked here.
+                    if (!Copy(source, destination, overWrite, true))
+                        return false;
                     Delete(source);
                 }
 
