@@ -182,9 +182,8 @@ namespace QUADARIO.EikonDM.Tools.IO
                     // Sub directories bust also be checked
                     if (dirs.Count(srcDir => srcDir != null) == 0)
                     {
-                        // Returning false here also makes an empty subfolder report failure, but
-                        // the recursive call below ignores that result, so empty subfolders are
-                        // skipped.
+                        // Returning false here also makes an empty subfolder report failure, so
+                        // the recursive loop below skips empty subfolders before calling.
                         return false; // might be a lazy style, but this is an error
                     }
                 }
@@ -205,8 +204,11 @@ namespace QUADARIO.EikonDM.Tools.IO
                 foreach (var srcDir in dirs)
                 {
                     var destDir = Path.Combine(destinationFolder, srcDir.Name);
-                    // Subfolder results are ignored, so true only covers the top-level files.
-                    CopyDirectory(srcDir.FullName, destDir, overWrite, true);
+                    // Empty subfolders are skipped; any other subfolder failure fails the copy.
+                    if (srcDir.GetFileSystemInfos().Length == 0)
+                        continue;
+                    if (!CopyDirectory(srcDir.FullName, destDir, overWrite, true))
+                        return false;
                 }
 
                 return true;
@@ -522,9 +524,10 @@ namespace QUADARIO.EikonDM.Tools.IO
                 }
                 else // copy + delete source
                 {
-                    // Cross-volume moves always overwrite files. The results of the copy and the
-                    // delete are not checked.
-                    CopyDirectory(sourceFolder, destinationFolder, true, true);
+                    // Cross-volume moves always overwrite files. The source is kept if the copy
+                    // fails, unless it is empty; the result of the delete is not checked.
+                    if (!CopyDirectory(sourceFolder, destinationFolder, true, true) && !IsDirectoryEmpty(sourceFolder))
+                        return false;
                     Delete(sourceFolder, true);
                 }
 
