@@ -291,9 +291,6 @@ namespace QUADARIO.EikonDM.Tools.Reg
 
             try
             {
-                // The original prefixed path is kept for the Registry.SetValue fallback, which
-                // creates the key when it is missing.
-                string origkey = key;
                 RegistryKey rootKey = null;
                 _hiveloader.GetRootKey(ref key, out rootKey, is64View);
                 if (rootKey == null) return false;
@@ -302,9 +299,11 @@ namespace QUADARIO.EikonDM.Tools.Reg
                 {
                     if(subKey == null)
                     {
-                        // This fallback ignores is64View and only accepts full hive names such as
-                        // HKEY_LOCAL_MACHINE, so a path like "HKLM\..." throws and returns false.
-                        Registry.SetValue(origkey, valuename, value, kind);
+                        // The missing key is created under the root key of the requested view.
+                        using (var createdKey = rootKey.CreateSubKey(key))
+                        {
+                            createdKey.SetValue(valuename, value, kind);
+                        }
                         return true;
                     }
                     subKey.SetValue(valuename, value, kind);
