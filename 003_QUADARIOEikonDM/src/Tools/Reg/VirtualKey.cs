@@ -399,7 +399,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
             }
             else
             {
-                if (SubKeys != null && SubKeys.Count > 0)
+                if (SubKeys != null && (SubKeys.Count > 0 || _treedeleted))
                 {
                     // Subkeys are committed before the parent's leftover registry subkeys are
                     // cleared.
@@ -417,7 +417,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
                             // A registry subkey survives if any cached subkey path starts with it.
                             // For example, KeyPath "A" with cached "A\B\C" keeps "B".
                             foreach (var valname in
-                                names.Where(valname => !SubKeys.Any(proxy => proxy.KeyPath.StartsWith(KeyPath + "\\" + valname, StringComparison.OrdinalIgnoreCase))))
+                                names.Where(valname => !SubKeys.Any(proxy => (proxy.KeyPath + "\\").StartsWith(KeyPath + "\\" + valname + "\\", StringComparison.OrdinalIgnoreCase))))
                             {
                                 Key.DeleteSubKeyTree(valname, false);
                                 LogManager.Information("Commit() -> DeleteSubKeyTree on '{0}\\{1}\\{2}'.", RootKey.Name, KeyPath, valname);
@@ -430,7 +430,20 @@ namespace QUADARIO.EikonDM.Tools.Reg
                     }
                 }
 
-                if (_values != null && _values.Count > 0)
+                if (Key == null)
+                {
+                    try
+                    {
+                        Key = RootKey.CreateSubKey(KeyPath);
+                        LogManager.Information("Commit() -> CreateSubKey on '{0}\\{1}'.", RootKey.Name, KeyPath);
+                    }
+                    catch (Exception e)
+                    {
+                        LogManager.Warning("Commit() -> CreateSubKey on '{0}\\{1}'. Message='{2}'", RootKey.Name, KeyPath, e.Message);
+                    }
+                }
+
+                if (Key != null && _values != null && _values.Count > 0)
                 {
                     foreach (var val in _values.Where(val => val.IsExists))
                     {
