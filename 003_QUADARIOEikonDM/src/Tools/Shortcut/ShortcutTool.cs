@@ -92,12 +92,12 @@ namespace QUADARIO.EikonDM.Tools.Shortcut
 
                     foreach (var shortcuts in shortcutsInformation.Components)
                     {
-                        // A component without shortcuts ends the whole call with success, so
-                        // components listed after it are never processed.
+                        // A component without shortcuts is skipped and the components listed
+                        // after it are still processed.
                         if (shortcuts.Shortcuts == null)
                         {
                             _logger.Trace(@"Creating shortcuts has been skipped because there is no shortcuts.");
-                            return true;
+                            continue;
                         }
 
                         foreach (var shortcut in shortcuts.Shortcuts)
@@ -527,9 +527,8 @@ namespace QUADARIO.EikonDM.Tools.Shortcut
 
                 string result = string.Empty;
 
-                // Backslashes are doubled so the folder path is matched literally in the regex;
-                // other regex characters in the folder name are not escaped.
-                string pattern = commonTrd6Folder.Replace("\\", "\\\\");
+                // The folder path is escaped so it is matched literally in the regex.
+                string pattern = Regex.Escape(commonTrd6Folder);
                 pattern += @"(X|Y|Z)\\Setup";
 
                 Match match = Regex.Match(existingIconPath, pattern,RegexOptions.IgnoreCase);
