@@ -105,7 +105,7 @@ namespace QUADARIO.EikonDM.Tools.System
         {
             value = null;
             using (RegistryKey baseregkey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default))
-            using(RegistryKey targetkey = baseregkey.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment\", true))
+            using(RegistryKey targetkey = baseregkey.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Session Manager\Environment\", false))
             {
                 if(targetkey == null) return false;
 
