@@ -25,7 +25,7 @@ namespace QUADARIO.EikonDM.Utilities
     {
       try
       {
-        StreamWriter streamWriter = new StreamWriter( path, true );
+        StreamWriter streamWriter = new StreamWriter( path, false );
 
         streamWriter.WriteLine( @"<?xml version=""1.0"" encoding=""UTF-8""?>" );
         streamWriter.WriteLine( @"<Root>" );
