@@ -29,6 +29,7 @@ namespace QUADARIO.EikonDM.Utilities
 	{
 		private readonly string _path;
 		private List<IniSection> _iniFileItemList;
+		private bool _readFailed;
 
 		public IniFile(string path)
 		{
@@ -106,6 +107,7 @@ namespace QUADARIO.EikonDM.Utilities
 			}
 			catch (Exception)
 			{
+				_readFailed = true;
 			}
 		}
 
@@ -154,7 +156,7 @@ namespace QUADARIO.EikonDM.Utilities
 
 		public bool Save()
 		{
-			if (string.IsNullOrEmpty(_path))
+			if (string.IsNullOrEmpty(_path) || _readFailed)
 				return false;
 
 			try
