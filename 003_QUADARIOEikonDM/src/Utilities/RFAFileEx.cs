@@ -109,6 +109,7 @@ namespace QUADARIO.EikonDM.Utilities
 
                 // Every line is kept, comments and blanks included, so the layout survives
                 // SaveFile.
+                lines.Clear();
                 for (int i = 0; i < readLines.Length; i++)
                 {
                     RFALineEx rfaLine = new RFALineEx();
@@ -156,6 +157,7 @@ namespace QUADARIO.EikonDM.Utilities
                     return -2;
                 }
 
+                lines.Clear();
                 foreach (string linestring in allLines)
                 {
                     var line = new RFALineEx();
