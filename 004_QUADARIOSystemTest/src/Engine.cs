@@ -780,7 +780,7 @@ namespace QUADARIO.SystemTest
                     var invoker = Delegate.CreateDelegate(typeof(TsInitialize), initMethod, false) as TsInitialize;
                     if (invoker != null)
                     {
-                        invoker(timeSeriesConfigXml);
+                        IsInitialTimeSeriesSuccess = invoker(timeSeriesConfigXml);
                     }
                 }
             }
