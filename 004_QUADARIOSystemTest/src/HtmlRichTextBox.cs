@@ -50,9 +50,9 @@ namespace QUADARIO.SystemTest
 
 			string data = r.Html;
 
-			// An empty string collapses the box so it takes no layout space; the new empty
+			// A null or empty string collapses the box so it takes no layout space; the new empty
 			// document is still assigned first.
-			if (data.Length == 0)
+			if (string.IsNullOrEmpty(data))
 			{
 				r.Visibility = Visibility.Collapsed;
 				return;
@@ -126,12 +126,13 @@ namespace QUADARIO.SystemTest
 							return;
 
 						string url = s.Substring(urlstart + 1, endurlstart - urlstart - 1);
-						// new Uri throws on a relative or malformed address, and nothing here
-						// catches it.
+						// A relative or malformed address leaves the link without a target.
+						Uri uri;
+						Uri.TryCreate(url, UriKind.Absolute, out uri);
 						Hyperlink hyperlink = new Hyperlink()
 						{
 							Foreground = LinkBrush,
-							NavigateUri = new Uri(url),
+							NavigateUri = uri,
 							Cursor = Cursors.Hand
 						};
 
