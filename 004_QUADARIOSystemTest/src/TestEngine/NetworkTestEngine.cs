@@ -329,7 +329,7 @@ namespace QUADARIO.SystemTest.TestEngine
                 {
                     tmp = TestBandwidthForDownloading(UrlType, NbBytes, IsLatencyTest, dataCenter);
                     //to ensure cpu fluctuation to not have impacted on latency test
-                    if (tmp < latency)
+                    if (tmp > 0 && tmp < latency)
                     {
                         latency = tmp;
                     }
