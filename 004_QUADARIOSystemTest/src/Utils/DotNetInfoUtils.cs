@@ -57,11 +57,11 @@ namespace QUADARIO.SystemTest.Utils
                     {
                         regKey = @"SOFTWARE\Microsoft\NET Framework Setup\NDP" + @"\" + cur + @"\" + v;
                         var strVersion = GetMajorVersion(RegistryKeyUtils.GetRegistryValue(RegistryHive.LocalMachine, regKey, "Version", RegistryView.Default));
-                        // From 4.5 on, the Release number of the Full profile refines the version
-                        // read from Version.
+                        // From 4.5 up to 4.6.x, the Release number of the Full profile refines the
+                        // version read from Version; 4.7 and later keep the version read from Version.
                         if (string.Compare(strVersion, "4.5", StringComparison.InvariantCulture) >= 0)
                         {
-                            if (v == "Full")
+                            if (v == "Full" && string.Compare(strVersion, "4.7", StringComparison.InvariantCulture) < 0)
                             {
                                 var value4Int = 0;
                                 try
