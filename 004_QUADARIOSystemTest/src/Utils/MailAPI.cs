@@ -83,7 +83,17 @@ namespace QUADARIO.SystemTest.Utils
                 Logger.Trace("[MailAPI] process starting");
                 // The helper is not waited for; Close right after Start disposes the handle, so
                 // the exit code is logged only if it has already exited.
-                _process.Start();
+                try
+                {
+                    _process.Start();
+                }
+                catch (System.Exception e)
+                {
+                    Logger.Error("[MailAPI] Exception process.Start(): [{0}]", e.Message);
+                    _process.Dispose();
+                    _process = null;
+                    rt = false;
+                }
                 Close();
             }
             else
