@@ -166,9 +166,9 @@ namespace QUADARIO.SystemTest.Advisor.Tests
             {
                 if (part != null)
                 {
-                    // Parts after the first begin with a space after the split, so only the
-                    // leading part can match this prefix test.
-                    if (part.StartsWith("CN") || part.StartsWith("OU"))
+                    // Parts after the first begin with a space after the split, so leading
+                    // whitespace is ignored for this prefix test.
+                    if (part.TrimStart().StartsWith("CN") || part.TrimStart().StartsWith("OU"))
                     {
                         var keyValue = part.Split('=');
                         if (keyValue[1] != null)
