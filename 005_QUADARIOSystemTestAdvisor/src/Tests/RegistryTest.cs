@@ -293,12 +293,12 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                 {
                     case RegType.REG_DWORD:
                         int i = Convert.ToInt32(ExpectedValue);
-                        // The direct write goes to the policy path, while the .reg fallback below
-                        // writes to Path itself.
-                        RegistryKeyUtils.SetRegistryValue(RegistryHive.CurrentUser, StrategyPolicyPath, Name, RegistryView.Default, i, RegistryValueKind.DWord);
+                        // The direct write and the .reg fallback below both write to Path
+                        // itself.
+                        RegistryKeyUtils.SetRegistryValue(RegistryHive.CurrentUser, Path, Name, RegistryView.Default, i, RegistryValueKind.DWord);
                         return true;
                     default:
-                        RegistryKeyUtils.SetRegistryValue(RegistryHive.CurrentUser, StrategyPolicyPath, Name, RegistryView.Default, ExpectedValue, RegistryValueKind.String);
+                        RegistryKeyUtils.SetRegistryValue(RegistryHive.CurrentUser, Path, Name, RegistryView.Default, ExpectedValue, RegistryValueKind.String);
                         return true;
                 }
             }
