@@ -63,9 +63,10 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                 // A missing or non-numeric id becomes 0, so several tests may share id 0.
                 testInfo.Id = XmlParser.ParseIntAttribute(urlnode, "id");
                 testInfo.Name = urlnode.Attribute("name").Value;
-                // groupId is read without a null check, so an element lacking it throws
-                // NullReferenceException to the caller; the certificate, registry and url parsers
-                // share this rule.
+                // groupId is mandatory, so an element lacking it cannot be parsed and gives null;
+                // the certificate, registry and url parsers read it without a null check.
+                if (urlnode.Attribute("groupId") == null)
+                    return null;
                 testInfo.GroupId = urlnode.Attribute("groupId").Value;
 
                 if (urlnode.Attribute("groupName") != null)
