@@ -209,9 +209,8 @@ namespace QUADARIO.SystemTest.Advisor.Utils
         #endregion CredUIPromptForCredentialTest
         #region Serialization
         /// <summary>
-        /// FileMode.Create overwrites an existing file. Serializer errors are only traced, never
-        /// thrown, and the stream is not closed on that path, so the file may stay locked and
-        /// partly written.
+        /// FileMode.Create overwrites an existing file. Serializer errors are traced and then
+        /// rethrown; the stream is closed on every path, but the file may be left partly written.
         /// </summary>
         public static void SaveXml<T>(string filename, T data)
             {
@@ -221,14 +220,17 @@ namespace QUADARIO.SystemTest.Advisor.Utils
                 throw new ArgumentNullException("data");
             try
             {
-                FileStream fs = new FileStream(filename, FileMode.Create);
-                XmlSerializer serializer = new XmlSerializer(typeof(T));
-                serializer.Serialize(fs, data);
-                fs.Close();
+                using (FileStream fs = new FileStream(filename, FileMode.Create))
+                {
+                    XmlSerializer serializer = new XmlSerializer(typeof(T));
+                    serializer.Serialize(fs, data);
+                    fs.Close();
+                }
             }
             catch(Exception ex)
             {
                 Trace.TraceError(ex.Message);
+                throw;
             }
             }
 
