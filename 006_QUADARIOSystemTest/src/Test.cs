@@ -102,7 +102,7 @@ namespace QUADARIO.SystemTest
                 _testId = testInfo.Id.ToString();
                 Title = testInfo.Name;
                 _testName = testInfo.Name;
-                _defaultRecommendation = testInfo.DefaultDescription;
+                _defaultDescription = testInfo.DefaultDescription;
                 _groupId = testInfo.GroupId;
                 _groupName = testInfo.GroupName;
                 Enabled = testInfo.Enabled;
@@ -658,7 +658,7 @@ namespace QUADARIO.SystemTest
                     return Format.FormatNumeric(_rawValue, "ms,s", 1000, 1);
                 case DataType.Frequency:
                     // formatting frequency
-                    return Format.FormatNumeric(_rawValue, "Hz,MHz,GHz", 1000, 1);
+                    return Format.FormatNumeric(_rawValue, "Hz,kHz,MHz,GHz", 1000, 1);
                 case DataType.Bytes:
                     // formatting bytes
                     return Format.FormatNumeric(_rawValue, "bytes,KB,MB,GB", 1024, 1);
