@@ -287,8 +287,8 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.InformationTRSettings
 
             if (index == -1)
             {
-                // With no lines at all, index equals Count and FindBestIndexForInsert's
-                // lines[index] throws.
+                // With no usable line, index equals Count and FindBestIndexForInsert
+                // appends the new line.
                 index = lines.Count;
                 exact = false;
             }
@@ -329,6 +329,12 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.InformationTRSettings
         /// </summary>
         private void FindBestIndexForInsert(int index, ref RFALineEx line)
         {
+            if (index >= lines.Count)
+            {
+                this.Insert(index, ref line);
+                return;
+            }
+
             RFALineEx current = lines[index];
 
             if (this.SamePrefix(ref current, ref line))
