@@ -147,15 +147,14 @@ namespace QUADARIO.SystemTest.Tests.Network
                 
                 // Timing starts after the request body is written and covers both waiting for the
                 // reply and reading it.
-                _stopwatch.Start();
+                _stopwatch.Restart();
+                _readSize = 0;
                 using (Stream httpResponse = httpReq.GetResponse().GetResponseStream())
                 {
                     int read;
                     if (httpResponse != null)
                         while ((read = httpResponse.Read(data, 0, data.Length)) > 0)
                         {
-                            // _readSize is never reset, so a second run on the same instance adds
-                            // to the previous total and inflates the figure.
                             _readSize += read;
                         }
 
