@@ -45,9 +45,9 @@ namespace QUADARIO.SystemTest.Tests.Network
         /// </summary>
         protected override void GetValue()
         {
-            // Only this upload test passes the extra "APAC" argument; the engine returns -1 on
-            // failure.
-            int value = NetworkTestEngine.Instance.TestBandwidthForUploading("DT_INTERNET_MAIN", "512000", false, "APAC");
+            // Only this upload test passes the configured data center as an extra argument; the
+            // engine returns -1 on failure.
+            int value = NetworkTestEngine.Instance.TestBandwidthForUploading("DT_INTERNET_MAIN", "512000", false, SystemTestProxy.Instance.DataCenter);
             // -1 is folded into 0 so that one zero test marks the result as failed.
             if (value == -1)
             {
