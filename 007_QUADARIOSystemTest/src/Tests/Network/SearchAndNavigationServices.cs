@@ -42,6 +42,7 @@ namespace QUADARIO.SystemTest.Tests.Network
                 test = response.StatusCode.ToString() == "OK" ? PASS : FAIL;
                 // ResponseUri is the final address after redirects; it is set only on success.
                 _errorParameter1 = response.ResponseUri.ToString();
+                response.Close();
             }
             catch (Exception ex)
             {
