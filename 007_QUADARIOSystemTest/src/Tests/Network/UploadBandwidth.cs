@@ -148,10 +148,13 @@ namespace QUADARIO.SystemTest.Tests.Network
 
                 // The request body is written before the stopwatch restarts, so the measured
                 // interval starts after the body is flushed and ends when the response arrives.
+                var body = new MemoryStream();
+                document.Save(body);
+                req.ContentLength = body.Length;
                 using (var requestStream = req.GetRequestStream())
                 {
                     //Start Timer
-                    document.Save(requestStream);
+                    body.WriteTo(requestStream);
                     requestStream.Flush();
                     _stopwatch.Restart();
                 }
@@ -172,8 +175,7 @@ namespace QUADARIO.SystemTest.Tests.Network
                 }
                 Logger.Trace("UploadBandwidth.TestUploadBandwidth(): Sent {0} Bytes in {1} milliseconds", req.ContentLength, _stopwatch.ElapsedMilliseconds);
                 // Bytes are converted to bits and milliseconds to seconds: 100000 bytes in 400 ms
-                // gives 100000*8*1000/400 = 2000000 bps. Zero elapsed milliseconds gives infinity,
-                // and ContentLength is -1 when it was never set.
+                // gives 100000*8*1000/400 = 2000000 bps. Zero elapsed milliseconds gives infinity.
                 return req.ContentLength*8*1000d / _stopwatch.ElapsedMilliseconds;
             }
             catch (Exception ex)
