@@ -395,8 +395,8 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 								{
 									RegistryKey myUnderReg = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\ZoneMap\Domains\" + domain);
 								
-									// Only the direct key for a domain is read; a nonzero https or
-									// http value is treated as a trusted-zone mapping without
+									// The key for a domain and its host subkeys are read; a nonzero
+									// https or http value is treated as a trusted-zone mapping without
 									// checking which zone number it names.
 									int val = Convert.ToInt32(myUnderReg.GetValue("https"));
 									if (val != 0)
@@ -408,6 +408,15 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 									if (val != 0)
 									{
 										return true;
+									}
+
+									foreach (String host in myUnderReg.GetSubKeyNames())
+									{
+										RegistryKey hostReg = myUnderReg.OpenSubKey(host);
+										if (Convert.ToInt32(hostReg.GetValue("https")) != 0 || Convert.ToInt32(hostReg.GetValue("http")) != 0)
+										{
+											return true;
+										}
 									}
 								}
 								else
@@ -424,6 +433,15 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 									if (val != 0)
 									{
 										return true;
+									}
+
+									foreach (String host in myUnderReg.GetSubKeyNames())
+									{
+										RegistryKey hostReg = myUnderReg.OpenSubKey(host);
+										if (Convert.ToInt32(hostReg.GetValue("https")) != 0 || Convert.ToInt32(hostReg.GetValue("http")) != 0)
+										{
+											return true;
+										}
 									}
 								}
 							}
