@@ -74,7 +74,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             }
 
             // Status only escalates: FAIL is never replaced, ALERT replaces anything but FAIL,
-            // WARN replaces only PASS, and PASS replaces only UNKNOWN.
+            // WARN replaces only PASS or UNKNOWN, and PASS replaces only UNKNOWN.
             switch (test.Status)
             {
                 case TestStatus.FAIL:
@@ -87,7 +87,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                     }
                     break;
                 case TestStatus.WARN:
-                    if (_currentStatus == TestStatus.PASS)
+                    if (_currentStatus == TestStatus.PASS || _currentStatus == TestStatus.UNKNOWN)
                     {
                         _currentStatus = TestStatus.WARN;
                     }
