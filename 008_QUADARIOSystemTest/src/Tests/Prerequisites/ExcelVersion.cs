@@ -73,7 +73,14 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 
             // Order matters: this sets the static _majorVersion that CreateResultsList reads for
             // the 365 version value. The major must be known before the results are declared.
-            FindExcelVersion_SingleInstall();
+            try
+            {
+                FindExcelVersion_SingleInstall();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("ExcelVersion.Init(): error execption message = " + ex.Message);
+            }
             CreateResultsList();
             // The map must be filled before FindExcelVersions runs, since every branch there
             // indexes it by key and would throw if it were empty.
@@ -463,9 +470,8 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 
         protected override void GetValue()
         {
-            // The prefix is reset here but _sxsInstallationCount is not, and Reset does not clear
-            // it either. A rerun without a new instance counts every install again and lands in
-            // the SxS branch.
+            // The prefix is reset here but _sxsInstallationCount is not; Reset clears it, so a
+            // rerun on the same instance must go through Reset first.
             _rawResult = "Excel";
             try
             {
@@ -513,6 +519,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             // and for IsOffice64Bit.
             _majorVersion = 0;
             _buildVersion = 0;
+            _sxsInstallationCount = 0;
             _applicationPathList.Clear();
         }
 
@@ -1071,6 +1078,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 
         private void CreateMap_ExcelVersionRedefineForInternal()
         {
+            _mapExcelVersionRedefineForInternal.Clear();
             _mapExcelVersionRedefineForInternal.Add("ExcelNotInstalled", "not_installed");
             _mapExcelVersionRedefineForInternal.Add("ExcelOld9", "old");
             _mapExcelVersionRedefineForInternal.Add("ExcelOld10", "old");
@@ -1120,8 +1128,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
         /// <returns></returns>
         public string GetExcelVersionInternal()
         {
-            // The map is filled with Add on every call, so a second call on the same instance
-            // throws on a duplicate key before any detection runs.
+            // The map is cleared and filled again on every call.
             CreateMap_ExcelVersionRedefineForInternal();
             // _sxsInstallationCount and _applicationPathList are not cleared here, so repeated
             // calls keep adding to the previous count and paths.
