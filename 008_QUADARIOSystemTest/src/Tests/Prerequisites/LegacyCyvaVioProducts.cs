@@ -201,6 +201,10 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                     case "0":
                         isOfficeLegacy = true;
                         break;
+                    case ("86E851AE-ABBD-4D64-9BA3-A59B2E618A3F"):
+                        RawValue = "0";
+                        isOfficeLegacy = true;
+                        break;
                     case ("43D2A116-2665-438B-9562-E7E0DB3E5CD0"):
                         isOfficeLegacy = true;
                         SetVariable("xtraLegacyProductDesc", "Calleria 3000 Xtra version 5.0");
