@@ -112,7 +112,10 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                             result = "SPIsEnough";
                         }
                     }
-
+                    else
+                    {
+                        result = "SPOther";
+                    }
                 }
                 else if (Convert.ToInt32(valueInstalled) < Convert.ToInt32(sp)) {
                     result = "SPIsTooLow";
