@@ -574,6 +574,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             _sxsDetectedVersionRedefine = "";
             _majorVersion = 0;
             _buildVersion = 0;
+            _sxsInstallationCount = 0;
             _applicationPathList.Clear();
         }
         #endregion
