@@ -491,7 +491,7 @@ namespace QUADARIO.EikonDM.Configuration
                 }
 
                 // write into registry
-                bool res = EikonDM.Instance.WriteConfigPlatform(EikonDM.Instance.ConfigMachineFolder, value, false);
+                bool res = EikonDM.Instance.WriteConfigPlatform(EikonDM.Instance.ConfigMachineFolder, value, true);
                 if (!res)
                 {
                     Logger.Instance.Error("Cannot set platform config parameter " + value);
