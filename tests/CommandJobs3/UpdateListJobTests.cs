@@ -59,7 +59,10 @@ namespace EikonDM.Tests.CommandJobs3
         {
             File.WriteAllText(Path.Combine(_root, "ManualUpdateList"), "{\"Packages\":[{\"StringID\":\"XL1.0\",\"PackageType\":\"Addon\",\"PackageName\":\"Excel\"}]}");
 
-            Assert.Equal(0, Run("LISTUPDATE", Parameter()));
+            // With no product, an administrator's run is per-machine, and no update service holds the
+            // privilege to install add-ons: the list is still written, but the job reports the failure.
+            int expected = QUADARIO.EikonDM.Utilities.SystemUtilities.IsAdmin() ? AutomatedInstallManager.DOTNET_FAIL : AutomatedInstallManager.SUCC;
+            Assert.Equal(expected, Run("LISTUPDATE", Parameter()));
 
             string list = Path.Combine(Path.GetTempPath(), "addOnsList.json");
             Assert.Equal(list, _received);
