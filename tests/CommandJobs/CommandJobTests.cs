@@ -193,5 +193,34 @@ namespace EikonDM.Tests.CommandJobs
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void Config_WithTheCustomRplusLogLevel_KeepsTheRplusLoggingValues()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
+            WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            bool keyMade = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex Calleria") == null;
+            string orderBk = @"Software\Minerex Calleria\Rplus\OrderBk";
+            bool rplusMade = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex Calleria\Rplus") == null;
+            try
+            {
+                using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(orderBk))
+                    key.SetValue("EnableLogging", 0x37, Microsoft.Win32.RegistryValueKind.DWord);
+
+                Run("_execute=CONFIG", "_silentMode=1", "RPLUS_LOG_LEVEL=custom");
+
+                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(orderBk))
+                    Assert.Equal(0x37, key.GetValue("EnableLogging"));
+            }
+            finally
+            {
+                if (keyMade)
+                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Minerex Calleria", false);
+                else if (rplusMade)
+                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Minerex Calleria\Rplus", false);
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
