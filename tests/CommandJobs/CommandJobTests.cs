@@ -195,6 +195,32 @@ namespace EikonDM.Tests.CommandJobs
         }
 
         [Fact]
+        public void Config_BackToTheDefaultPlatform_RemovesThePlatformFile()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
+            WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
+            string machine = Path.Combine(data, "4.0.1", "ConfigMachine");
+            File.WriteAllText(Path.Combine(data, "Eikon.xml"), File.ReadAllText(Path.Combine(data, "Eikon.xml")).Replace("</Product>", "<ConfigMachineFolder>" + machine + "</ConfigMachineFolder></Product>"));
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            bool keyMade = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex Calleria") == null;
+            try
+            {
+                Assert.Equal(0, Run("_execute=CONFIG", "_silentMode=1", "_platformConfig=BETA"));
+                Assert.True(File.Exists(Path.Combine(machine, "SSOConfig.xml")));
+
+                Assert.Equal(0, Run("_execute=CONFIG", "_silentMode=1", "_platformConfig=DEFAULT"));
+                Assert.False(File.Exists(Path.Combine(machine, "SSOConfig.xml")));
+            }
+            finally
+            {
+                if (keyMade)
+                    Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Minerex Calleria", false);
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void Config_WithTheCustomRplusLogLevel_KeepsTheRplusLoggingValues()
         {
             string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
