@@ -42,5 +42,12 @@ namespace EikonDM.Tests.Core003
             Assert.False(Parameters.Instance.LoadCommandLine(ref args, ref error));
             Assert.Contains("_silentMode", error);
         }
+
+        [Fact]
+        public void Expand_KeepsTheTextAfterAnUnknownPercentToken()
+        {
+            Parameters.Instance.Build(new[] { "_execute=SAVECONFIG" });
+            Assert.Equal(@"%EDM_NOT_SET%\Logs", Parameters.Instance.ExpandValue(@"%EDM_NOT_SET%\Logs"));
+        }
     }
 }
