@@ -386,10 +386,9 @@ namespace QUADARIO.EikonDM.Controller
                 {
                     if (component.Shortcuts == null)
                     {
-                        // A component with no shortcuts ends processing and returns true without
-                        // saving, so replacements already made in memory for earlier components
-                        // are discarded.
-                        return true;
+                        // A component with no shortcuts is skipped, and the others are still
+                        // processed and saved.
+                        continue;
                     }
 
                     foreach (var shortcut in component.Shortcuts)
@@ -660,9 +659,8 @@ namespace QUADARIO.EikonDM.Controller
                 {
                     if (component.Shortcuts == null)
                     {
-                        // As in SetShortcutsInfo, a component without shortcuts returns early
-                        // without saving.
-                        return true;
+                        // As in SetShortcutsInfo, a component without shortcuts is skipped.
+                        continue;
                     }
 
                     foreach (var shortcut in component.Shortcuts)
