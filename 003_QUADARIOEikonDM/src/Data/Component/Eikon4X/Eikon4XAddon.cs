@@ -86,6 +86,11 @@ namespace QUADARIO.EikonDM.Data.Component.Eikon4X
 
             using (var msi = MsiTool.GetMsiPackage(MsiFilePath, Product.Info.Paths.LogsFolder))
             {
+                if (msi == null)
+                {
+                    return false;
+                }
+
                 var argument = new System.Text.StringBuilder();
                 // A package that is already installed is repaired in place with REINSTALL=ALL. A
                 // fresh install suppresses any reboot instead. The leading space on the second
