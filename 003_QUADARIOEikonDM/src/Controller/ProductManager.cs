@@ -676,11 +676,11 @@ namespace QUADARIO.EikonDM.Controller
                 // After a completed switch, CurrentVersion already names the new version, so
                 // rollback goes to the second listed entry. Before the switch completes, the
                 // current version is itself the one to go back to.
-                version = _installInfo.IsSwitchCompleted ? versions[1] : _eikonRootXml.CurrentVersion;
+                version = _installInfo.IsSwitchCompleted ? versions[1].Trim() : _eikonRootXml.CurrentVersion;
             }
             else
             {
-                version = versions[1];                
+                version = versions[1].Trim();                
             }
 
             _logger.Trace("Rollback to version {0}", version);
