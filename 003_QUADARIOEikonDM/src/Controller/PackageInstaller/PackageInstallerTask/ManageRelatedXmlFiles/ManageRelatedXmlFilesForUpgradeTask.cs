@@ -166,7 +166,7 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Mana
             string[] installedImageList = installedVersions.Split(',');
             if ( installedImageList.Count() == 2 )
             {
-                backupVersion = installedImageList[1];
+                backupVersion = installedImageList[1].Trim();
             }
             return backupVersion;
         }
