@@ -190,9 +190,9 @@ namespace QUADARIO.EikonDM.Controller.Executor
                 this._installInfo.EikonRootXml.Folders = folders.ToArray();
             }
 
-            // For targets ordering below "4.0.23000", entries whose name equals their version are
+            // For targets below "4.0.23000", entries whose name equals their version are
             // dropped; an emptied list is saved as null so the element is left out.
-            if (this._current == this._backup && string.CompareOrdinal(this._target.Info.Version, "4.0.23000") < 0)
+            if (this._current == this._backup && Utilities.SystemUtilities.CompareVersion(this._target.Info.Version, "4.0.23000") < 0)
             {
                 EikonRootFolderNode[] invalidFolders = folders.Where(f => f.Name == f.Version).ToArray();
                 foreach (EikonRootFolderNode folder in invalidFolders)
