@@ -144,5 +144,43 @@ namespace EikonDM.Tests.FreshInstall10
                 CleanUp(root, sevenZip, oldDataHome);
             }
         }
+
+        /// <summary>
+        /// A run task for an executable whose output is more than a pipe holds: the installer reads
+        /// the output while the executable runs, so the executable ends and the install goes on.
+        /// </summary>
+        [Fact]
+        public void Install_FreshPerUserWithAnExecutableOfMuchOutput_RunsTheExecutableToItsEnd()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "pu10-" + Path.GetRandomFileName());
+            string company = Path.Combine(root, "Minerex Calleria");
+            string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
+            string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            string pidFile = Path.Combine(root, "pid");
+            try
+            {
+                Directory.CreateDirectory(company);
+                Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
+                StartInstall(root, "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
+                string exe = Path.Combine(root, "package", "setup.exe");
+                File.WriteAllText(exe, "#!/bin/sh\necho $$ > \"" + pidFile + "\"\ni=0\nwhile [ $i -lt 20000 ]; do echo 0123456789012345678901234567890123456789; i=$((i+1)); done\n");
+                Run("chmod", "+x \"" + exe + "\"");
+                File.WriteAllText(Path.Combine(root, "package", "DirectWorkflow.xml"), "<install><run filename=\"core.eik\" /><run filename=\"setup.exe\" /></install>");
+                EikonDM.Tests.Controllers.InstallTests.PrepareInstall();
+
+                var install = System.Threading.Tasks.Task.Run(() => new FreshPackageInstallerPULessMsi().Run());
+                Assert.True(install.Wait(TimeSpan.FromSeconds(60)));
+                Assert.Equal(0, install.Result);
+            }
+            finally
+            {
+                // Without the reading, the executable stays blocked on its full output pipe.
+                if (File.Exists(pidFile) && File.Exists("/proc/" + File.ReadAllText(pidFile).Trim() + "/cmdline")
+                    && File.ReadAllText("/proc/" + File.ReadAllText(pidFile).Trim() + "/cmdline").Contains("setup.exe"))
+                    Run("kill", File.ReadAllText(pidFile).Trim());
+                CleanUp(root, sevenZip, oldDataHome);
+            }
+        }
     }
 }
