@@ -33,5 +33,33 @@ namespace EikonDM.Tests.Controllers
                 }
             }
         }
+
+        [Fact]
+        public void UninstallAddon_WithAFileInTheInstallFolderItself_EndsKeepingTheInstallFolder()
+        {
+            using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=UNINSTALLADDON", "_silentMode=1", "_rerun=1", "_stringId=TRADING1.0"))
+            {
+                string addonFile, key;
+                string declared = tree.AddAddon("TRADING", "Trading", "1.0", out addonFile, out key);
+                // The add-on's one file sits directly in the install folder.
+                string installFolder = Path.Combine(tree.InstallRoot, "X");
+                addonFile = Path.Combine(installFolder, "trading.dll");
+                File.WriteAllText(addonFile, "dll");
+                foreach (string list in Directory.GetFiles(declared, "*nstallation.xml"))
+                    File.WriteAllText(list, File.ReadAllText(list).Replace("Addons/Trading/trading.dll", "trading.dll"));
+                try
+                {
+                    var uninstall = System.Threading.Tasks.Task.Run(() => CommandExecutor.Instance.ExecuteCommandString("UNINSTALLADDON", QUADARIO.EikonDM.EikonDM.Instance));
+                    Assert.True(uninstall.Wait(System.TimeSpan.FromSeconds(60)));
+                    Assert.Equal(0, uninstall.Result);
+                    Assert.False(File.Exists(addonFile));
+                    Assert.True(File.Exists(Path.Combine(installFolder, "Bin", "Eikon.xml")));
+                }
+                finally
+                {
+                    Registry.CurrentUser.DeleteSubKeyTree(key, false);
+                }
+            }
+        }
     }
 }
