@@ -31,5 +31,16 @@ namespace EikonDM.Tests.Controllers
                 Assert.Equal("4.0.1", root.SelectSingleNode("/Product/CurrentVersion").InnerText);
             }
         }
+
+        [Fact]
+        public void ProductState_WithAPreparedVersionOutsideFourZero_HasNoPendingProduct()
+        {
+            using (var tree = new ProductTree("X", "4.0.1", "<PreparedVersion Folder=\"Y\">4.1.2</PreparedVersion>", "_silentMode=1"))
+            {
+                var products = QUADARIO.EikonDM.Factory.ObjectProvider.GetInstance<QUADARIO.EikonDM.Controller.IProductManager>();
+                Assert.Null(products.GetPendingProduct());
+                Assert.Equal("4.0.1", products.GetCurrentProduct().Info.Version);
+            }
+        }
     }
 }
