@@ -919,9 +919,8 @@ namespace QUADARIO.EikonDM.Pages
                 else
                 {
                     shouldContinue = false;
+                    finishFlag = true;
                     theEvent.Set();
-                    // finishFlag is not set on this path, so the Closing handler still cancels
-                    // this Close.
                     this.Close();
                 }
 
