@@ -205,7 +205,7 @@ namespace QUADARIO.EikonDM.Utilities
 
         private bool IsSpace( String data, int pos )
         {
-            String s = data.Substring( pos- 1 , 1 );
+            String s = data.Substring( pos, 1 );
             return String.IsNullOrWhiteSpace( s );
         }
 
