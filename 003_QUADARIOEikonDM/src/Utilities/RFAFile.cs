@@ -102,6 +102,7 @@ namespace QUADARIO.EikonDM.Utilities
 
                 // Every line is kept, comments and blanks included, so the file can be written
                 // back with its layout preserved.
+                _lines.Clear();
                 for (int i = 0; i < lines.Length; i++) {
                     var line = new RFALine();
                     line.Decode(lines[i]);
