@@ -248,5 +248,29 @@ namespace EikonDM.Tests.CommandJobs
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void Config_WhenTheMachineIniCannotBeRead_LeavesItsSettingsInPlace()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "t24-" + Path.GetRandomFileName());
+            WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
+            string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
+            string machine = Path.Combine(data, "4.0.1", "ConfigMachine"), ini = Path.Combine(machine, "RDMC.ini");
+            File.WriteAllText(Path.Combine(data, "Eikon.xml"), File.ReadAllText(Path.Combine(data, "Eikon.xml")).Replace("</Product>", "<ConfigMachineFolder>" + machine + "</ConfigMachineFolder></Product>"));
+            QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
+            Directory.CreateDirectory(machine);
+            File.WriteAllText(ini, "_logLevel=4" + Environment.NewLine);
+            try
+            {
+                // Another process holds RDMC.ini so that it cannot be read while CONFIG saves the options.
+                using (new FileStream(ini, FileMode.Open, FileAccess.Read, FileShare.Write))
+                    Run("_execute=CONFIG", "_silentMode=1", "_sso=0");
+                Assert.Contains("_logLevel=4", File.ReadAllText(ini));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
