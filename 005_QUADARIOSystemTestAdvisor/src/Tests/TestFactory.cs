@@ -63,8 +63,7 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                 // A missing or non-numeric id becomes 0, so several tests may share id 0.
                 testInfo.Id = XmlParser.ParseIntAttribute(urlnode, "id");
                 testInfo.Name = urlnode.Attribute("name").Value;
-                // groupId is mandatory, so an element lacking it cannot be parsed and gives null;
-                // the certificate, registry and url parsers read it without a null check.
+                // groupId is mandatory, so an element lacking it cannot be parsed and gives null.
                 if (urlnode.Attribute("groupId") == null)
                     return null;
                 testInfo.GroupId = urlnode.Attribute("groupId").Value;
@@ -106,6 +105,8 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                 CertificateInfo info = new CertificateInfo();
                 info.Id = XmlParser.ParseIntAttribute(xmlCertificate, "id");
                 info.Name = xmlCertificate.Attribute("name").Value;
+                if (xmlCertificate.Attribute("groupId") == null)
+                    return null;
                 info.GroupId = xmlCertificate.Attribute("groupId").Value;
 
                 if (xmlCertificate.Attribute("groupName") != null)
@@ -161,6 +162,8 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                 info.Id = XmlParser.ParseIntAttribute(xmlRegistry, "id");
                 info.InnerName = xmlRegistry.Attribute("name").Value;
                 info.Path = xmlRegistry.Attribute("path").Value;
+                if (xmlRegistry.Attribute("groupId") == null)
+                    return null;
                 info.GroupId = xmlRegistry.Attribute("groupId").Value;
 
                 if (xmlRegistry.Attribute("groupName") != null)
@@ -251,6 +254,8 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                 List<UrlEntry> urlTest = null;
 
                 urlInfo.Name = urlnode.Attribute("name").Value;
+                if (urlnode.Attribute("groupId") == null)
+                    return null;
                 urlInfo.GroupId = urlnode.Attribute("groupId").Value;
 
                 if (urlnode.Attribute("groupName") != null)
