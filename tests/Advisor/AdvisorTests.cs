@@ -90,7 +90,7 @@ namespace EikonDM.Tests.Advisor
         }
 
         [Fact]
-        public void RegistryMismatchIsFixedInTheUserPolicyKey()
+        public void RegistryMismatchIsFixedInTheUserKey()
         {
             Registry.CurrentUser.CreateSubKey(TestKey).SetValue("Level", 2, RegistryValueKind.DWord);
             try
@@ -102,12 +102,11 @@ namespace EikonDM.Tests.Advisor
                 Assert.True(test.IsFixable);
 
                 Assert.True(test.FixIt());
-                Assert.Equal(5, Registry.CurrentUser.OpenSubKey(@"Software\Policies\EikonDMAdvisorTests\Check").GetValue("Level"));
+                Assert.Equal(5, Registry.CurrentUser.OpenSubKey(TestKey).GetValue("Level"));
             }
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\EikonDMAdvisorTests");
-                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Policies\EikonDMAdvisorTests", false);
             }
         }
 
