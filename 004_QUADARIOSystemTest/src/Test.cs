@@ -401,7 +401,7 @@ namespace QUADARIO.SystemTest
 				case DataType.Default: return _rawValue;
 				case DataType.BPS: return Utils.Format.FormatNumeric(_rawValue, "bps,kbps,Mbps", 1000, 1);
 				case DataType.MS: return Utils.Format.FormatNumeric(_rawValue, "ms,s", 1000, 1);
-				case DataType.Frequency: return Utils.Format.FormatNumeric(_rawValue, "Hz,MHz,GHz", 1000, 1);
+				case DataType.Frequency: return Utils.Format.FormatNumeric(_rawValue, "Hz,kHz,MHz,GHz", 1000, 1);
 				// Bytes step by 1024, while the other types step by 1000.
 				case DataType.Bytes: return Utils.Format.FormatNumeric(_rawValue, "bytes,KB,MB,GB", 1024, 1);
 			}
