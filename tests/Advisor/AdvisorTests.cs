@@ -110,6 +110,14 @@ namespace EikonDM.Tests.Advisor
             }
         }
 
+        [Fact]
+        public void AnEntryWithoutGroupIdIsSkipped()
+        {
+            var tests = Load("<RegistryTest><Registry name=\"Level\" path=\"" + TestKey + "\" />"
+                + "<Registry name=\"Mode\" path=\"" + TestKey + "\" groupId=\"#group.advisor\" /></RegistryTest>", AdvisorGroupId);
+            Assert.Equal(new[] { "Mode" }, tests.OfType<RegistryTest>().Select(t => t.Name));
+        }
+
         private static Test Url(string url, string allowedErrorCodes)
         {
             var test = new UrlTest();
