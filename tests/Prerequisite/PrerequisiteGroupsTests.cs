@@ -79,6 +79,26 @@ namespace EikonDM.Tests.Prerequisite
         }
 
         [Fact]
+        public void Eikon4Ready_KeepsAWarningThatArrivesFirst()
+        {
+            WriteBrowserSettings();
+            Registry.SetValue(InternetSettings, "DisableCachingOfSSLPages", 1);
+            try
+            {
+                var support = LoadGroup("QUADARIO.SystemTest.Tests.Prerequisites.PrerequisiteSupport");
+
+                Assert.Equal(TestStatus.Warning, RunNew<DotNetCacheSSLPages>().Status);
+                RunNew<EnableProxyHTTP11>();
+
+                Assert.Equal(TestStatus.Warning, Run(support, "Eikon4Ready").Status);
+            }
+            finally
+            {
+                Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings", true).DeleteValue("DisableCachingOfSSLPages", false);
+            }
+        }
+
+        [Fact]
         public void AutoFixGroup_RepairsTheValueItFoundWrong()
         {
             string[] repair = ExeDomain.Create<AutoFixRun>().Run("4002");
