@@ -111,10 +111,17 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             _defaultRecommendation = Messages.TESTMSG_DEFAULT_RECOMMENDATION_TEST_136;
             _groupName = "Prerequisites";
             // This must run before CreateResultsList, because the Office 365 redefinitions read
-            // _majorVersion as a string when they are built and never re-read it. A parse failure
-            // here propagates out of the constructor, since it sits outside the catch in GetValue.
+            // _majorVersion as a string when they are built and never re-read it. A failure here
+            // is only logged, so the test is still created.
             // Anything it appends to _rawResult is discarded when GetValue resets it to "Word".
-            this.FindWordVersion_SingleInstall();
+            try
+            {
+                this.FindWordVersion_SingleInstall();
+            }
+            catch (Exception error)
+            {
+                Logger.Error("WordVersion.Init(): error execption message = " + error.Message);
+            }
             CreateResultsList();
             // The map must be filled before GetValue runs, because FindWordVersions and the
             // Extract methods index it by key and a missing key throws.
