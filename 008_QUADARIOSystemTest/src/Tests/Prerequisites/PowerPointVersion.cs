@@ -68,7 +68,14 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             // Runs before CreateResultsList so that _majorVersion is already set when the 365
             // results copy it into their version variable. That value is fixed at construction
             // time. Reset clears the field but does not rebuild the results.
-            FindPowerPointVersion_SingleInstall();
+            try
+            {
+                FindPowerPointVersion_SingleInstall();
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("PowerPointVersion.Init(): error execption message = " + ex.Message);
+            }
 
             CreateResultsList();
 
@@ -603,7 +610,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                 applicationFilePath = applicationFilePath.StartsWith("\"") ? applicationFilePath.Substring(1, idxOfExe+3) : applicationFilePath.Substring(0, idxOfExe+4);
 
                 // int.Parse throws when the file version text is not numeric. Inside GetValue that
-                // becomes unableToRetrieveDataError. During Init it leaves the constructor.
+                // becomes unableToRetrieveDataError. During Init it is only logged.
                 _majorVersion = int.Parse(ExcelVersion.GetFileMajorVersion(applicationFilePath));
                 _buildVersion = int.Parse(ExcelVersion.GetFileBuildVersion(applicationFilePath));
             }
