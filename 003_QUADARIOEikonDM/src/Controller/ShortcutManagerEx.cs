@@ -781,8 +781,7 @@ namespace QUADARIO.EikonDM.Controller
                 string eikonDataRootFolder = instance.Path.EikonDataRootFolder;
 
                 // A trailing backslash is added so the pattern matches only a whole folder name
-                // below the root. The backslashes are then doubled so the literal path survives in
-                // the regex.
+                // below the root. The root is then escaped so the literal path survives in the regex.
                 if (!eikonDataRootFolder.EndsWith(@"\"))
                 {
                     eikonDataRootFolder += @"\";
@@ -790,10 +789,10 @@ namespace QUADARIO.EikonDM.Controller
 
                 string updatedIconFilePath = string.Empty;
 
-                string pattern = eikonDataRootFolder.Replace(@"\", @"\\");
+                string pattern = Regex.Escape(eikonDataRootFolder);
 
-                // For example, a root of C:\Data\ gives the pattern C:\\Data\\(X|Y|Z)\\Setup. Any
-                // other regex characters in the root are not escaped.
+                // For example, a root of C:\Data\ gives the pattern C:\\Data\\(X|Y|Z)\\Setup; the root
+                // is matched literally.
                 pattern += @"(X|Y|Z)\\Setup";
 
                 Match matched = Regex.Match(existingIconPath, pattern, RegexOptions.IgnoreCase);
