@@ -24,12 +24,11 @@ namespace QUADARIO.EikonDM.Controller.Task {
                     }
                 }
                 var arg = "messagetoservice=<StartProcess><Path>EikonDM.exe</Path><Argument>" + System.Security.SecurityElement.Escape(finalArgument) + "</Argument></StartProcess>";
-                Update.UpdateService.Instance.ProcessCommands(new string[] { arg });
+                resultCode = Update.UpdateService.Instance.ProcessCommands(new string[] { arg });
             }
             else {
                 resultCode = LibAgent.Execute(_commands);
             }
-            // The per-machine path never changes resultCode, so it always returns 0.
             return resultCode;
         }
     }
