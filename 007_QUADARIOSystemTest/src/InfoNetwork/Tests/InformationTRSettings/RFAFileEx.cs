@@ -213,8 +213,8 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.InformationTRSettings
         }
 
         /// <summary>
-        /// Returns 0 on success and -1 when the file is missing or cannot be read; lines accumulate
-        /// if called twice.
+        /// Returns 0 on success and -1 when the file is missing or cannot be read; the lines of an
+        /// earlier load are replaced.
         /// </summary>
         internal int LoadFromFile(String path)
         {
@@ -236,6 +236,7 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.InformationTRSettings
                 return -1;
             }
 
+            lines.Clear();
             foreach (string value in pathExStrings)
             {
                 RFALineEx rfaLine;
