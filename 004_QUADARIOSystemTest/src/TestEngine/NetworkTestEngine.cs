@@ -257,9 +257,12 @@ namespace QUADARIO.SystemTest.TestEngine
                     try
                     {
                         webRequest.Timeout = timeout;
+                        var body = new MemoryStream();
+                        xmlDoc.Save(body);
+                        webRequest.ContentLength = body.Length;
                         using (var reqStream = webRequest.GetRequestStream())
                         {
-                            xmlDoc.Save(reqStream);
+                            body.WriteTo(reqStream);
                         }
                         //Send the command and time it
                         var stopwatch = System.Diagnostics.Stopwatch.StartNew();
