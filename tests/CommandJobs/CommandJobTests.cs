@@ -269,6 +269,8 @@ namespace EikonDM.Tests.CommandJobs
             }
             finally
             {
+                // Parameters keeps a setting's source from one build to the next: _sso gets its default source back.
+                Parameters.Instance.SetValue("_sso", Parameters.Instance.GetValue("_sso"), Variable.FROMDEFAULT);
                 Directory.Delete(root, true);
             }
         }
