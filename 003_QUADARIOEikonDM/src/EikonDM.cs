@@ -27,7 +27,7 @@ namespace QUADARIO.EikonDM
 
         string targetVersion = string.Empty;
         
-        //downgrade issue, etap123456
+        //downgrade issue
         bool freshInstallFlag = true;
 
         string localizePackageName = "";
@@ -771,15 +771,14 @@ namespace QUADARIO.EikonDM
         {
             var path = Configuration.Parameters.Instance.GetValue("INSTALLDIR");
 
-            // JIRA REU-63520 : if install Eikon 4.x on the same PC that Eikon 3.x, the installer get the legacy instalation path from DataManager XML. 
+            // if install Eikon 4.x on the same PC that Eikon 3.x, the installer get the legacy instalation path from DataManager XML. 
             // To avoid this problem we force the install path to default if the DataManager XML path match the Eikon 3.x legacy path.
-            // JIRA REEIGA-464 : Same Behavior as Eikon 4.25.043795964 because site prepared in the previous version forced to reset the path when running a new DM
+            // Same Behavior as Eikon 4.25.043795964 because site prepared in the previous version forced to reset the path when running a new DM
             if (IsEikon3xInstalled)
             {
                 string progFile = fileUtilities.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ProgramFilesX86), "Minerex Calleria");
                 string localAppDataTR = fileUtilities.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria");
 
-                //REU-63520, REEIGA-464
                 if (path.StartsWith(progFile, StringComparison.OrdinalIgnoreCase) || path.StartsWith(localAppDataTR, StringComparison.OrdinalIgnoreCase))
                 {
                     logger.Trace("Reset the default installation location of Eikon 3.x");
@@ -799,7 +798,7 @@ namespace QUADARIO.EikonDM
             {
                 if (!string.IsNullOrEmpty(targetVersion))
                 {
-                    // ReProvision Issue ETAP784301
+                    // ReProvision issue
                     SetTargetInstallFolder(path);
                     path = System.IO.Path.Combine(path, TargetVersionFolder);
                     
@@ -1233,7 +1232,7 @@ namespace QUADARIO.EikonDM
                 currentInstallFolder = installFolder;
                 if (!string.IsNullOrWhiteSpace(targetVersion))
                 {
-                    // ReProvision Issue ETAP784301
+                    // ReProvision issue
                     currentProgramDataFolder = fileUtilities.Combine(CommonTrd6Folder, TargetVersionFolder);
                 }
             }
