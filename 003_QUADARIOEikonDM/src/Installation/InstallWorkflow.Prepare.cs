@@ -309,7 +309,7 @@ namespace QUADARIO.EikonDM.Installation
                     theUIObject.SetProgressText(EikonDM.Instance.GetMessage("CopyingFiles_MSG"), true);
                 }
 
-                // DE234391 - New OPS-Console feature. Check to see if the user initiated an installation of applications.
+                // OPS-Console feature. Check to see if the user initiated an installation of applications.
                 ICollectOpsConsoleDataInstallInfo collectOpsConsoleDataInstallInfo = ObjectProvider.GetInstance<ICollectOpsConsoleDataInstallInfo>();
 
                 // A negative comparison means the current product is older than the add-on's
@@ -321,7 +321,7 @@ namespace QUADARIO.EikonDM.Installation
                     logger.Error(EikonDM.Instance.GetMessage1("Not support to install '{0} ({1})' on product version {2}.", packagename, packageversion, theEikonDM.CurrentVersion));
                     logger.Trace("PrepareAddon return with ({0})", hr);
 
-                    // DE234391 - New OPS-Console feature. Add-on Mismatch.
+                    // OPS-Console feature. Add-on Mismatch.
                     collectOpsConsoleDataInstallInfo.SetStepStatus("EKNUPGPRST", 
                         "Error (Add-on Mismatch)");
                     return hr;
@@ -339,7 +339,7 @@ namespace QUADARIO.EikonDM.Installation
                     logger.Error(EikonDM.Instance.GetMessage1("Found '{0} ({1})' not complatable with Microsoft Excel ({2}).", packagename, packageExcelTarget, theEikonDM.ExcelTarget.ToLower()));
                     logger.Trace("PrepareAddon return with ({0})", hr);
 
-                    // DE234391 - New OPS-Console feature. Add-on Mismatch.
+                    // OPS-Console feature. Add-on Mismatch.
                     collectOpsConsoleDataInstallInfo.SetStepStatus("EKNUPGPRST",
                         "Error (Add-on Mismatch)");
                     return hr;
@@ -451,7 +451,7 @@ namespace QUADARIO.EikonDM.Installation
                 {
                     logger.Error("Preparation failed as the UpdateService has insufficient privileges to update registry keys.");
 
-                    // DE234391 - New OPS-Console feature.
+                    // OPS-Console feature.
                     // Error (Insufficient Privileges)
                     collectOpsConsoleDataInstallInfo.SetStepStatus("EKNUPGPRST",
                         "Error (Insufficient Privileges)");
