@@ -59,14 +59,14 @@ namespace QUADARIO.EikonDM.Pages
       this.theProgressText.Visibility = Visibility.Visible;
       this.theProgressBar.Visibility = Visibility.Hidden;
       // The window has no title bar, so a left-button press anywhere on it drags the window.
-      this.MouseLeftButtonDown += (MouseButtonEventHandler) ((param1, param2) => this.DragMove());
+      this.MouseLeftButtonDown += (param1, param2) => this.DragMove();
       this.timer = new Timer(6000.0);
       this.timer.Start();
       // The timer starts one line earlier, but its first tick comes 6 seconds later, so the
       // handler is attached in time.
       this.timer.Elapsed += new System.Timers.ElapsedEventHandler(this.timer_Elapsed);
       this.Closing += new System.ComponentModel.CancelEventHandler(this.ClosedWindow);
-      this.DataContext = (object) this;
+      this.DataContext = this;
     }
 
     /// <summary>
@@ -84,8 +84,8 @@ namespace QUADARIO.EikonDM.Pages
       // Cycles picNumber through 2..6. From the initial 0 the sequence is 2, 3, 4, 5, 6, 2, and
       // slide07 is kept for the success screen.
       this.picNumber = this.picNumber % 5 + 2;
-      string uriString = string.Format("pack://application:,,,/QUADARIO.EikonDM;component/Images/slide0{0}.png", (object) this.picNumber);
-      this.AdsImage.Source = (System.Windows.Media.ImageSource) new BitmapImage(new Uri(uriString));
+      string uriString = string.Format("pack://application:,,,/QUADARIO.EikonDM;component/Images/slide0{0}.png", this.picNumber);
+      this.AdsImage.Source = new BitmapImage(new Uri(uriString));
     }
 
     /// <summary>
@@ -94,7 +94,7 @@ namespace QUADARIO.EikonDM.Pages
     /// </summary>
     private void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() => this.LoadImage()), new object[0]);
+      this.Dispatcher.Invoke(new System.Action(() => this.LoadImage()), new object[0]);
     }
 
     public int GetExitCode()
@@ -111,7 +111,7 @@ namespace QUADARIO.EikonDM.Pages
     {
       System.Threading.Tasks.Task task = System.Threading.Tasks.Task.Factory.StartNew(new Action(() =>
       {
-        this.ExitCode = this.theCommand.Execute(this.theEikonDM, (IEikonDMWindow) this);
+        this.ExitCode = this.theCommand.Execute(this.theEikonDM, this);
       }));
       this.ShowDialog();
       // Reached only after the dialog closes, which requires finishFlag. The wait makes ExitCode
@@ -189,7 +189,7 @@ namespace QUADARIO.EikonDM.Pages
 
     public void CheckProcess()
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         ProcessPanel.Visibility   = Visibility.Visible;
         theProgressBar.Visibility = Visibility.Hidden;
@@ -221,7 +221,7 @@ namespace QUADARIO.EikonDM.Pages
 
     public void SetProgressText(string message, bool setAsInformation = true)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         theProgressText.Text = message;
         if (setAsInformation == false)
@@ -237,7 +237,7 @@ namespace QUADARIO.EikonDM.Pages
     /// </summary>
     public void SetProgressValueSubStep(int valueStep, int subtotalSteps)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         if (valueStep > subtotalSteps)
           valueStep = subtotalSteps;
@@ -260,7 +260,7 @@ namespace QUADARIO.EikonDM.Pages
 
     public void StartProcessing(int currentStep, int totalSteps, string description)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         // Drops the always-on-top state once real work begins, so the windows of other programs
         // can come forward.
@@ -284,7 +284,7 @@ namespace QUADARIO.EikonDM.Pages
       this.errorCode = errorCode;
       // Stops the slide rotation so it does not replace the success image set below.
       this.timer.Enabled = false;
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         Topmost                              = false;
         AdsLabel.Visibility                  = Visibility.Hidden;
@@ -309,13 +309,13 @@ namespace QUADARIO.EikonDM.Pages
           ContinueButton2.Visibility = Visibility.Visible;
           ContinueButton2.Margin = marginButtonRight;
           ContinueButton2.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ContinueButton2);
+          System.Windows.Input.Keyboard.Focus(ContinueButton2);
         }
         else if (errorCode >= 0)
         {
           ContinueButton2.Visibility = Visibility.Hidden;
           string uriString = string.Format("pack://application:,,,/QUADARIO.EikonDM;component/Images/slide07.png");
-          AdsImage.Source = (System.Windows.Media.ImageSource) new BitmapImage(new Uri(uriString));
+          AdsImage.Source = new BitmapImage(new Uri(uriString));
           AdsLabel.Visibility = Visibility.Visible;
 
           ShowDetails.Visibility = Visibility.Visible;
@@ -326,7 +326,7 @@ namespace QUADARIO.EikonDM.Pages
             ExitButton.Margin = marginButtonRight;
             ExitButton.Visibility = Visibility.Visible;
             ExitButton.Focusable = true;
-            System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+            System.Windows.Input.Keyboard.Focus(ExitButton);
           }
           else
           {
@@ -335,7 +335,7 @@ namespace QUADARIO.EikonDM.Pages
             StartProduct.Visibility = Visibility.Visible;
             ExitButton.Visibility = Visibility.Visible;
             StartProduct.Focusable = true;
-            System.Windows.Input.Keyboard.Focus((IInputElement) StartProduct);
+            System.Windows.Input.Keyboard.Focus(StartProduct);
           }
         }
         else if (errorCode == -951)
@@ -346,35 +346,35 @@ namespace QUADARIO.EikonDM.Pages
           ShowDetails.Visibility = Visibility.Hidden;
           ExitButton.Visibility = Visibility.Visible;
           ExitButton.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+          System.Windows.Input.Keyboard.Focus(ExitButton);
         }
         else if (errorCode == -501)
         {
           ShowDetails.Visibility = Visibility.Hidden;
           ExitButton.Visibility = Visibility.Visible;
           ExitButton.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+          System.Windows.Input.Keyboard.Focus(ExitButton);
         }
         else if (errorCode == -950)
         {
           ShowDetails.Visibility = Visibility.Hidden;
           ExitButton.Visibility = Visibility.Visible;
           ExitButton.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+          System.Windows.Input.Keyboard.Focus(ExitButton);
         }
         else if (errorCode == -801)
         {
           ShowDetails.Visibility = Visibility.Hidden;
           ExitButton.Visibility = Visibility.Visible;
           ExitButton.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+          System.Windows.Input.Keyboard.Focus(ExitButton);
         }
         else if (errorCode == -10)
         {
           ShowDetails.Visibility = Visibility.Hidden;
           ExitButton.Visibility = Visibility.Visible;
           ExitButton.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+          System.Windows.Input.Keyboard.Focus(ExitButton);
           theProgressText.Text = theEikonDM.GetMessage("DEPLOYMENT_RUNNING_MSG");
         }
         else
@@ -384,7 +384,7 @@ namespace QUADARIO.EikonDM.Pages
           ShowDetails.Visibility = Visibility.Visible;
           ExitButton.Visibility = Visibility.Visible;
           ExitButton.Focusable = true;
-          System.Windows.Input.Keyboard.Focus((IInputElement) ExitButton);
+          System.Windows.Input.Keyboard.Focus(ExitButton);
         }
       }), new object[0]);
     }
@@ -411,7 +411,7 @@ namespace QUADARIO.EikonDM.Pages
     /// </summary>
     private void AddMessageToShowDetailsPanel(string message, SolidColorBrush color)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         if (string.IsNullOrWhiteSpace(message))
           return;
@@ -419,11 +419,9 @@ namespace QUADARIO.EikonDM.Pages
         if (progressLevel > 0)
           paragraph.Padding = new Thickness((double) (progressLevel * 10), 0.0, 0.0, 0.0);
         Run run = new Run(message);
-        run.Foreground = (System.Windows.Media.Brush) color;
-        Inline inline = (Inline) run;
-        paragraph.Inlines.Add(inline);
-        Block block = (Block) paragraph;
-        DetailsInformation.Blocks.Add(block);
+        run.Foreground = color;
+        paragraph.Inlines.Add(run);
+        DetailsInformation.Blocks.Add(paragraph);
       }), new object[0]);
     }
 
@@ -468,7 +466,7 @@ namespace QUADARIO.EikonDM.Pages
           this.SetInstallationInfo(eikonInfo);
           break;
         case "SHOW_DETAILS":
-          this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+          this.Dispatcher.Invoke(new System.Action(() =>
           {
             InstallationInfo.Visibility = Visibility.Hidden;
             ShowDetails.Visibility = Visibility.Visible;
@@ -476,7 +474,7 @@ namespace QUADARIO.EikonDM.Pages
           }), new object[0]);
           break;
         case "HIDE_DETAILS":
-          this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+          this.Dispatcher.Invoke(new System.Action(() =>
           {
             InstallationInfo.Visibility = Visibility.Hidden;
             ShowDetails.Visibility = Visibility.Hidden;
@@ -484,14 +482,14 @@ namespace QUADARIO.EikonDM.Pages
           }), new object[0]);
           break;
         case "CLOSE":
-          this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+          this.Dispatcher.Invoke(new System.Action(() =>
           {
             finishFlag = true;
             Close();
           }), new object[0]);
           break;
         case "SHOW_PROGRESSBAR":
-          this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+          this.Dispatcher.Invoke(new System.Action(() =>
           {
             theProgressBar.Visibility = Visibility.Visible;
             // Moves the panels down from 192 to 219 so they clear the visible bar.
@@ -502,7 +500,7 @@ namespace QUADARIO.EikonDM.Pages
           }), new object[0]);
           break;
         case "HIDE_PROGRESSBAR":
-          this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+          this.Dispatcher.Invoke(new System.Action(() =>
           {
             theProgressBar.Visibility = Visibility.Hidden;
             ShowDetails.Margin = new Thickness(49.0, 192.0, 37.0, 63.0);
@@ -525,7 +523,7 @@ namespace QUADARIO.EikonDM.Pages
           this.rollback3X = true;
           break;
         case "HIDE_PROCESS_RUNNING":
-          this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+          this.Dispatcher.Invoke(new System.Action(() =>
           {
             ExitButton.Visibility = Visibility.Hidden;
             ContinueButton2.Visibility = Visibility.Hidden;
@@ -545,7 +543,7 @@ namespace QUADARIO.EikonDM.Pages
     /// </summary>
     private void ReCheckProcesses()
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         if (rollback3X)
         {
@@ -553,7 +551,7 @@ namespace QUADARIO.EikonDM.Pages
           ProcessPanel.Margin = new Thickness(60.0, 190.0, 60.0, 65.0);
           myProcessUserControlView.RefreshProcessList();
           // Passes null sender and args, which ContinueButton_Click never reads.
-          ContinueButton_Click((object) null, (RoutedEventArgs) null);
+          ContinueButton_Click(null, null);
         }
         else
         {
@@ -577,16 +575,15 @@ namespace QUADARIO.EikonDM.Pages
 
     private void SetInstallationInfo(IEikonDM theEikonDM)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() =>
+      this.Dispatcher.Invoke(new System.Action(() =>
       {
         InstallationInfo.Visibility = Visibility.Visible;
         string text = "";
         string str    = text + theEikonDM.ProductName + " (" + theEikonDM.CurrentVersion + ")";
         Paragraph paragraph = new Paragraph();
         Run run = new Run(str);
-        Inline inline = (Inline) run;
-        paragraph.Inlines.Add(inline);
-        InstallInformation.Blocks.Add((Block) paragraph);
+        paragraph.Inlines.Add(run);
+        InstallInformation.Blocks.Add(paragraph);
       }), new object[0]);
     }
 
@@ -632,12 +629,12 @@ namespace QUADARIO.EikonDM.Pages
 
     private void TextBlock_MouseEnter_1(object sender, System.Windows.Input.MouseEventArgs e)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() => this.Cursor = System.Windows.Input.Cursors.Hand), new object[0]);
+      this.Dispatcher.Invoke(new System.Action(() => this.Cursor = System.Windows.Input.Cursors.Hand), new object[0]);
     }
 
     private void TextBlock_MouseLeave_1(object sender, System.Windows.Input.MouseEventArgs e)
     {
-      this.Dispatcher.Invoke((Delegate) new System.Action(() => this.Cursor = System.Windows.Input.Cursors.Arrow), new object[0]);
+      this.Dispatcher.Invoke(new System.Action(() => this.Cursor = System.Windows.Input.Cursors.Arrow), new object[0]);
     }
 
     /// <summary>
