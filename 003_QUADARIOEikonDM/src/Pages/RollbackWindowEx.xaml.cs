@@ -620,8 +620,8 @@ namespace QUADARIO.EikonDM.Pages
                         this.ContinueButton_Click(null, null);
                     return;
                 }
-                string symbol = Factory.ObjectProvider.GetInstance<ISystemTool>().GetRunningProcesses(string.Empty, true, true);
-                if (string.IsNullOrEmpty(symbol))
+                string runningProcesses = Factory.ObjectProvider.GetInstance<ISystemTool>().GetRunningProcesses(string.Empty, true, true);
+                if (string.IsNullOrEmpty(runningProcesses))
                 {
                     this.toSwitchLater = false;
                     this.ProcessPanel.Visibility = System.Windows.Visibility.Hidden;
