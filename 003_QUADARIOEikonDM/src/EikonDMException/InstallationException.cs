@@ -47,8 +47,8 @@ namespace QUADARIO.EikonDM.EikonDMException
         /// </summary>
         public void SetStatusOpsConsole()
         {
-            var jitaConsole = ObjectProvider.GetInstance<ICollectOpsConsoleDataInstallInfo>();
-            jitaConsole.SetStepStatus(OpsConsoleStep, OpsConsoleStatus);
+            var collectOpsConsoleData = ObjectProvider.GetInstance<ICollectOpsConsoleDataInstallInfo>();
+            collectOpsConsoleData.SetStepStatus(OpsConsoleStep, OpsConsoleStatus);
         }
     }
 
