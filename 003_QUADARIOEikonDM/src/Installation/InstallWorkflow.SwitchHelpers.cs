@@ -224,7 +224,7 @@ namespace QUADARIO.EikonDM.Installation
             var controlPanelManagerService = ObjectProvider.GetInstance<IControlPanelManager>();
             var shortcutManager = ObjectProvider.GetInstance<IShortcutManager>();
 
-            bool isNotMsiAndAddShortcutsFailed = false;
+            bool controlPanelInstalled = false;
 
             if (componentName == InstallWorkflow.ComponentName_Product)
             {
@@ -243,7 +243,7 @@ namespace QUADARIO.EikonDM.Installation
                     // The flag is true only when the control-panel install succeeded, so a later
                     // false bRet identifies a shortcut failure rather than a control-panel
                     // failure.
-                    isNotMsiAndAddShortcutsFailed = bRet;
+                    controlPanelInstalled = bRet;
                     if (bRet)
                     {
                         bRet = shortcutManager.ManageShortcuts(componentName);
@@ -281,7 +281,7 @@ namespace QUADARIO.EikonDM.Installation
                 else
                 {
                     bRet = controlPanelManagerService.Install(componentName);
-                    isNotMsiAndAddShortcutsFailed = bRet;
+                    controlPanelInstalled = bRet;
 
                     if (bRet)
                     {
@@ -297,7 +297,7 @@ namespace QUADARIO.EikonDM.Installation
                 if (useMSI)
                     collectOpsConsoleDataUpgrade.SetStepStatus("EKNUPGSWST", "Error (MSI Failed)");
                 else
-                    collectOpsConsoleDataUpgrade.SetStepStatus("EKNUPGSWST", isNotMsiAndAddShortcutsFailed ? "Error (Shortcuts Failed)" : "Error (Control Panel Failed)");
+                    collectOpsConsoleDataUpgrade.SetStepStatus("EKNUPGSWST", controlPanelInstalled ? "Error (Shortcuts Failed)" : "Error (Control Panel Failed)");
 
                 nRet = -125;
             }
