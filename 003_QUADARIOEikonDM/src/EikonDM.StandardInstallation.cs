@@ -893,14 +893,14 @@ namespace QUADARIO.EikonDM
         public bool IsOnePendingElement()
         {
             this.SetTargetVersionFromPendingInstallation(); // This must be done first in case the TargetVersion is not set yet and we can still recover
-            return this.IsVersionBeNulloremptyOrGreaterThan(CurrentVersion, "4.0.27000")
-                && this.IsVersionBeNulloremptyOrGreaterThan(TargetVersion, "4.0.27000");
+            return this.IsVersionEmptyOrAtLeast(CurrentVersion, "4.0.27000")
+                && this.IsVersionEmptyOrAtLeast(TargetVersion, "4.0.27000");
         }
 
         /// <summary>
         /// A null or empty version counts as satisfying the minimum.
         /// </summary>
-        private bool IsVersionBeNulloremptyOrGreaterThan(string version1, string version2)
+        private bool IsVersionEmptyOrAtLeast(string version1, string version2)
         {
             return String.IsNullOrEmpty(version1) || this.systemUtilities.CompareVersion(version1, version2) >= 0;
         }
