@@ -375,9 +375,9 @@ namespace QUADARIO.EikonDM
 
                 // OpenSubKey returns null when the key cannot be opened, and this line would then
                 // throw; the caller's catch block turns that into an empty result.
-                string[] fa2 = pk.GetSubKeyNames();
+                string[] profileSids = pk.GetSubKeyNames();
 
-                foreach (string s in fa2)
+                foreach (string s in profileSids)
                 {
                     SecurityIdentifier si = null;
                     try
@@ -1037,9 +1037,9 @@ namespace QUADARIO.EikonDM
                 string regPathProfileList = @"Software\Microsoft\Windows NT\CurrentVersion\ProfileList";
                 RegistryKey pk = Registry.LocalMachine.OpenSubKey(regPathProfileList);
 
-                string[] fa2 = pk.GetSubKeyNames();
+                string[] profileSids = pk.GetSubKeyNames();
 
-                foreach (string s in fa2)
+                foreach (string s in profileSids)
                 {
                     SecurityIdentifier si = null;
                     // Subkeys with ".bak" in the name are skipped before SID parsing.
@@ -1100,9 +1100,9 @@ namespace QUADARIO.EikonDM
                 string regPathProfileList = @"Software\Microsoft\Windows NT\CurrentVersion\ProfileList";
                 RegistryKey pk = Registry.LocalMachine.OpenSubKey(regPathProfileList);
 
-                string[] fa2 = pk.GetSubKeyNames();
+                string[] profileSids = pk.GetSubKeyNames();
 
-                foreach (string s in fa2)
+                foreach (string s in profileSids)
                 {
                     SecurityIdentifier si = null;
                     if (s.Contains(".bak"))
