@@ -90,8 +90,7 @@ namespace QUADARIO.EikonDM
         {
             get
             {
-                string updateMethod = String.Empty;
-                return updateMethod;
+                return String.Empty;
             }
         }
         /// <summary>

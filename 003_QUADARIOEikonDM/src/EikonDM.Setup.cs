@@ -928,8 +928,7 @@ namespace QUADARIO.EikonDM
         {
             get
             {
-                bool result = false;
-				return result;
+                return false;
             }
         }
 

@@ -96,8 +96,7 @@ namespace QUADARIO.EikonDM
             if (this.productName == "TRD not detected")
                 Rebuild();
             string temp = productName.ToLower();
-            bool isInstalledProductExcel = temp.Contains("excel");
-            return isInstalledProductExcel;
+            return temp.Contains("excel");
         }
         public bool IsUpgradeMode
         { 

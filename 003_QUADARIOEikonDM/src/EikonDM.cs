@@ -1066,8 +1066,7 @@ namespace QUADARIO.EikonDM
         {
             get
             {
-                string localCache =Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Minerex Calleria\Eikon User");
-                return localCache;
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Minerex Calleria\Eikon User");
             }
         }
         public string ProgramFolder
@@ -1306,8 +1305,7 @@ namespace QUADARIO.EikonDM
         {
             get
             {
-                string connectionType = Configuration.Parameters.Instance.GetValue("CONNECTION_TYPE");
-                return connectionType;
+                return Configuration.Parameters.Instance.GetValue("CONNECTION_TYPE");
             }
         }
 

@@ -57,8 +57,7 @@ namespace QUADARIO.EikonDM
 
                     // A show value of 0 is passed, so the agent starts with no visible window
                     // requested.
-                    int ret = EikonMain(inst, IntPtr.Zero, args, 0);
-                    return ret;
+                    return EikonMain(inst, IntPtr.Zero, args, 0);
                 }
                 catch (BadImageFormatException ex)
                 {

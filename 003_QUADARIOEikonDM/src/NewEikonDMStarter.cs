@@ -24,8 +24,7 @@ namespace QUADARIO.EikonDM
             // No matching task is not an error path; it returns -2 instead of throwing.
             if (null != eikonDMTask)
             {
-                int result = eikonDMTask.Run();
-                return result;
+                return eikonDMTask.Run();
             }
 
             // -2 means no task matched; it is also SupportToolWindowWrapper's default exit code.
