@@ -409,10 +409,10 @@ namespace QUADARIO.EikonDM.Controller
                 var eikonPath = new EikonPath4X(installMachine, folderName, installPath, cachePath, logPath);
                 try
                 {
-                    // A target folder that IsAnyFiles reports on is rejected, so an existing
+                    // A target folder that IsEmptyOfFiles reports on is rejected, so an existing
                     // install is not overwritten.
                     if (
-                        _pathTool.IsAnyFiles(eikonPath.InstallFolder))
+                        _pathTool.IsEmptyOfFiles(eikonPath.InstallFolder))
                     {
                         return null;
                     }
@@ -494,7 +494,7 @@ namespace QUADARIO.EikonDM.Controller
                                                    _currentPaths.LogsFolder);
                     try
                     {
-                        if (_pathTool.IsAnyFiles(eikonPath.InstallFolder))
+                        if (_pathTool.IsEmptyOfFiles(eikonPath.InstallFolder))
                         {
                             return null;
                         }
@@ -1873,7 +1873,7 @@ namespace QUADARIO.EikonDM.Controller
         private bool IsAvailableForPrepare(string installPath, string folderName)
         {
             string installFolder = _pathTool.Combine(installPath, folderName);
-            if (!_pathTool.IsAnyFiles(installFolder))
+            if (!_pathTool.IsEmptyOfFiles(installFolder))
             {
                 _logger.Information("This folder is not available as it is not empty : " + folderName);
                 return false;
@@ -1884,7 +1884,7 @@ namespace QUADARIO.EikonDM.Controller
             bool perMachine = _installInfo.EikonRootXml != null ? _installInfo.EikonRootXml.InstallType.Equals("MACHINE") : _systemTool.IsAdministrator();
             EikonPath defaultPath = EikonPath.GetDefaultPath(ProductClass.Eikon4, perMachine);
             string dataFolder = _pathTool.Combine(defaultPath.EikonDataRootFolder, folderName);
-            if (!_pathTool.IsAnyFiles(dataFolder))
+            if (!_pathTool.IsEmptyOfFiles(dataFolder))
             {
                 _logger.Information("This folder under an Eikon Data folder is not available as it is not empty : " + folderName);
                 return false;

@@ -545,7 +545,7 @@ namespace QUADARIO.EikonDM.Tools.EikonDMProcess
                     }
                     // "EKNSHIM" records whether the registered server path points at existing
                     // files.
-                    consoleLogInfoHolder.SetStatus("EKNSHIM", ObjectProvider.GetInstance<IPath>().IsAnyFiles(excelInprocServerPath).ToString());
+                    consoleLogInfoHolder.SetStatus("EKNSHIM", ObjectProvider.GetInstance<IPath>().IsEmptyOfFiles(excelInprocServerPath).ToString());
 
                     // The SOFTWARE segment is added only in the per-user form, because the
                     // current-user base already ends in SOFTWARE.

@@ -37,7 +37,7 @@ namespace QUADARIO.EikonDM.Tools.IO
         bool ForceDelete(string path);
         bool IsPathRooted(string path);
         bool MoveDirectory(string sourceFolder, string destinationFolder, bool forceReplace = false);
-        bool IsAnyFiles(string path);
+        bool IsEmptyOfFiles(string path);
         bool IsDirectoryEmpty(string path);
         bool IsFullPath(string path);
         bool IsDirectory(string path);

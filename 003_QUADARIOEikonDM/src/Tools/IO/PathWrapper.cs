@@ -444,10 +444,9 @@ namespace QUADARIO.EikonDM.Tools.IO
         /// </summary>
         /// <param name="path">The folder to test</param>
         /// <returns>True if there is no file inside (also in subfolders) or the folder doesn't exist / false otherwise</returns>
-        public virtual bool IsAnyFiles(string path)
+        public virtual bool IsEmptyOfFiles(string path)
         {
-            // The name is inverted: this returns true when there are no files, and also when the
-            // folder is missing.
+            // Also returns true when the folder is missing.
             if (!Exist(path))
                 return true;
 
