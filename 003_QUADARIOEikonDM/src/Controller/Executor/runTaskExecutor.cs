@@ -481,7 +481,7 @@ namespace QUADARIO.EikonDM.Controller.Executor
                     // The log path is recorded only for the product package, not for add-ons.
                     if (isProduct)
                     {
-                        // For uninstall after wpf failure, issue 6800
+                        // For uninstall after wpf failure
                         _collectInstallData.InstallInfo.MsiLogFilePath = logFilepath;
                     }
 
@@ -770,7 +770,6 @@ namespace QUADARIO.EikonDM.Controller.Executor
             if (0 >= transformFilesLength) return string.Empty;
             string mstString = "TRANSFORMS=" + "\"" + transformFiles[0] + "\"";
             _logger.Trace("transform from cache:{0}", mstString);
-            // see issue #6278
             _collectInstallData.InstallInfo.IsApplyMst = true;
             return mstString;
         }
