@@ -306,7 +306,7 @@ namespace QUADARIO.EikonDM.Command
                                                 IsSilentMode = theEikonDM.IsSilentMode(),
                                                 RollbackFlag = theEikonDM.RollbackFlag,
                                                 DownloadThrottle = pipeMessageObject.message.parameter.downloadthrottle,
-                                                IsDownloadResumeEnabled = (bool)this._isResume,
+                                                IsDownloadResumeEnabled = this._isResume,
                                                 IsInternetUrlEnabled = isInternetURLEnabled,
                                                 UseSha256 = enablesha256,
                                                 UseHttps = enableHttps
@@ -339,7 +339,7 @@ namespace QUADARIO.EikonDM.Command
                                     SendPipeToAboutBox(responseObj);
 
                                     Tester sysTestTool = new Tester(theEikonDM);
-                                    int returnCode = (int)sysTestTool.CheckPrerequisites(theUIObject);
+                                    int returnCode = sysTestTool.CheckPrerequisites(theUIObject);
                                     if (returnCode == 919)
                                     {
                                         theEikonDM.logger.Information("Pre-requisite check fails. Error Code " + returnCode);
