@@ -307,26 +307,26 @@ namespace QUADARIO.EikonDM.Configuration
 			// output is the same for the same settings.
 			foreach (var item in database.OrderBy(i => i.Key))
 			{
-				string kkk = item.Key;
+				string settingName = item.Key;
 				// Example: "{Machine}RATING/INTRADAY/X" is written as "RATING.INTRADAY.X". Names
 				// are uppercased, so a reload brings them back in upper case.
-				if (kkk.Contains("{" + source + "}"))
+				if (settingName.Contains("{" + source + "}"))
 				{
-					kkk = kkk.Replace("{" + source + "}", "");
-					kkk = kkk.Replace("/", ".");
-					kkk = kkk.ToUpper();
+					settingName = settingName.Replace("{" + source + "}", "");
+					settingName = settingName.Replace("/", ".");
+					settingName = settingName.ToUpper();
 					string value = item.Value;
 					// Null or whitespace-only values become an empty element. Other values are
 					// XML-escaped.
 					if (string.IsNullOrWhiteSpace(value))
 					{
-						xmlString = xmlString + "<Setting name=\"" + kkk + "\"></Setting>";
+						xmlString = xmlString + "<Setting name=\"" + settingName + "\"></Setting>";
 					}
 					else
 					{
 						// <Setting name="RATING.INTRADAY.MAXWEIGHTMETRICS">1</Setting>
 
-						xmlString = xmlString + "<Setting name=\"" + kkk + "\">" + System.Security.SecurityElement.Escape(value) + "</Setting>";
+						xmlString = xmlString + "<Setting name=\"" + settingName + "\">" + System.Security.SecurityElement.Escape(value) + "</Setting>";
 					}
 				}
 			}
@@ -375,7 +375,7 @@ namespace QUADARIO.EikonDM.Configuration
 		/// </summary>
 		public int RecoverSource()
 		{
-			using (var lll = new BlocLog(GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name))
+			using (var log = new BlocLog(GetType().Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name))
 			{
 				int iRc = 0;
 				string source = string.Empty;
@@ -393,31 +393,30 @@ namespace QUADARIO.EikonDM.Configuration
 				{
 					foreach (string configFile in listConfigFiles)
 						{
-							string sss = configFile;
 							// The source is taken from the file name inside the path. The override
 							// file is read before the machine file.
-							if (sss.Contains(Constants.Filename.OverrideConfigurationXml))
+							if (configFile.Contains(Constants.Filename.OverrideConfigurationXml))
 							{
 								source = "LocalOverride";
 							}
-							else if (sss.Contains(Constants.Filename.MachineConfigurationXml))
+							else if (configFile.Contains(Constants.Filename.MachineConfigurationXml))
 							{
 								source = "Machine";
 							}
-							if (fileTools.Exists(sss))
+							if (fileTools.Exists(configFile))
 							{
 								IXmlDocument xmlDoc =
 									ObjectProvider.GetInstance<IXmlDocument>().Create();
-								if (xmlDoc.Load(sss) != 0)
+								if (xmlDoc.Load(configFile) != 0)
 								{
 									logger.Warning("[{0}] cannot load properly",
-													new object[] {sss});
+													new object[] {configFile});
 									iRc = -2;
 								}
 								else
 								{
 									logger.Trace("Load configuration file from [{0}].",
-													new object[] {sss});
+													new object[] {configFile});
 									// Matches the Setting elements nested under the "Root" Setting
 									// that FlushSource writes.
 									var listNodes = xmlDoc.SelectNodes("//Setting/Setting");
