@@ -108,12 +108,10 @@ namespace QUADARIO.EikonDM.Command
                                 // as soon as no matching process remains.
                                 th2Starter = delegate
                                 {
-                                    bool AllProcessesCompleted = false;
+                                    bool AnyProcessStillRunning = false;
                                     while (!ShouldStopChecking)
                                     {
-                                        // Despite its name, this flag is true while some matching
-                                        // process is still running.
-                                        AllProcessesCompleted = false;
+                                        AnyProcessStillRunning = false;
 
                                         // Loop through the process filters
                                         for (int i = 0; i < procFilters.Length; i++)
@@ -142,7 +140,7 @@ namespace QUADARIO.EikonDM.Command
                                                         procFilters[i] == "excel" || procFilters[i] == "powerpnt")
                                                     {
                                                         // If so, then wait
-                                                        AllProcessesCompleted = true;
+                                                        AnyProcessStillRunning = true;
                                                     }
                                                 }
                                             }
@@ -152,7 +150,7 @@ namespace QUADARIO.EikonDM.Command
                                             }
                                         }
                                         // If no target process is running anymore
-                                        if (!AllProcessesCompleted)
+                                        if (!AnyProcessStillRunning)
                                         {
                                             // Update ShouldStopChecking to true and Call Set() on AnEvent to signal the wait handle
                                             ShouldStopChecking = true;
