@@ -482,10 +482,8 @@ namespace QUADARIO.SystemTest
         /// <param name="label">label</param>
         private void _Set_Color(Label label)
         {
-#region code changes for mantis_7351
             if (label.IsEnabled)
                 label.Foreground = System.Windows.Media.Brushes.Orange;
-#endregion
         }
 
         /// <summary>
@@ -494,10 +492,8 @@ namespace QUADARIO.SystemTest
         /// <param name="label">label</param>
         private void _Reset_Color(Label label)
         {
-#region code changes for mantis_7351
             if (label.IsEnabled)
                 label.Foreground = System.Windows.Media.Brushes.White;
-#endregion 
         }
 
         /// <summary>
@@ -506,10 +502,8 @@ namespace QUADARIO.SystemTest
         /// <param name="txt"></param>
         private void _Set_Color(TextBlock txt)
         {
-#region code changes for mantis_7351
             if (txt.IsEnabled)
                 txt.Foreground = System.Windows.Media.Brushes.Orange;
-#endregion
         }
         /// <summary>
         /// reset the color of the button on mouse leave
@@ -517,7 +511,6 @@ namespace QUADARIO.SystemTest
         /// <param name="txt"></param>
         private void _Reset_Color(TextBlock txt)
         {
-#region code changes for mantis_7351
             // A disabled button is shown in gray, so enabling or disabling has to be followed by a
             // call to this to refresh the color.
             if (txt.IsEnabled)
@@ -528,7 +521,6 @@ namespace QUADARIO.SystemTest
             {
                 txt.Foreground = System.Windows.Media.Brushes.Gray;
             }
-#endregion
         }
 
         /// <summary>

@@ -600,7 +600,6 @@ namespace QUADARIO.SystemTest
                 // Enable users to access the variables/properties of other tests by referring to the properties with this particular syntax: 
                 // %(runPropertyURI='property URI')
                 // For example, '#test.OFFICE+P.language'
-                // Enhancement See Core Feature #5994, 
 
                 ReplaceVariable(ref data, "%(runPropertyURI='{0}'", ')', pair.Key, pair.Value);
 
