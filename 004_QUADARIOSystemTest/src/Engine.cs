@@ -440,8 +440,8 @@ namespace QUADARIO.SystemTest
 
         public void SelectTest(SystemTestSuite suite = SystemTestSuite.Default)
         {
-            var argumentOfTwo = new object[] {_testListSortByGroup};
-            var argumentOfThree = new object[] {_testListSortByGroup, suite};
+            var testListArgument = new object[] {_testListSortByGroup};
+            var testListAndSuiteArguments = new object[] {_testListSortByGroup, suite};
             var fxtArg = new object[] { _testListSortByGroup, SystemTestProxy.Instance.IsFxtPrerequisiteTestEnabled,
                                SystemTestProxy.Instance.IsFxtNetworkEnabled,
                                SystemTestProxy.Instance.IsFxtBandwidthEnabled };
@@ -459,28 +459,28 @@ namespace QUADARIO.SystemTest
                     // Any suite not listed, including SystemTestSuite.Default, gets the
                     // prerequisites, plus the check-update network tests when launched by
                     // check-update. It does not bootstrap the common platform.
-                    LoadTestGroup("Prerequisites", PrerequisitesGroupClassLoader.Value, argumentOfThree);
+                    LoadTestGroup("Prerequisites", PrerequisitesGroupClassLoader.Value, testListAndSuiteArguments);
                     if (CommonUtil.IsRunningByCheckUpdate())
                     {
-                        LoadTestGroup("NetworkForCheckUpdate", NetworkForChekUpdateGroupClassLoader.Value, argumentOfTwo);
+                        LoadTestGroup("NetworkForCheckUpdate", NetworkForChekUpdateGroupClassLoader.Value, testListArgument);
                     }
                     break;
                 case SystemTestSuite.ResultViewer:
-                    LoadTestGroup("Information", InformationGroupClassLoader.Value, argumentOfTwo);
+                    LoadTestGroup("Information", InformationGroupClassLoader.Value, testListArgument);
                     IsCommonPlatformBootstrapRequired = true;
                     break;
 
                 case SystemTestSuite.Network:
-                    LoadTestGroup("Network", NetworkGroupClassLoader.Value, argumentOfTwo);
+                    LoadTestGroup("Network", NetworkGroupClassLoader.Value, testListArgument);
                     IsCommonPlatformBootstrapRequired = true;
                     break;
 
                 case SystemTestSuite.NetworkNotConnected:
                     // Both classes are logged under the same name "Prerequisites", so a failure
                     // message does not say which one failed.
-                    LoadTestGroup("Prerequisites", PrerequisitesSupportClassLoader.Value, argumentOfTwo);
-                    LoadTestGroup("Prerequisites", PrerequisitesGroupClassLoader.Value, argumentOfThree);
-                    LoadTestGroup("NetworkNotConnected", NetworkNotConnectedGroupClassLoader.Value, argumentOfTwo);
+                    LoadTestGroup("Prerequisites", PrerequisitesSupportClassLoader.Value, testListArgument);
+                    LoadTestGroup("Prerequisites", PrerequisitesGroupClassLoader.Value, testListAndSuiteArguments);
+                    LoadTestGroup("NetworkNotConnected", NetworkNotConnectedGroupClassLoader.Value, testListArgument);
                     var advisorEnablementStatus = false;
                     try
                     {
@@ -503,9 +503,9 @@ namespace QUADARIO.SystemTest
                     break;
 
                 case SystemTestSuite.CommonPlatform:
-                    LoadTestGroup("Prerequisites", PrerequisitesGroupClassLoader.Value, argumentOfThree);
-                    LoadTestGroup("Information", InformationGroupClassLoader.Value, argumentOfTwo);
-                    LoadTestGroup("Network", NetworkGroupClassLoader.Value, argumentOfTwo);
+                    LoadTestGroup("Prerequisites", PrerequisitesGroupClassLoader.Value, testListAndSuiteArguments);
+                    LoadTestGroup("Information", InformationGroupClassLoader.Value, testListArgument);
+                    LoadTestGroup("Network", NetworkGroupClassLoader.Value, testListArgument);
                     // Only a value equal to "TRUE", ignoring case, adds the advisor groups.
                     if (!string.IsNullOrEmpty(IsAdvisorEnabled) && IsAdvisorEnabled.Equals("TRUE", StringComparison.OrdinalIgnoreCase))
                     {
@@ -891,11 +891,11 @@ namespace QUADARIO.SystemTest
         /// <returns>Run testid</returns>
         private static string[] GetRunTestID()
         {
-            string skipTC = SystemTestProxy.GetCommandLineArgument("_runTestID", null);
-            if (skipTC != null)
+            string runTC = SystemTestProxy.GetCommandLineArgument("_runTestID", null);
+            if (runTC != null)
             {
-                skipTC = skipTC.Replace("\"", "");
-                return skipTC.Split(',');
+                runTC = runTC.Replace("\"", "");
+                return runTC.Split(',');
             }
             else
                 return null;

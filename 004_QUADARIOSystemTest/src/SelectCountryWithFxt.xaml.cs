@@ -117,8 +117,8 @@ namespace QUADARIO.SystemTest
         {
             _comboboxCountryList.Items.Clear();
 
-            string iniFile = SystemTestProxy.Instance.EikonDMInfo.ExePath;
-            RSTTestEngine.ReadCountryDataCenterFile(iniFile, ref _countryDatacenterInfoList);
+            string exePath = SystemTestProxy.Instance.EikonDMInfo.ExePath;
+            RSTTestEngine.ReadCountryDataCenterFile(exePath, ref _countryDatacenterInfoList);
 
             // With no data centre entries the combobox stays empty, which leaves SelectedValue
             // null and the start button disabled.

@@ -294,8 +294,8 @@ namespace QUADARIO.SystemTest
                 _viewDetailBtn.Opacity = 0.25;
 
                 // update the Test Result Summary after the completion of the Test
-                var DisplayableTestListSortByStatus = _engine.DisplayableTestList(SortType.ByGroup);
-                var numAll = DisplayableTestListSortByStatus.CountTest();
+                var DisplayableTestListSortByGroup = _engine.DisplayableTestList(SortType.ByGroup);
+                var numAll = DisplayableTestListSortByGroup.CountTest();
 
                 NumTestPanel.Visibility = Visibility.Visible;
                 _lblNumAll.Content = numAll;
