@@ -16,10 +16,7 @@ namespace QUADARIO.SystemTest
 
         private static ILogger GetILogger()
         {
-            // Read once into a local, so a SetLogger running in parallel cannot turn it null
-            // between the check and the call.
-            var logger = _logger;
-            return logger;
+            return _logger;
         }
 
         public static void Error(string format, params object[] args)

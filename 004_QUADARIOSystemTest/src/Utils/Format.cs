@@ -114,9 +114,7 @@ namespace QUADARIO.SystemTest.Utils
             // A fixed culture keeps the decimal point a dot regardless of the workstation's
             // locale.
             CultureInfo cultureInfo = new CultureInfo("en-us");
-            var res = string.Format(cultureInfo, unitFormat, val, arUnits[scaleIndex]);
-
-            return res;
+            return string.Format(cultureInfo, unitFormat, val, arUnits[scaleIndex]);
         }
 
         /// <summary>

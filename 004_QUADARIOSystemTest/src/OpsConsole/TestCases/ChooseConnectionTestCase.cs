@@ -58,8 +58,7 @@ namespace QUADARIO.SystemTest.OpsConsole.TestCases
             // Any other mode is title-cased under a fixed en-US culture, so "LEASED LINE" becomes
             // "Leased Line" whatever the machine's culture.
             TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
-            string ret = textInfo.ToTitleCase(connection.ToLower());
-            return ret;
+            return textInfo.ToTitleCase(connection.ToLower());
         }
     }
 }

@@ -56,9 +56,7 @@ namespace QUADARIO.SystemTest.OpsConsole.TestCases
             string newLine = Environment.NewLine;
             // One JSON object per line, named "CPU" plus the id; for ids 7 and 12 the stats are
             // CPU7 and CPU12, in ascending id order.
-            string retVal = string.Join(newLine, cpuUsageList.Select(x=> new JsonResultDataContract<float> {StatName = "CPU"+x.ProcessId, Value=x.Value}).Select(x=>x.ToJsonString()));
-            
-            return retVal;
+            return string.Join(newLine, cpuUsageList.Select(x=> new JsonResultDataContract<float> {StatName = "CPU"+x.ProcessId, Value=x.Value}).Select(x=>x.ToJsonString()));
 
         }
     }

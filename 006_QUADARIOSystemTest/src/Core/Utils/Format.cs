@@ -92,9 +92,7 @@ namespace QUADARIO.SystemTest.Core.Utils
             // en-US is fixed so the decimal separator is always a dot, whatever the user's
             // culture.
             var cultureInfoEnUs = new CultureInfo("en-us");
-            var temp = string.Format(cultureInfoEnUs, formatString, value, unitList[index]);
-
-            return temp;
+            return string.Format(cultureInfoEnUs, formatString, value, unitList[index]);
         }
 
         /// <summary>
