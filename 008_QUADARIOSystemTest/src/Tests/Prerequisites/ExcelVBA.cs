@@ -67,10 +67,10 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                 return;
             }
 
-            bool isOffice365Version;
+            bool is64Bit;
             // Computed before branching because both 365 conditions use it; the bitness flag picks
             // which install to inspect.
-            string VBA7_VersionPath3 = vbaVersion.GetVBAVersionFor365(out isOffice365Version, _excelBit == "64");
+            string version365 = vbaVersion.GetVBAVersionFor365(out is64Bit, _excelBit == "64");
             if (_excelBit == "64")
             {
                 /// For 64 bit
@@ -78,7 +78,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                     || (n == 14 && !vbaVersion.IsVersionSupported(minVBA64For2010, ExcelTarget.Excel64Only))
                     || (n == 15 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2013, ExcelTarget.Excel64Only))
                     || (n == 16 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2016, ExcelTarget.Excel64Only))
-                    || (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(VBA7_VersionPath3) && !isOffice365Version)
+                    || (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && !is64Bit)
                 )
                 {
                     RawValue = "Warning";
@@ -92,7 +92,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                     || (n == 14 && !vbaVersion.IsVersionSupported(minVBA32For2010, ExcelTarget.Excel32Only))
                     || (n == 15 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2013, ExcelTarget.Excel32Only))
                     || (n == 16 && _excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2016, ExcelTarget.Excel32Only))
-                    || (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(VBA7_VersionPath3) && isOffice365Version != false)
+                    || (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && is64Bit != false)
                    )
                 {
                     RawValue = "Warning";
