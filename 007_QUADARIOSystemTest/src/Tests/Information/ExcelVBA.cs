@@ -64,13 +64,13 @@ namespace QUADARIO.SystemTest.Tests.Information
                 return;
             }
 
-            bool isSystemCLRMissing;
-            string version365 = vbaVersion.GetVBAVersionFor365(out isSystemCLRMissing, _excelBit == "64");
+            bool is64Bit;
+            string version365 = vbaVersion.GetVBAVersionFor365(out is64Bit, _excelBit == "64");
 
             if (_excelBit == "64")
             {
                 // 64-bit: warn below 14, on 14 without VBA 7.0, on non-365 15 without 7.1, or on
-                // 365 when a VBA version is found and the CLR is present.
+                // 365 when a VBA version is found and it is not 64-bit.
                 if (
                         (excelVersion < 14) ||
                         (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel64Bit, ExcelTarget.X64)) ||
@@ -79,14 +79,14 @@ namespace QUADARIO.SystemTest.Tests.Information
                         &&
                             (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel64BitC2R, ExcelTarget.X64))
                         ) ||
-                        (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && !isSystemCLRMissing)
+                        (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && !is64Bit)
                     )
                     RawValue = "Warning";
             }
             else
             {
-                // 32-bit: as above, but the floor is 12 with VBA 6.5, and 365 warns when the CLR
-                // is missing.
+                // 32-bit: as above, but the floor is 12 with VBA 6.5, and 365 warns when the VBA
+                // found is 64-bit.
                 if (
                         (excelVersion < 12) ||
                         (excelVersion == 12 && !vbaVersion.IsVersionSupported(minAccessVersion32Bit, ExcelTarget.X86)) ||
@@ -96,7 +96,7 @@ namespace QUADARIO.SystemTest.Tests.Information
                         &&
                             (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel32BitC2R, ExcelTarget.X86))
                         ) ||
-                        (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && isSystemCLRMissing != false)
+                        (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && is64Bit != false)
                     )
                     RawValue = "Warning";
             }
