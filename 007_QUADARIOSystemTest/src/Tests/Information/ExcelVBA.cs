@@ -34,11 +34,11 @@ namespace QUADARIO.SystemTest.Tests.Information
 
         protected override void ProcessValue()
         {
-            Version minAccessVersion32Bit = new Version("6.5");
-            Version minExcel32Bit = new Version("7.0");
-            Version maxExcel32BitC2R = new Version("7.1");
-            Version minExcel64Bit = new Version("7.0");
-            Version maxExcel64BitC2R = new Version("7.1");
+            Version minVBA32 = new Version("6.5");
+            Version minVBA32For2010 = new Version("7.0");
+            Version minVBA32For2013 = new Version("7.1");
+            Version minVBA64For2010 = new Version("7.0");
+            Version minVBA64For2013 = new Version("7.1");
 
             // Pass by default, so every early return below leaves the test passing.
             _status = TestStatus.Pass;
@@ -73,11 +73,11 @@ namespace QUADARIO.SystemTest.Tests.Information
                 // 365 when a VBA version is found and it is not 64-bit.
                 if (
                         (excelVersion < 14) ||
-                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel64Bit, ExcelTarget.X64)) ||
+                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minVBA64For2010, ExcelTarget.X64)) ||
                         (
                         excelVersion == 15
                         &&
-                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel64BitC2R, ExcelTarget.X64))
+                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA64For2013, ExcelTarget.X64))
                         ) ||
                         (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && !is64Bit)
                     )
@@ -89,12 +89,12 @@ namespace QUADARIO.SystemTest.Tests.Information
                 // found is 64-bit.
                 if (
                         (excelVersion < 12) ||
-                        (excelVersion == 12 && !vbaVersion.IsVersionSupported(minAccessVersion32Bit, ExcelTarget.X86)) ||
-                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minExcel32Bit, ExcelTarget.X86)) ||
+                        (excelVersion == 12 && !vbaVersion.IsVersionSupported(minVBA32, ExcelTarget.X86)) ||
+                        (excelVersion == 14 && !vbaVersion.IsVersionSupported(minVBA32For2010, ExcelTarget.X86)) ||
                         (
                         excelVersion == 15
                         &&
-                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(maxExcel32BitC2R, ExcelTarget.X86))
+                            (_excelSubVersion != "365" && !vbaVersion.IsVersionSupported(minVBA32For2013, ExcelTarget.X86))
                         ) ||
                         (!string.IsNullOrEmpty(_excelSubVersion) && _excelSubVersion == "365" && !string.IsNullOrEmpty(version365) && is64Bit != false)
                     )
