@@ -37,7 +37,7 @@ namespace QUADARIO.SystemTest.Tests.Network
         /// <summary>
         /// When set, this value replaces all three measurements and must parse as an integer.
         /// </summary>
-        public string AverageLatencyMock { get; set; } //OPSTA587 - House keeping.jar and unittest each test
+        public string AverageLatencyMock { get; set; }
 
         
         public AverageLatency()
@@ -61,7 +61,7 @@ namespace QUADARIO.SystemTest.Tests.Network
             {                               
                 {
                     long aLatency = 0;
-                    if (string.IsNullOrEmpty(AverageLatencyMock)) //OPSTA587 - House keeping.jar and unittest each test                    
+                    if (string.IsNullOrEmpty(AverageLatencyMock))
                     {
                         aLatency = TestLatency();
                         Logger.Trace("AverageLatency.GetValue(): 1.) latency is " + aLatency);                                               
@@ -78,7 +78,7 @@ namespace QUADARIO.SystemTest.Tests.Network
                         }
                     }
                     else                    
-                        aLatency = Convert.ToInt32(AverageLatencyMock); //OPSTA587 - House keeping.jar and unittest each test                                    
+                        aLatency = Convert.ToInt32(AverageLatencyMock);
 
                     // Zero means no sample succeeded, which is reported as WARNING.
                     if (aLatency > 0)

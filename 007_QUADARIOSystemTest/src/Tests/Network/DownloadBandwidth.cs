@@ -29,7 +29,7 @@ namespace QUADARIO.SystemTest.Tests.Network
         private readonly Stopwatch _stopwatch = new Stopwatch();
         private int _readSize;
 
-        public string DownloadBandwidthMock { get; set; } //OPSTA587 - House keeping.jar and unittest each test
+        public string DownloadBandwidthMock { get; set; }
 
         /// <summary>
         /// Constructor
@@ -93,7 +93,7 @@ namespace QUADARIO.SystemTest.Tests.Network
 
         private double TestLogic()
         {
-            if (!string.IsNullOrEmpty(DownloadBandwidthMock)) //OPSTA587 - House keeping.jar and unittest each test
+            if (!string.IsNullOrEmpty(DownloadBandwidthMock))
             {
                 // A mock value skips the network and is parsed with the current culture.
                 return Convert.ToDouble(DownloadBandwidthMock);
@@ -169,7 +169,7 @@ namespace QUADARIO.SystemTest.Tests.Network
                 // Bytes are converted to bits per second. For example, 100000 B in 800 ms gives
                 // 100000*8*1.25 = 1,000,000 bps. A zero elapsed time gives 0 rather than dividing
                 // by zero.
-                var bandwidth = _stopwatch.ElapsedMilliseconds == 0 ? 0 : _readSize * 8 * (1000.0 / _stopwatch.ElapsedMilliseconds); //OPSTA-714
+                var bandwidth = _stopwatch.ElapsedMilliseconds == 0 ? 0 : _readSize * 8 * (1000.0 / _stopwatch.ElapsedMilliseconds);
                 return bandwidth;
             }
             catch (Exception ex)

@@ -32,7 +32,7 @@ namespace QUADARIO.SystemTest.Tests.Network
             CreateResultsList();
         }
 
-        public string PlatformNameMock { get; set; } //OPSTA587 - House keeping.jar and unittest each test
+        public string PlatformNameMock { get; set; }
 
         private string TestLogic()
         {
