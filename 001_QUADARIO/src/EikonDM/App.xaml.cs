@@ -121,7 +121,7 @@ namespace QUADARIO.EikonDM
                         finally
                         {
                             if (instanceCheckerMutex != null)
-                                 ((IDisposable)instanceCheckerMutex).Dispose();
+                                 instanceCheckerMutex.Dispose();
                         }
 
                     }

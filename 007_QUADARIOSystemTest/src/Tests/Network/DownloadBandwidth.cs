@@ -125,7 +125,7 @@ namespace QUADARIO.SystemTest.Tests.Network
                 string url = URLProvider.GetConnectedPlatformUrl();
                 // Asks for a 100000-byte noise payload. After the first call the placeholder is
                 // gone, so later calls keep that size.
-                _soapEnvelope = _soapEnvelope.Replace("[SIZE]", ((int)100000).ToString(CultureInfo.InvariantCulture));
+                _soapEnvelope = _soapEnvelope.Replace("[SIZE]", 100000.ToString(CultureInfo.InvariantCulture));
 
                 HttpWebRequest httpReq = (HttpWebRequest)Internet.CreateWebRequest(url);
                 httpReq.Timeout = 5000;
