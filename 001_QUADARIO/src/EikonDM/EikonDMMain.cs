@@ -28,10 +28,8 @@ namespace QUADARIO.EikonDM
         /// </summary>
         public int Start()
         {
-            int eikonDMReturnCode = 0;
             EikonDMStarter eikonDMMStarter = new EikonDMStarter();
-            eikonDMReturnCode = eikonDMMStarter.Start();
-            return eikonDMReturnCode;
+            return eikonDMMStarter.Start();
         }
     }
 }

@@ -28,8 +28,7 @@ namespace QUADARIO.SystemTest.Advisor.Utils
             {
                 // GetValue gives null when the named value is missing, so a missing value and a
                 // missing key look the same to the caller.
-                var result = registryKey.GetValue(keyName);
-                return result;
+                return registryKey.GetValue(keyName);
             }
             return null;
         }
