@@ -99,15 +99,15 @@ namespace QUADARIO.SystemTest.Advisor.Tests
         /// </summary>
         private CertificateStore IntermediateCertificateTest()
         {
-            X509Store root = new X509Store(StoreName.CertificateAuthority);
+            X509Store store = new X509Store(StoreName.CertificateAuthority);
 
-            root.Open(OpenFlags.ReadOnly);
-            foreach (X509Certificate2 certificate in root.Certificates)
+            store.Open(OpenFlags.ReadOnly);
+            foreach (X509Certificate2 certificate in store.Certificates)
             {
-                string certificateIssuerName = GetCertificateNameFromSubject(certificate.Subject);
+                string certificateIssuedTo = GetCertificateNameFromSubject(certificate.Subject);
                 string certificateIssuedBy = GetCertificateNameFromSubject(certificate.Issuer);
                 if (m_intermediateIssuedBy == certificateIssuedBy)
-                    if (string.IsNullOrEmpty(m_intermediateIssuedTo) || m_intermediateIssuedTo == certificateIssuerName)
+                    if (string.IsNullOrEmpty(m_intermediateIssuedTo) || m_intermediateIssuedTo == certificateIssuedTo)
                         return CertificateStore.Intermediate;
             }
             return CertificateStore.Unknown;            
@@ -143,10 +143,10 @@ namespace QUADARIO.SystemTest.Advisor.Tests
         /// </summary>
         private bool TestCertificates(StoreName storeName)
         {
-            X509Store root = new X509Store(storeName);
+            X509Store store = new X509Store(storeName);
 
-            root.Open(OpenFlags.ReadOnly);
-            foreach (X509Certificate2 certificate in root.Certificates)
+            store.Open(OpenFlags.ReadOnly);
+            foreach (X509Certificate2 certificate in store.Certificates)
             {
                 string certificateName = GetCertificateNameFromSubject(certificate.Subject);
                 if (_certificateName == certificateName)
@@ -159,9 +159,9 @@ namespace QUADARIO.SystemTest.Advisor.Tests
         /// Returns the value of the first CN or OU part; for "CN=Foo, O=Bar" this gives "Foo". With
         /// neither present, the whole input string comes back.
         /// </summary>
-        private string GetCertificateNameFromSubject(string issuer)
+        private string GetCertificateNameFromSubject(string distinguishedName)
         {
-            var parts = issuer.Split(',');
+            var parts = distinguishedName.Split(',');
             foreach (var part in parts)
             {
                 if (part != null)
@@ -178,7 +178,7 @@ namespace QUADARIO.SystemTest.Advisor.Tests
                     }
                 }
             }
-            return issuer;
+            return distinguishedName;
         }
 
         /// <summary>
