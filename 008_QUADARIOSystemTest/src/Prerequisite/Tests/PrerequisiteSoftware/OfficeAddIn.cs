@@ -66,8 +66,8 @@ namespace QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware
                     // treated as text.
                     if (array.Length == 2)
                     {
-                        string result2 = array[0] as string;
-                        if (result2 == "dword")
+                        string valueType = array[0] as string;
+                        if (valueType == "dword")
                         {
                             val = int.Parse(array[1] as string, NumberStyles.HexNumber);
                             return val;
@@ -164,7 +164,7 @@ namespace QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware
                     // "@" in a .reg file is the key's default value, which the registry API names
                     // with an empty string.
                     var name = regValue.Name == "@" ? string.Empty : regValue.Name;
-                    var isFixed = false;
+                    var isIn32BitView = false;
                     var keyName = ReplaceParameterWithValue(registryKey.Name, _eikonEnvironment);
                     var curRegView = fixRegView;
                     var regkeyValue = registry.GetValue(keyName, name, null, curRegView);
@@ -175,7 +175,7 @@ namespace QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware
                         regkeyValue = registry.GetValue(keyName, name, null, RegistryView.Registry32);
                         if (regkeyValue != null)
                         {
-                            isFixed = true;
+                            isIn32BitView = true;
                         }
                     }
                     // A missing value or a different value or type is rewritten. One failed write
@@ -183,7 +183,7 @@ namespace QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware
                     if (regkeyValue == null || !regkeyValue.Equals(inputValue))
                     {
                         contradict = true;
-                        var isSucceed = registry.SetValue(keyName, name, inputValue, isFixed ? RegistryView.Registry32 : curRegView);
+                        var isSucceed = registry.SetValue(keyName, name, inputValue, isIn32BitView ? RegistryView.Registry32 : curRegView);
                         autoFixedComponents.Add(keyName);
                         if (!isSucceed)
                         {
