@@ -182,7 +182,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             try
             {
                 bool isOfficeLegacy = false;
-                string erStr = string.Empty;
+                string separator = string.Empty;
                 SetVariable("eikonOfficeLegacyProductRec", string.Empty);
                 SetVariable("eikonOfficeLegacyProductDesc", string.Empty);
                 SetVariable("xtraLegacyProductDesc", string.Empty);
@@ -225,7 +225,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                         {
                             // The leading ", " joins this text to the already reported Xtra
                             // description when both are present.
-                            erStr = ", ";
+                            separator = ", ";
                         }
                         // Uses substring matching against the comma-joined name string. This query
                         // is lazy and is evaluated again on each use below.
@@ -250,11 +250,11 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                         allProductListDesc.Add(DumpResultWithSlash(productCompatibilityDetailList));
                         allProductListAction.Add(DumpResultWithSlash(productCompatibilityActionList));
 
-                        SetVariable("eikonOfficeCompatibilityProductDesc", erStr+ DumpResultWithSlash(productCompatibilityDetailList));
+                        SetVariable("eikonOfficeCompatibilityProductDesc", separator+ DumpResultWithSlash(productCompatibilityDetailList));
                         SetVariable("eikonOfficeCompatibilityProductRec", DumpResultWithSlash(productCompatibilityActionList));
 
                         SetVariable("eikonOfficeIncompatibilityProductDesc", DumpResult(productInCompatibilityDesc.ToList()));
-                        SetVariable("allEikonOfficeLegacyProductDesc", erStr + DumpResult(allProductListDesc));
+                        SetVariable("allEikonOfficeLegacyProductDesc", separator + DumpResult(allProductListDesc));
                         SetVariable("allEikonOfficeLegacyProductRec", DumpResult(allProductListAction));
 
                         // Incompatible products take precedence. Without any, the outcome depends
@@ -274,9 +274,9 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                         }
                     }
                 }
-                string erStrSOF = DumpResult(_detectedProduct);
-                _eikonOfficeValueDesc = erStr + _eikonOfficeValue;
-                SetVariable("eikonOfficeLegacyProductRec", erStrSOF);
+                string detectedProducts = DumpResult(_detectedProduct);
+                _eikonOfficeValueDesc = separator + _eikonOfficeValue;
+                SetVariable("eikonOfficeLegacyProductRec", detectedProducts);
                 SetVariable("eikonOfficeLegacyProductDesc", _eikonOfficeValueDesc);
                 // Runs after RawValue has been finalized, so the base class resolves the final
                 // key.
@@ -492,27 +492,26 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             Predicate<string> rule = delegate(String a) { return a == ""; };
             someStringList.RemoveAll(rule);
 
-            string erStr =  string.Join(", ", someStringList.Take(someStringList.Count - 1))
+            return string.Join(", ", someStringList.Take(someStringList.Count - 1))
                       + (someStringList.Count <= 1 ? "" : " and ")
                       + someStringList.LastOrDefault();
-            return erStr;
         }
 
         string DumpResultWithSlash(List<string> someStringList)
         {
-            string erStr = "";
+            string result = "";
             foreach (var item in someStringList)
             {
-                erStr = erStr + item;
+                result = result + item;
                 // IndexOf finds the first occurrence, so a duplicate of the last item still gets a
                 // trailing separator after its earlier copy.
                 if (someStringList.IndexOf(item) != someStringList.Count - 1)
                 {
-                    erStr = erStr + " / ";
+                    result = result + " / ";
                 }
 
             }
-            return erStr;
+            return result;
         }
 
         private bool DetectSwitchOverApp()
