@@ -60,16 +60,16 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             try
             {
                 // Both hives are read, and a value of 1 in either one is enough to report Enabled.
-                var result = Registry.LocalMachine.OpenSubKey(registryPath);
-                var result2 = Registry.CurrentUser.OpenSubKey(registryPath);
+                var localMachineKey = Registry.LocalMachine.OpenSubKey(registryPath);
+                var currentUserKey = Registry.CurrentUser.OpenSubKey(registryPath);
 
-                if (result2 != null)
+                if (currentUserKey != null)
                 {
-                    currentUserValue = Convert.ToInt32(result2.GetValue("AccessVBOM"));
+                    currentUserValue = Convert.ToInt32(currentUserKey.GetValue("AccessVBOM"));
                 }
-                if (result != null)
+                if (localMachineKey != null)
                 {
-                    localMachineValue = Convert.ToInt32(result.GetValue("AccessVBOM"));
+                    localMachineValue = Convert.ToInt32(localMachineKey.GetValue("AccessVBOM"));
                 }
             }
             catch (Exception e)
