@@ -166,8 +166,7 @@ namespace QUADARIO.SystemTest.Tests.Information
                 return new List<Utils.ScreenInfo>();
             }
             // This result is ordered by Id only, not by primary screen first.
-            var orderedByVisiblePrimary = screenInfoList.OrderBy(x => x.Id).ToList();
-            return orderedByVisiblePrimary;
+            return screenInfoList.OrderBy(x => x.Id).ToList();
         }
 
         protected override string ToJson(List<Utils.ScreenInfo> screenInfos)

@@ -92,11 +92,9 @@ namespace QUADARIO.SystemTest.Tests.Network
             // NetworkType descending puts "Private Network" before "Internet". DataCenter
             // ascending then puts "AMER1" before "AMER2". Items without INetworkTestInfo sort on
             // empty strings, so they come last.
-            var res = list.OrderByDescending(n => (n is INetworkTestInfo) ? (n as INetworkTestInfo).NetworkType
+            return list.OrderByDescending(n => (n is INetworkTestInfo) ? (n as INetworkTestInfo).NetworkType
                 : string.Empty).ThenBy(d => (d is INetworkTestInfo) ? (d as INetworkTestInfo).DataCenter
                 : string.Empty).ToList();
-
-            return res;
         }
     }
 }

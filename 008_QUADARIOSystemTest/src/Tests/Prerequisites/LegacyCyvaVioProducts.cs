@@ -328,8 +328,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 
         static string CreateHtmlLink(string href, string text)
         {
-            string htmlLink = String.Format("<a href='{0}'>{1}</a>", href, text);
-            return htmlLink;
+            return String.Format("<a href='{0}'>{1}</a>", href, text);
         }
 
         /// <summary>

@@ -120,9 +120,7 @@ namespace QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware
 
         private static string CreateHtmlLink(string href, string text)
         {
-            var htmlTagA = string.Format("<a href='{0}'>{1}</a>", href, text);
-
-            return htmlTagA;
+            return string.Format("<a href='{0}'>{1}</a>", href, text);
         }
 
         /// <summary>
