@@ -505,34 +505,34 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                         }
                         else if (_majorVersion == _mapFileVersionFromProgramId["reference2007"])
                         {
-                            String xlsVers;
-                            xlsVers = ExtractPowerPoint2007SP(ref _rawResult);
-                            AppendSxSVersions(xlsVers);
+                            String powerPointVersionString;
+                            powerPointVersionString = ExtractPowerPoint2007SP(ref _rawResult);
+                            AppendSxSVersions(powerPointVersionString);
                         }
                         else if (_majorVersion == _mapFileVersionFromProgramId["reference2010"])
                         {
-                            String xlsVers;
-                            xlsVers = ExtractPowerPoint2010SP(ref _rawResult);
-                            AppendSxSVersions(xlsVers);
+                            String powerPointVersionString;
+                            powerPointVersionString = ExtractPowerPoint2010SP(ref _rawResult);
+                            AppendSxSVersions(powerPointVersionString);
                         }
                         else if (QUADARIO.SystemTest.Utils.OfficeVersionUtils.IsOffice365Installed())
                         {
                             _rawResult = "PowerPoint365";
-                            String xlsVers;
-                            xlsVers = ExtractPowerPoint365SP(_majorVersion, ref _rawResult);
-                            AppendSxSVersions(xlsVers);
+                            String powerPointVersionString;
+                            powerPointVersionString = ExtractPowerPoint365SP(_majorVersion, ref _rawResult);
+                            AppendSxSVersions(powerPointVersionString);
                         }
                         else if (_majorVersion == _mapFileVersionFromProgramId["reference2013"])
                         {
-                            String xlsVers;
-                            xlsVers = ExtractPowerPoint2013SP(ref _rawResult);
-                            AppendSxSVersions(xlsVers);
+                            String powerPointVersionString;
+                            powerPointVersionString = ExtractPowerPoint2013SP(ref _rawResult);
+                            AppendSxSVersions(powerPointVersionString);
                         }
                         else if (_majorVersion == _mapFileVersionFromProgramId["reference2016"])
                         {
-                            String xlsVers;
-                            xlsVers = ExtractPowerPoint2016SP(ref _rawResult);
-                            AppendSxSVersions(xlsVers);
+                            String powerPointVersionString;
+                            powerPointVersionString = ExtractPowerPoint2016SP(ref _rawResult);
+                            AppendSxSVersions(powerPointVersionString);
                         }
                         else if (_majorVersion > _mapFileVersionFromProgramId["reference2016"])
                         {
@@ -658,37 +658,37 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
                         // A local string is passed by ref so that the Extract helpers'
                         // "_x86"/"_SPn" suffixes do not touch _rawResult, which already holds
                         // "PowerPointSxS".
-                        String xlsVers = ""; // Do not Check the registry index for SxS metod
-                        xlsVers = ExtractPowerPoint2007SP(ref xlsVers);
-                        AppendSxSVersions(xlsVers);
+                        String powerPointVersionString = ""; // Do not Check the registry index for SxS metod
+                        powerPointVersionString = ExtractPowerPoint2007SP(ref powerPointVersionString);
+                        AppendSxSVersions(powerPointVersionString);
                         _sxsDetectedVersionRedefine += ExcelVersion.IsEmptyOrWhiteSpace(_sxsDetectedVersionRedefine) ? "2007" : ", 2007";
                     }
                     else if (majorVersion == _mapFileVersionFromProgramId["reference2010"])
                     {
-                        string xlsVers = ""; // Do not Check the registry index for SxS metod
-                        xlsVers = ExtractPowerPoint2010SP(ref xlsVers);
-                        AppendSxSVersions(xlsVers);
+                        string powerPointVersionString = ""; // Do not Check the registry index for SxS metod
+                        powerPointVersionString = ExtractPowerPoint2010SP(ref powerPointVersionString);
+                        AppendSxSVersions(powerPointVersionString);
                         _sxsDetectedVersionRedefine += ExcelVersion.IsEmptyOrWhiteSpace(_sxsDetectedVersionRedefine) ? "2010" : ", 2010";
                     }
                     else if (QUADARIO.SystemTest.Utils.OfficeVersionUtils.IsOffice365Installed())
                     {
-                        string xlsVers = ""; // Do not Check the registry index for SxS metod
-                        xlsVers = ExtractPowerPoint365SP(majorVersion, ref xlsVers);
-                        AppendSxSVersions(xlsVers);
+                        string powerPointVersionString = ""; // Do not Check the registry index for SxS metod
+                        powerPointVersionString = ExtractPowerPoint365SP(majorVersion, ref powerPointVersionString);
+                        AppendSxSVersions(powerPointVersionString);
                         _sxsDetectedVersionRedefine += ExcelVersion.IsEmptyOrWhiteSpace(_sxsDetectedVersionRedefine) ? "365" : ", 365";
                     }
                     else if (majorVersion == _mapFileVersionFromProgramId["reference2013"])
                     {
-                        string xlsVers = ""; // Do not Check the registry index for SxS metod
-                        xlsVers = ExtractPowerPoint2013SP(ref xlsVers);
-                        AppendSxSVersions(xlsVers);
+                        string powerPointVersionString = ""; // Do not Check the registry index for SxS metod
+                        powerPointVersionString = ExtractPowerPoint2013SP(ref powerPointVersionString);
+                        AppendSxSVersions(powerPointVersionString);
                         _sxsDetectedVersionRedefine += ExcelVersion.IsEmptyOrWhiteSpace(_sxsDetectedVersionRedefine) ? "2013" : ", 2013";
                     }
                     else if (majorVersion == _mapFileVersionFromProgramId["reference2016"])
                     {
-                        string xlsVers = ""; // Do not Check the registry index for SxS metod
-                        xlsVers = ExtractPowerPoint2016SP(ref xlsVers);
-                        AppendSxSVersions(xlsVers);
+                        string powerPointVersionString = ""; // Do not Check the registry index for SxS metod
+                        powerPointVersionString = ExtractPowerPoint2016SP(ref powerPointVersionString);
+                        AppendSxSVersions(powerPointVersionString);
                         _sxsDetectedVersionRedefine += ExcelVersion.IsEmptyOrWhiteSpace(_sxsDetectedVersionRedefine) ? "2016" : ", 2016";
                     }
                 }
@@ -772,7 +772,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
         /// </summary>
         private String ExtractPowerPointSP(String versionStr, int versionCode, ref String versionForRawResult)
         {
-            String xlsVers = "PowerPoint "+ versionStr;
+            String powerPointVersionString = "PowerPoint "+ versionStr;
             String bitVersion = "";
             String spVersion = null;
 
@@ -803,16 +803,16 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
 
             if (spVersion != null)
             {
-                xlsVers += " " + spVersion;
+                powerPointVersionString += " " + spVersion;
                 versionForRawResult += "_" + spVersion;
             }
             else
             {
                 versionForRawResult += "_SP0";
             }
-            xlsVers += bitVersion;
+            powerPointVersionString += bitVersion;
             
-            return xlsVers;
+            return powerPointVersionString;
         }
     }
 }
