@@ -76,11 +76,11 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.NetworkServicesAvailability
                 string url = TranslateToCpUrl("cpurl://views.cp./timing.html");
 
                 string failOverUrl = url;
-                string test;
+                string scheme;
                 string remaining = "";
-                if (SplitFirstFoundSeparator(url, "//", out test, out remaining))
+                if (SplitFirstFoundSeparator(url, "//", out scheme, out remaining))
                 {
-                    test += "//";
+                    scheme += "//";
                     string pre1 = "";
                     string suf1 = "";
 
@@ -90,11 +90,11 @@ namespace QUADARIO.SystemTest.InfoNetwork.Tests.NetworkServicesAvailability
                         string suf2 = "";
                         if (SplitFirstFoundSeparator(pre1, "-", out pre2, out suf2))
                         {
-                            failOverUrl = string.Format("{0}{1}-{2}.{3}", test, failoverDataCentreName, suf2, suf1);
+                            failOverUrl = string.Format("{0}{1}-{2}.{3}", scheme, failoverDataCentreName, suf2, suf1);
                         }
                         else
                         {
-                            failOverUrl = string.Format("{0}{1}.{2}", test, failoverDataCentreName, suf1);
+                            failOverUrl = string.Format("{0}{1}.{2}", scheme, failoverDataCentreName, suf1);
                         }
                     }
                 }
