@@ -82,7 +82,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void KillProcesses_EndsTheNamedProcessUnderTheInstallFolderOnly()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "job-" + Path.GetRandomFileName());
             string name = "edmk" + Guid.NewGuid().ToString("N").Substring(0, 8);
             string inside = Path.Combine(root, "Eikon", "4.0.1", "Bin", name);
             string outside = Path.Combine(root, "Other", name);
@@ -110,7 +110,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void CheckRunningProcesses_WritesTheRunningDependentProcessesToThePendingUpdate()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "job-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             string pending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data", "PendingUpdates.xml");
             Assert.Equal(-2, Run("_execute=CHECKRUNNINGPROCESSES", "_silentMode=1"));
@@ -164,7 +164,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void ConfigAndSaveConfig_OnAnInstalledProduct_WriteTheTracesThePlatformFileAndTheIni()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "config-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
             string machine = Path.Combine(data, "4.0.1", "ConfigMachine"), ini = Path.Combine(root, "saved.ini");
@@ -197,7 +197,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void Config_BackToTheDefaultPlatform_RemovesThePlatformFile()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "config-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
             string machine = Path.Combine(data, "4.0.1", "ConfigMachine");
@@ -223,7 +223,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void Config_WithTheCustomRplusLogLevel_KeepsTheRplusLoggingValues()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t21-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "config-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
             bool keyMade = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex Calleria") == null;
@@ -252,7 +252,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void Config_WhenTheMachineIniCannotBeRead_LeavesItsSettingsInPlace()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t24-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "config-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
             string machine = Path.Combine(data, "4.0.1", "ConfigMachine"), ini = Path.Combine(machine, "RDMC.ini");

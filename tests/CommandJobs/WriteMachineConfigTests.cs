@@ -16,7 +16,7 @@ namespace EikonDM.Tests.CommandJobs
         [Fact]
         public void WriteMachineConfig_ForAPerUserProduct_WritesTheSettingsToTheMachineConfiguration()
         {
-            string root = Path.Combine(Path.GetTempPath(), "t11b-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "machineconfig-" + Path.GetRandomFileName());
             string xdgDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             string storePath = KobraConfigurationStore.Path;
             var stdout = Console.Out;

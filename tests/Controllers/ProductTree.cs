@@ -28,7 +28,7 @@ namespace EikonDM.Tests.Controllers
         public ProductTree(string currentFolder, string currentVersion, string preparedVersionXml, params string[] args)
         {
             _currentFolder = currentFolder;
-            Root = Path.Combine(Path.GetTempPath(), "t10-" + Path.GetRandomFileName());
+            Root = Path.Combine(Path.GetTempPath(), "tree-" + Path.GetRandomFileName());
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Root);
             string company = Path.Combine(Root, "Minerex Calleria");
             DataRoot = Path.Combine(company, "Eikon Data");

@@ -21,7 +21,7 @@ namespace EikonDM.Tests.InfoNetwork
         public void TimeSeriesStartsOnTheServerOfTheConfigurationStore()
         {
             var asked = new List<string>();
-            string store = Path.Combine(Path.GetTempPath(), "p007-kobra-" + Guid.NewGuid().ToString("N") + ".xml");
+            string store = Path.Combine(Path.GetTempPath(), "kobra-" + Guid.NewGuid().ToString("N") + ".xml");
             string original = KobraProviderManager.KobraConfigurationStore.Path;
             using (var server = new LocalServer((request, body) =>
             {

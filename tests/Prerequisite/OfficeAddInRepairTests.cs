@@ -7,7 +7,7 @@ using QUADARIO.SystemTest.AutoFix;
 using QUADARIO.SystemTest.OpsConsole.Interface;
 using QUADARIO.SystemTest.Prerequisite.Tests.PrerequisiteSoftware;
 using QUADARIO.SystemTest.Utils;
-using EikonDM.Tests.Part004;
+using EikonDM.Tests.SystemTestEngine;
 using Xunit;
 
 namespace EikonDM.Tests.Prerequisite
@@ -57,7 +57,7 @@ namespace EikonDM.Tests.Prerequisite
 
             public string[] Repair()
             {
-                string root = Path.Combine(Path.GetTempPath(), "p008-product-" + Guid.NewGuid().ToString("N"));
+                string root = Path.Combine(Path.GetTempPath(), "product-" + Guid.NewGuid().ToString("N"));
                 string installRoot = Path.Combine(root, "Eikon");
                 string bin = Path.Combine(installRoot, "X", "Bin");
                 string setup = Path.Combine(root, "Eikon Data", "X", "Setup");

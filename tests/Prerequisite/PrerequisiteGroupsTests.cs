@@ -5,7 +5,7 @@ using Microsoft.Win32;
 using QUADARIO.SystemTest;
 using QUADARIO.SystemTest.AutoFix;
 using QUADARIO.SystemTest.Tests.Prerequisites;
-using EikonDM.Tests.Part004;
+using EikonDM.Tests.SystemTestEngine;
 using Xunit;
 
 namespace EikonDM.Tests.Prerequisite
@@ -56,7 +56,7 @@ namespace EikonDM.Tests.Prerequisite
         public void PrerequisiteChecks_JudgeTheRegistryValues_AndFailTheHarmfulOne()
         {
             WriteBrowserSettings();
-            var cache = Path.Combine(Path.GetTempPath(), "p008-inetcache");
+            var cache = Path.Combine(Path.GetTempPath(), "inetcache");
             Directory.CreateDirectory(cache);
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders", "Cache", cache);
 

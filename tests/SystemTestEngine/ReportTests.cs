@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using QUADARIO.SystemTest.Utils;
 using Xunit;
 
-namespace EikonDM.Tests.Part004
+namespace EikonDM.Tests.SystemTestEngine
 {
     public class ReportTests
     {
@@ -16,7 +16,7 @@ namespace EikonDM.Tests.Part004
                 new XElement(r + "testGroups", new XElement(r + "testGroup", "Product", new XAttribute("id", "#group.information.rde"))),
                 new XElement(r + "testCases", new XElement(r + "testCase", new XElement(r + "title", "Process information"),
                     new XElement(r + "valid", "pass"), new XElement(r + "group", "#group.information.rde")))));
-            string report = Path.Combine(Path.GetTempPath(), "p004-" + Guid.NewGuid().ToString("N") + ".html");
+            string report = Path.Combine(Path.GetTempPath(), "report-" + Guid.NewGuid().ToString("N") + ".html");
             try
             {
                 Assert.True(XMLTools.TransformTestResultToReport(result, report));

@@ -10,7 +10,7 @@ using QUADARIO.EikonDM.Factory;
 using UpdateServer;
 using Xunit;
 
-namespace EikonDM.Tests.Register11
+namespace EikonDM.Tests.Register
 {
     /// <summary>
     /// REGISTER_PRODUCT, REGISTEREIKONOFFICE and REGISTERINSERTLINK as the program runs them:
@@ -84,7 +84,7 @@ namespace EikonDM.Tests.Register11
         [Fact]
         public void RegisterProduct_PostsTheFreshInstallToTheUpdateServerAndWritesTheOpsResult()
         {
-            string root = Path.Combine(Path.GetTempPath(), "reg11-" + Guid.NewGuid().ToString("N"));
+            string root = Path.Combine(Path.GetTempPath(), "register-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
             try
             {

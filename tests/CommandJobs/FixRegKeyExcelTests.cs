@@ -6,7 +6,7 @@ using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using Xunit;
 
-namespace EikonDM.Tests.CommandJobs2
+namespace EikonDM.Tests.CommandJobs
 {
     /// <summary>FIXREGKEY_EXCEL as the service runs it: Parameters.Build, then CommandExecutor in silent mode.</summary>
     public class FixRegKeyExcelTests

@@ -10,7 +10,7 @@ using QUADARIO.EikonDM.Controller;
 using UpdateServer;
 using Xunit;
 
-namespace EikonDM.Tests.CommandJobs3
+namespace EikonDM.Tests.CommandJobs
 {
     /// <summary>
     /// The add-on list job as the program runs them (silent mode through CommandExecutor), asking the
@@ -18,9 +18,9 @@ namespace EikonDM.Tests.CommandJobs3
     /// </summary>
     public class UpdateListJobTests : IDisposable
     {
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "t11d-" + Guid.NewGuid().ToString("N"));
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "addonslist-" + Guid.NewGuid().ToString("N"));
         private readonly UpdateServerStandIn _server;
-        private readonly string _pipe = "t11d" + Guid.NewGuid().ToString("N");
+        private readonly string _pipe = "addonslist" + Guid.NewGuid().ToString("N");
         private string _received;
 
         public UpdateListJobTests()

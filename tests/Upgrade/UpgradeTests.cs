@@ -11,7 +11,7 @@ using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Factory;
 using Xunit;
 
-namespace EikonDM.Tests.Upgrade10
+namespace EikonDM.Tests.Upgrade
 {
     public class UpgradeTests
     {

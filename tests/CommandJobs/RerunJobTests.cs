@@ -3,12 +3,12 @@ using System.Diagnostics;
 using System.IO;
 using System.Xml;
 using EikonDM.Tests.Controllers;
-using EikonDM.Tests.Part004;
+using EikonDM.Tests.SystemTestEngine;
 using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using Xunit;
 
-namespace EikonDM.Tests.CommandJobs2
+namespace EikonDM.Tests.CommandJobs
 {
     /// <summary>
     /// A job started without _rerun=1, run as from a copy of 001's build output (its exe folder and

@@ -11,7 +11,7 @@ using QUADARIO.EikonDM.Controller.PackageInstaller.FreshInstallation;
 using QUADARIO.EikonDM.Factory;
 using Xunit;
 
-namespace EikonDM.Tests.FreshInstall10
+namespace EikonDM.Tests.FreshInstall
 {
     public class FreshInstallTests
     {
@@ -74,7 +74,7 @@ namespace EikonDM.Tests.FreshInstall10
         [Fact]
         public void Install_FreshWithoutMsi_ExtractsAndPlacesThePackageUntilTheDataFolderAcl()
         {
-            string root = Path.Combine(Path.GetTempPath(), "fresh10-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "fresh-" + Path.GetRandomFileName());
             const string machineData = "/usr/share/Minerex Calleria/Eikon Data";
             string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
             string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
@@ -109,7 +109,7 @@ namespace EikonDM.Tests.FreshInstall10
         [Fact]
         public void Install_FreshPerUserWithoutMsi_WritesTheProductEikonRootAndUpdatesHistory()
         {
-            string root = Path.Combine(Path.GetTempPath(), "pu10-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "peruser-" + Path.GetRandomFileName());
             string company = Path.Combine(root, "Minerex Calleria");
             string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
             string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
@@ -152,7 +152,7 @@ namespace EikonDM.Tests.FreshInstall10
         [Fact]
         public void Install_FreshPerUserWithAnExecutableOfMuchOutput_RunsTheExecutableToItsEnd()
         {
-            string root = Path.Combine(Path.GetTempPath(), "pu10-" + Path.GetRandomFileName());
+            string root = Path.Combine(Path.GetTempPath(), "peruser-" + Path.GetRandomFileName());
             string company = Path.Combine(root, "Minerex Calleria");
             string sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
             string oldDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");

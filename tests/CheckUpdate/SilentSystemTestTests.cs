@@ -5,7 +5,7 @@ using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Controller.Task;
 using Xunit;
 
-namespace EikonDM.Tests.CheckUpdate11
+namespace EikonDM.Tests.CheckUpdate
 {
     /// <summary>
     /// The silent system test as the new starter reaches it: EikonDMTaskAnalyzer picks SystemTestTask for the

@@ -10,7 +10,7 @@ using QUADARIO.EikonDM.Data.Xml;
 using QUADARIO.EikonDM.Update;
 using Xunit;
 
-namespace EikonDM.Tests.HostJobs11
+namespace EikonDM.Tests.HostJobs
 {
     /// <summary>
     /// The rules of the service-side and Windows-bound jobs that run on any host: the update
@@ -45,7 +45,7 @@ namespace EikonDM.Tests.HostJobs11
             // The service control manager calls OnStart; it starts the thread that reads the service pipe.
             var service = UpdateService.Instance;
             typeof(UpdateServiceEx).GetMethod("OnStart", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { new string[0] });
-            string flag = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
+            string flag = Path.Combine(Path.GetTempPath(), "job-" + Path.GetRandomFileName());
             try
             {
                 Thread.Sleep(500);
@@ -93,7 +93,7 @@ namespace EikonDM.Tests.HostJobs11
         public void ProcessViewer_SilentWithKillDependentProcesses_EndsTheProductProcessesWithoutAsking()
         {
             // "eikonbox" is one of the product's dependent processes (Eikon4X.DefaultEikonDependentProcessList).
-            string folder = Path.Combine(Path.GetTempPath(), "t11-" + Path.GetRandomFileName());
+            string folder = Path.Combine(Path.GetTempPath(), "job-" + Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
             File.Copy("/bin/sleep", Path.Combine(folder, "eikonbox"));
             var product = System.Diagnostics.Process.Start(Path.Combine(folder, "eikonbox"), "60");

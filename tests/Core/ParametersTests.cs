@@ -2,7 +2,7 @@ using System.IO;
 using QUADARIO.EikonDM.Configuration;
 using Xunit;
 
-namespace EikonDM.Tests.Core003
+namespace EikonDM.Tests.Core
 {
     // Parameters built from a command line as EikonDMStarter does, after the program's own
     // registrations (NewEikonDmCode.Initialize).
@@ -16,7 +16,7 @@ namespace EikonDM.Tests.Core003
         [Fact]
         public void AtFileAndArguments_SetValuesOverDefaultsAndExpand()
         {
-            string file = Path.Combine(Path.GetTempPath(), "core003-" + Path.GetRandomFileName() + ".ini");
+            string file = Path.Combine(Path.GetTempPath(), "core-" + Path.GetRandomFileName() + ".ini");
             File.WriteAllLines(file, new[] { "_execute=SAVECONFIG", "_silentMode=1" });
             try
             {

@@ -17,7 +17,7 @@ using QUADARIO.EikonDM.Update;
 using UpdateServer;
 using Xunit;
 
-namespace EikonDM.Tests.CheckUpdate11
+namespace EikonDM.Tests.CheckUpdate
 {
     /// <summary>
     /// CHECKUPDATE on a per-user 4.x product: CommandFactory picks CheckUpdateCommandEx, which asks the update
@@ -25,8 +25,8 @@ namespace EikonDM.Tests.CheckUpdate11
     /// </summary>
     public class CheckUpdateTests : IDisposable
     {
-        private readonly string _serverRoot = Path.Combine(Path.GetTempPath(), "cu11-" + Guid.NewGuid().ToString("N"));
-        private readonly string _pipe = "cu11" + Guid.NewGuid().ToString("N");
+        private readonly string _serverRoot = Path.Combine(Path.GetTempPath(), "checkupdate-" + Guid.NewGuid().ToString("N"));
+        private readonly string _pipe = "checkupdate" + Guid.NewGuid().ToString("N");
         private readonly UpdateServerStandIn _server;
         private readonly List<string> _received = new List<string>();
 

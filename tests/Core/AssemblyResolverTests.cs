@@ -4,16 +4,16 @@ using System.Xml;
 using QUADARIO.EikonDM.Utilities;
 using System;
 using Xunit;
-using EikonDM.Tests.Part004;
+using EikonDM.Tests.SystemTestEngine;
 
-namespace EikonDM.Tests.Core003
+namespace EikonDM.Tests.Core
 {
     public class AssemblyResolverTests
     {
         [Fact]
         public void Resolver_LoadsItsConfigurationAndTakesPathsFromTheSystemTest()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "core003-" + Path.GetRandomFileName());
+            string folder = Path.Combine(Path.GetTempPath(), "core-" + Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
             string config = Path.Combine(folder, "EikonDMAssemblyConfiguration.xml");
             File.WriteAllText(config,

@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 
-namespace EikonDM.Tests.Part004
+namespace EikonDM.Tests.SystemTestEngine
 {
     /// <summary>
     /// The system test finds its folders from the entry assembly, which a test runner does not
@@ -20,7 +20,7 @@ namespace EikonDM.Tests.Part004
             {
                 if (_domain == null)
                 {
-                    string folder = Path.Combine(Path.GetTempPath(), "p004-host-" + Guid.NewGuid().ToString("N"));
+                    string folder = Path.Combine(Path.GetTempPath(), "systemtesthost-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(folder);
                     _domain = New(folder, "SystemTestHost");
                 }

@@ -8,7 +8,7 @@ using QUADARIO.EikonDM.Controller;
 using QUADARIO.EikonDM.Factory;
 using Xunit;
 
-namespace EikonDM.Tests.Rollback10
+namespace EikonDM.Tests.Rollback
 {
     /// <summary>
     /// ROLLBACK as the program runs it: Parameters.Build, then CommandExecutor in silent mode; the

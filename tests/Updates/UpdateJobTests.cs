@@ -13,7 +13,7 @@ using QUADARIO.EikonDM.Factory;
 using UpdateServer;
 using Xunit;
 
-namespace EikonDM.Tests.Updates11
+namespace EikonDM.Tests.Updates
 {
     /// <summary>
     /// The update jobs as the program runs them: Parameters.Build (in ProductTree), then
@@ -22,9 +22,9 @@ namespace EikonDM.Tests.Updates11
     /// </summary>
     public class UpdateJobTests : IDisposable
     {
-        private readonly string _serverRoot = Path.Combine(Path.GetTempPath(), "upd11-" + Guid.NewGuid().ToString("N"));
+        private readonly string _serverRoot = Path.Combine(Path.GetTempPath(), "update-" + Guid.NewGuid().ToString("N"));
         private readonly UpdateServerStandIn _server;
-        private readonly string _pipe = "upd11" + Guid.NewGuid().ToString("N");
+        private readonly string _pipe = "update" + Guid.NewGuid().ToString("N");
         private string _received;
 
         public UpdateJobTests()

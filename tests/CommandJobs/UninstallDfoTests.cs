@@ -7,7 +7,7 @@ using QUADARIO.EikonDM.Command;
 using QUADARIO.EikonDM.Configuration;
 using Xunit;
 
-namespace EikonDM.Tests.CommandJobs2
+namespace EikonDM.Tests.CommandJobs
 {
     /// <summary>UNINSTALLDFO as the program runs it: Parameters.Build, then CommandExecutor in silent mode.</summary>
     public class UninstallDfoTests
