@@ -21,7 +21,7 @@ namespace EikonDM.Tests.CommandJobs
         public void UninstallAddon_WithoutRerun_CopiesTheShippedListToTempAndStartsTheCopy()
         {
             string testFolder = Path.GetDirectoryName(new Uri(typeof(RerunJobTests).Assembly.CodeBase).LocalPath);
-            string built = Path.GetFullPath(Path.Combine(testFolder, "..", "..", "..", "001_QUADARIO", "bin"));
+            string built = Path.GetFullPath(Path.Combine(testFolder, "..", "..", "..", "EikonDM", "bin"));
             string temp = Path.Combine(Path.GetTempPath(), "rerun-" + Path.GetRandomFileName());
             string program = Path.Combine(temp, "program"), exeFolder = Path.Combine(program, Path.GetFileName(testFolder));
             string oldTemp = Environment.GetEnvironmentVariable("TEMP");
