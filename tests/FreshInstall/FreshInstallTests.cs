@@ -118,7 +118,7 @@ namespace EikonDM.Tests.FreshInstall
                 Directory.CreateDirectory(company);
                 Run("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"");
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", root);
-                StartInstall(root, "USERCONFIGFOLDER=" + Path.Combine(root, "config"));
+                StartInstall(root, "USERCONFIGFOLDER=" + Path.Combine(root, "config"), @"RDE_LOG_PATH=ab\Logs");
                 EikonDM.Tests.Controllers.InstallTests.PrepareInstall();
 
                 // The manager picks this class by admin rights, which the test skips: as root,
@@ -129,6 +129,10 @@ namespace EikonDM.Tests.FreshInstall
                 Assert.True(File.Exists(Path.Combine(company, "Eikon", "X", "Bin", "Eikon.xml")));
                 Assert.True(File.Exists(Path.Combine(company, "Eikon", "Eikon.exe")));
                 var xml = new XmlDocument();
+                xml.Load(Path.Combine(company, "Eikon", "X", "Bin", "Eikon.xml"));
+                // The relative log path given goes under the product's log folder.
+                Assert.StartsWith(company, xml.SelectSingleNode("/Product/LogFolder").InnerText);
+                Assert.EndsWith(@"ab\Logs", xml.SelectSingleNode("/Product/LogFolder").InnerText);
                 xml.Load(Path.Combine(company, "Eikon Data", "EikonRoot.xml"));
                 Assert.Equal("4.0.5", xml.SelectSingleNode("/Product/CurrentVersion").InnerText);
                 Assert.Equal("USER", xml.SelectSingleNode("/Product/InstallType").InnerText);

@@ -93,9 +93,6 @@ namespace QUADARIO.EikonDM.Tools.IO
             Parameters.Instance.Expand(ref path);
             if (path.IndexOf(":") == 1)
                 return true;
-            // A backslash at index 2 also matches forms like "ab\c", which are not rooted.
-            if (path.IndexOf("\\") == 2)
-                return true;
             if (path.IndexOf("\\\\") == 0)
                 return true;
             // These checks look for a marker character at index 1 of a path left after expansion.
