@@ -216,9 +216,9 @@ namespace QUADARIO.EikonDM.Tools.Reg
         }
 
         /// <summary>
-        /// A trimmed string with no quotes of the form "dword:N" is stored as a DWord, for example
-        /// "dword:42" becomes 42. A number that cannot be parsed leaves the original string with
-        /// Unknown kind.
+        /// A trimmed string with no quotes of the form "dword:N" is stored as a DWord, with N in
+        /// hexadecimal as in a reg file, for example "dword:0000002a" becomes 42. A number that
+        /// cannot be parsed leaves the original string with Unknown kind.
         /// </summary>
         public bool WriteValue(string key, string valuename, object value, bool is64View = false)
         {
@@ -234,9 +234,7 @@ namespace QUADARIO.EikonDM.Tools.Reg
                     {
                         if (strValue.StartsWith("dword:"))
                         {
-                            // Convert.ToInt32 parses decimal digits, so hex digits after "dword:"
-                            // fail and the value falls back to a string.
-                            formatvalue = Convert.ToInt32(strValue.Split(':')[1]);
+                            formatvalue = Convert.ToInt32(strValue.Split(':')[1], 16);
                             kind = RegistryValueKind.DWord;
                         }
                     }
