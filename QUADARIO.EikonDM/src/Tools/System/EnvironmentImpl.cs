@@ -215,16 +215,16 @@ namespace QUADARIO.EikonDM.Tools.System
                     {
                         string entry_name;
                         string entry_value;
-                        // Forms "a=b" and "a:b" are accepted; '=' wins when both appear. Only the
-                        // piece after the first separator is kept, so "x=1=2" gives value "1".
+                        // Forms "a=b" and "a:b" are accepted; '=' wins when both appear. The value
+                        // is all after the first separator, so "x=1=2" gives value "1=2".
                         if (commandlinearg.Contains('='))
                         {
-                            var splititems = commandlinearg.Split('=');
+                            var splititems = commandlinearg.Split(new[] { '=' }, 2);
                             entry_name = splititems[0]; entry_value = splititems[1];
                         }
                         else if (commandlinearg.Contains(':'))
                         {
-                            var splititems = commandlinearg.Split(':');
+                            var splititems = commandlinearg.Split(new[] { ':' }, 2);
                             entry_name = splititems[0]; entry_value = splititems[1];
                         }
                         else
