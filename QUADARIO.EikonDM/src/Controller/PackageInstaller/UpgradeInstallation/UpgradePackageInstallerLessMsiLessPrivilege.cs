@@ -16,6 +16,7 @@ using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Uninstal
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageInstall;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.MigrateWindowShortcuts;
 using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.Cleanup;
+using QUADARIO.EikonDM.Controller.PackageInstaller.PackageInstallerTask.ManageDeltaRegistration;
 
 namespace QUADARIO.EikonDM.Controller.PackageInstaller.UpgradeInstallation
 {
@@ -84,6 +85,9 @@ namespace QUADARIO.EikonDM.Controller.PackageInstaller.UpgradeInstallation
                 //(Step 5) V&V new eik files
                 new ValidateToBeInstalledPackageForLessPrivilege(),
                 new ValidateTobeInstalledPackagesTask(),
+
+                //Create the delta registration files for a silent update
+                new ManageDeltaRegistrationTask(),
 
                 //(Step 6) Clean up the window shortcuts
                 new ManageFilesShortcutsForUpgradeTask(),
