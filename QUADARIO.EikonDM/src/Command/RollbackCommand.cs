@@ -824,8 +824,9 @@ namespace QUADARIO.EikonDM.Command
                     // package path and the install action.
                     string logFilename = QUADARIO.EikonDM.Utilities.MSIUtilities.GetDefaultMsiLogFilename(mi.msiPath, QUADARIO.EikonDM.Utilities.MSIUtilities.MSIAction.Install);
                     //Eikon Feature Beta will do the restore to the main Eikon msi directly
-                    QUADARIO.EikonDM.Utilities.MSIUtilities.InstallProduct(mi.msiPath, fileUtilities.Combine(theEikonDM.PreEikon4Config.LogFolderExpand, logFilename),
-                        imParam, "msiUILevelNone", true);
+                    if (!QUADARIO.EikonDM.Utilities.MSIUtilities.InstallProduct(mi.msiPath, fileUtilities.Combine(theEikonDM.PreEikon4Config.LogFolderExpand, logFilename),
+                        imParam, "msiUILevelNone", true))
+                        imResult = (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_ERROR;
 
                 }
 
@@ -845,8 +846,9 @@ namespace QUADARIO.EikonDM.Command
 
                         // Add-ons are installed without the INSTALLDIR or ALLUSERS properties;
                         // imParameter is always empty here.
-                        MSIUtilities.InstallProduct(mi.msiPath, fileUtilities.Combine(theEikonDM.PreEikon4Config.LogFolderExpand, logFilename),
-                            imParameter, "msiUILevelNone", true);
+                        if (!MSIUtilities.InstallProduct(mi.msiPath, fileUtilities.Combine(theEikonDM.PreEikon4Config.LogFolderExpand, logFilename),
+                            imParameter, "msiUILevelNone", true))
+                            imResult = (int)Constant.ErrorCode.CANT_ROLLBACK_WITH_ERROR;
                     }
                 }
 
@@ -948,15 +950,16 @@ namespace QUADARIO.EikonDM.Command
                 }
 
                 // Removing the TRD backup file means the next run no longer detects a pending 3.x
-                // rollback.
-                fileUtilities.RemoveFile(theEikonDM.PreEikon4Config.PathToTRDXML);
+                // rollback, so it is kept when a package failed to install.
+                if (imResult == (int)Constant.ErrorCode.ALL_OK)
+                    fileUtilities.RemoveFile(theEikonDM.PreEikon4Config.PathToTRDXML);
 
                 theUIObject.FinishExecution(currentStep, totalSteps, imResult);
 
 
                 // ALL_OK is returned even if the configuration or shortcut steps failed. Only the
-                // earlier backup checks can make this method fail.
-                return (int)Constant.ErrorCode.ALL_OK;
+                // earlier backup checks and a failed package install make this method fail.
+                return imResult;
             }
         }
         /// <summary>
