@@ -582,10 +582,18 @@ namespace QUADARIO.EikonDM.Command
                                                 string msiLog = msiUtilities.GetDefaultMsiLogFilename(msiProductName, MSIUtilities.MSIAction.Uninstall);
                                                 msiLog = fileUtilities.Combine(theEikonDM.LogFolderExpand, msiLog);
 
-                                                // The result of the MSI uninstall is not checked.
+                                                // A failed MSI uninstall stops the run before
+                                                // Eikon.xml and the cache are touched.
                                                 // "CALLEDBYDM=1" is passed as a property to the
                                                 // installer.
-                                                msiUtilities.msiUninstallProduct(strAddOnGUID, msiLog, "CALLEDBYDM=1");
+                                                if (!msiUtilities.msiUninstallProduct(strAddOnGUID, msiLog, "CALLEDBYDM=1"))
+                                                {
+                                                    theUIObject.IncreaseProgressLevel();
+                                                    theUIObject.Error("Failed to uninstall add-on msi");
+                                                    theUIObject.DecreaseProgressLevel();
+                                                    logger.Error("Failed to Uninstall add-on msi");
+                                                    return false;
+                                                }
                                                 break;
                                             }
                                             else
