@@ -1068,12 +1068,12 @@ namespace QUADARIO.EikonDM.Pages
                 string message = string.Empty;
                 this.theEikonDM.systemUtilities.CheckForProcess(true, true, ref  message, "");
                 //Workaround for Eikon 3 to eikon 4 switch, as the infinity flow,theEikonDM.IsInstalled is not refreshed after switch Elektron -> Eikon
-                if (theEikonDM.IsEikon3xInstalled && !theEikonDM.IsInstalled)
+                if (theEikonDM.IsEikon3xInstalled && !theEikonDM.IsInstalled && !this.finishFlag)
                 {
                     Dispatcher.Invoke(new Action(() =>
                     {
                         // This simulates Continue, so the flow moves on without waiting for the
-                        // user.
+                        // user. Only before the finish: after it, Continue calls back here.
                         this.ContinueButton_Click(null, null);
                         ContinueButton2.Visibility = Visibility.Collapsed;
                     }));

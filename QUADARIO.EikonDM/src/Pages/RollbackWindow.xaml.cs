@@ -550,8 +550,10 @@ namespace QUADARIO.EikonDM.Pages
           theProgressText.Foreground = new System.Windows.Media.BrushConverter().ConvertFromString("#EAEAEA") as SolidColorBrush;
           ProcessPanel.Margin = new Thickness(60.0, 190.0, 60.0, 65.0);
           myProcessUserControlView.RefreshProcessList();
-          // Passes null sender and args, which ContinueButton_Click never reads.
-          ContinueButton_Click(null, null);
+          // Passes null sender and args, which ContinueButton_Click never reads. After the run
+          // has finished there is no waiting worker to release, and the click would call back here.
+          if (!finishFlag)
+            ContinueButton_Click(null, null);
         }
         else
         {
