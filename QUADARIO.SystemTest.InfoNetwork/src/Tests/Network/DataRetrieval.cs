@@ -123,9 +123,9 @@ namespace QUADARIO.SystemTest.Tests.Network
                     webRequest.Headers.Add("Accept-Encoding", "gzip,deflate");
                     webRequest.Headers.Add("SOAPAction", "\"url\"");
                     webRequest.CachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.NoCacheNoStore);
-                    // A timeout of -1 means the request waits indefinitely, and Wait in the
-                    // callers blocks with it.
-                    webRequest.Timeout = -1;
+                    // Bounded as the other network tests' requests are, so a platform that never
+                    // answers fails the test instead of blocking Wait in the callers.
+                    webRequest.Timeout = 5000;
                     webRequest.KeepAlive = true;
                     // The cookie is scoped to scheme and host only, so it is sent for any path on
                     // that host.
