@@ -85,8 +85,8 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             powerpointInfo.fullInfo = _powerpointVersionFullMock ?? powerpointInfo.fullInfo;
             // A mock target overrides both targets. The pre-install target is lowercased so it can
             // match "x86" or "x64".
-            var excelTargetPre = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo.ExcelTargetToInstall.ToLower();
-            var excelTargetPost = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo.Product.ExcelTarget.DeclaredName();
+            var excelTargetPre = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo?.ExcelTargetToInstall.ToLower();
+            var excelTargetPost = _excelTargetMock ?? SystemTestProxy.Instance.EikonDMInfo?.Product.ExcelTarget.DeclaredName();
             var isProductInstalled = SystemTestProxy.Instance.EikonDMInfo != null && SystemTestProxy.Instance.EikonDMInfo.IsProductInstalled;
             var preInstall = false;
             if(_preInstallMock != null)
@@ -96,7 +96,7 @@ namespace QUADARIO.SystemTest.Tests.Prerequisites
             else{
                 // Install, upgrade and standalone runs use the pre-install target. A check-update
                 // run always uses the installed product's target.
-                preInstall = SystemTestProxy.Instance.EikonDMInfo.IsInUpgradeMode || SystemTestProxy.Instance.EikonDMInfo.IsInstallMode || SystemTestProxy.Instance.EikonDMInfo.IsRunningSystemtestStandalone;
+                preInstall = SystemTestProxy.Instance.EikonDMInfo != null && (SystemTestProxy.Instance.EikonDMInfo.IsInUpgradeMode || SystemTestProxy.Instance.EikonDMInfo.IsInstallMode || SystemTestProxy.Instance.EikonDMInfo.IsRunningSystemtestStandalone);
                 if (CommonUtil.IsRunningByCheckUpdate())
                 {
                     preInstall = false;
