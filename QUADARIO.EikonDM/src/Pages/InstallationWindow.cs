@@ -312,7 +312,7 @@ namespace QUADARIO.EikonDM.Pages
                 {
                     theProgressBar.Value = theProgressBar.Minimum;
                 }
-                else
+                else if (!double.IsNaN(valueOfCurrentProcess))
                 {
                     // The bar never moves backwards. If it already stands at 40, the example above
                     // gives 40 + 3 × (50 − 40) / 6 = 45, which spreads the rest of the step's

@@ -277,6 +277,8 @@ namespace QUADARIO.EikonDM.Pages
                                      (valueStep * (valueStepSize / subtotalSteps)));
 
                 // avoid any anomaly cases
+                if (double.IsNaN(progressValue))
+                    return;
                 if (progressValue > theProgressBar.Maximum)
                 {
                     theProgressBar.Value = theProgressBar.Maximum;

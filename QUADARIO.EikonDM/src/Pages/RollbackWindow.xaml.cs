@@ -244,16 +244,16 @@ namespace QUADARIO.EikonDM.Pages
         else if (valueStep < 0)
           valueStep = 0;
         // _allTotalSteps is set by StartProcessing. Before that it is 0 and the division yields
-        // infinity, which the clamp below turns into Maximum.
+        // infinity, which makes the value below NaN.
         double num1 = this.theProgressBar.Maximum / (double) this._allTotalSteps;
-        // A subtotalSteps of 0 makes this NaN or infinity. NaN fails both range checks and is
-        // assigned as the value.
+        // A subtotalSteps of 0 makes this NaN too. NaN fails both range checks, and the bar,
+        // which rejects it, keeps its value.
         double num2 = (double) (this._currentStep - 1) * num1 + (double) valueStep * (num1 / (double) subtotalSteps);
         if (num2 > this.theProgressBar.Maximum)
           this.theProgressBar.Value = this.theProgressBar.Maximum;
         else if (num2 < this.theProgressBar.Minimum)
           this.theProgressBar.Value = this.theProgressBar.Minimum;
-        else
+        else if (!double.IsNaN(num2))
           this.theProgressBar.Value = num2;
       }), new object[0]);
     }

@@ -285,7 +285,7 @@ namespace QUADARIO.EikonDM.Pages
                 {
                     theProgressBar.Value = theProgressBar.Minimum;
                 }
-                else
+                else if (!double.IsNaN(currentValue))
                 {
                     theProgressBar.Value = currentValue;
                 }

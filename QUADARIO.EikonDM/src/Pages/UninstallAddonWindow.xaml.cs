@@ -308,7 +308,7 @@ namespace QUADARIO.EikonDM.Pages
                 {
                     this.theProgressBar.Value = theProgressBar.Minimum;
                 }
-                else
+                else if (!double.IsNaN(progressValue))
                 {
                     this.theProgressBar.Value = progressValue;
                 }

@@ -292,7 +292,7 @@ namespace QUADARIO.EikonDM.Pages
                     theProgressBar.Value = theProgressBar.Maximum;
                 else if (stateProgress < theProgressBar.Minimum)
                     theProgressBar.Value = theProgressBar.Minimum;
-                else
+                else if (!double.IsNaN(stateProgress))
                     theProgressBar.Value = stateProgress;
             }));
         }

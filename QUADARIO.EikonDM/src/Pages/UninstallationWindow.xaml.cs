@@ -263,7 +263,7 @@ namespace QUADARIO.EikonDM.Pages
                 {
                     theProgressBar.Value = theProgressBar.Minimum;
                 }
-                else
+                else if (!double.IsNaN(value))
                 {
                     theProgressBar.Value = value;
                 }
