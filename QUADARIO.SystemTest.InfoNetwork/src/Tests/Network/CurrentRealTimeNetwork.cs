@@ -38,14 +38,14 @@ namespace QUADARIO.SystemTest.Tests.Network
         }
 
         /// <summary>
-        /// The private network raw value comes back as the server wording, and any other config
-        /// value passes through unchanged.
+        /// The private network raw value, in whatever letter case the configuration keeps it, comes
+        /// back as the server wording, and any other config value passes through unchanged.
         /// </summary>
         private string TestLogic()
         {
-            const string kobraKey = "RDE_SSO_AUTH_MODE";
+            const string kobraKey = "BOOTSTRAP.SSO.CONNECTION_MODE";
             string ret = Kobra.GetKobraConfigPropertyValue(kobraKey);
-            return ret == PrivateNetworkRawValue ? PrivateNetworkRawValueToServer : ret;
+            return string.Equals(ret, PrivateNetworkRawValue, System.StringComparison.OrdinalIgnoreCase) ? PrivateNetworkRawValueToServer : ret;
         }
 
         /// <summary>
