@@ -131,5 +131,34 @@ namespace EikonDM.Tests.Updates
                 Assert.False(Directory.Exists(tree.Data("ToInstall")));
             }
         }
+
+        [Fact]
+        public void InstallLocalizationAddon_WithAFailingRunBeforeACheck_ReportsTheFailure()
+        {
+            // The pack as a 7-Zip .eik (extracted with the 7z.exe beside the program): an add-on
+            // workflow whose run action fails (its setup.exe is missing), then a check node.
+            string package = Path.Combine(_serverRoot, "package"), sevenZip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
+            Directory.CreateDirectory(package);
+            File.WriteAllText(Path.Combine(package, "InstallWorkflow.xml"), "<install PackageType=\"Addon\" ExcelTarget=\"any\" StringID=\"LPja-JP\"><run filename=\"setup.exe\" /><check /></install>");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("7z", "a ../lp.eik .") { WorkingDirectory = package, UseShellExecute = false }).WaitForExit();
+            File.WriteAllText(Path.Combine(_serverRoot, "Addon"), "{\"Packages\":[{\"StringID\":\"LPja-JP\",\"PackageType\":\"Addon\",\"FileName\":\"lp.eik\",\"Url\":\"" + _server.Url + "lp.eik\"}]}");
+            using (var tree = new ProductTree("X", "4.0.40000", "", "_execute=INSTALL_LOCALIZATION_ADDON", "_silentMode=1", "_updateTitle=*Language Pack*[ja-JP]*", RegisterInformation()))
+            {
+                try
+                {
+                    System.Diagnostics.Process.Start("ln", "-sf /usr/bin/7z \"" + sevenZip + "\"").WaitForExit();
+                    string bin = Path.Combine(tree.InstallRoot, "X", "Bin");
+                    File.WriteAllText(Path.Combine(bin, "EikonRootXMLLocation.xml"), "<Root><Location>" + tree.Data("EikonRoot.xml") + "</Location></Root>");
+                    File.WriteAllText(Path.Combine(bin, "TRD_location.xml"), "<Root><Location>" + Path.Combine(bin, "Eikon.xml") + "</Location></Root>");
+                    File.WriteAllText(Path.Combine(tree.InstallRoot, "Eikon.exe.xml"), "<Eikon><BinFolder>" + bin + "</BinFolder></Eikon>");
+                    ObjectProvider.GetInstance<IProductManager>().UpdateProducts();
+                    Assert.Equal(-320, CommandExecutor.Instance.ExecuteCommandString("INSTALL_LOCALIZATION_ADDON", QUADARIO.EikonDM.EikonDM.Instance));
+                }
+                finally
+                {
+                    File.Delete(sevenZip);
+                }
+            }
+        }
     }
 }

@@ -231,9 +231,6 @@ namespace QUADARIO.EikonDM.Installation
                             case "check":
                                 // Ignore
                                 logger.Trace("node check: this nodes defines the location of the prerequisites check file, as required by the HTTP mode and the shared drive mode.");
-                                // Setting 0 here clears any non-zero code left by an earlier run
-                                // or prepare action that reached this node.
-                                returnCode = 0;
                                 break;
                             default:
                                 // Unknown nodes are logged and skipped, and the remaining actions
