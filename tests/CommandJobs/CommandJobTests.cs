@@ -181,10 +181,17 @@ namespace EikonDM.Tests.CommandJobs
                 Assert.Contains("BETA", File.ReadAllText(Path.Combine(machine, "SSOConfig.xml")));
 
                 // SAVECONFIG saves what the product now holds: the values CONFIG was given (true as -1).
-                Assert.Equal(0, Run("_execute=SAVECONFIG", "_silentMode=1", "_configFileName=" + ini));
+                Assert.Equal(0, Run("_execute=SAVECONFIG", "_silentMode=1", "_configFileName=" + ini, "INTRANET_OVERRIDE_FALLBACKFILE=http://intra/fallback.xml?site=R&D"));
                 doc.Load(ini);
                 Assert.Equal("3", doc.SelectSingleNode("//param[@id='KOBRA_TRACES_LEVEL']/value").InnerText);
                 Assert.Equal("-1", doc.SelectSingleNode("//param[@id='MANAGE_LOGS_LOCALLY']/value").InnerText);
+
+                // CONFIG reads the saved file back, a value holding '&' as it was. (A test build's
+                // version, 0.0.0.0, is below the 8.0 the reader takes, so the file gets a release one.)
+                doc.DocumentElement.SetAttribute("version", "8.0");
+                doc.Save(ini);
+                Assert.Equal(0, Run("_execute=CONFIG", "_silentMode=1", "_configFileName=" + ini));
+                Assert.Equal("http://intra/fallback.xml?site=R&D", Parameters.Instance.GetValue("INTRANET_OVERRIDE_FALLBACKFILE"));
             }
             finally
             {

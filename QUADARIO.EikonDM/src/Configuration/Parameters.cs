@@ -389,7 +389,11 @@ namespace QUADARIO.EikonDM.Configuration
                 foreach (QUADARIO.EikonDM.Tools.Xml.IXmlNode paramNode in paramNodeList)
                 {
                     string varName = paramNode.GetAttributeValue(@"id", string.Empty);
-                    string varValue = paramNode.GetNodeChildTextXML("value", "");
+                    // A value of text only, as SaveConfig writes it, is read unescaped; a value
+                    // holding elements keeps its inner XML.
+                    string varValue = paramNode.SelectSingleNode("value/*") == null
+                        ? XmlUtilities.GetNodeChildText(paramNode.Instance, "value", "")
+                        : paramNode.GetNodeChildTextXML("value", "");
                     // Ids that are not known settings, and an empty id, are ignored by SetValue.
                     SetValue(varName, varValue, Variable.FROMCONFIGFILE);
                     logger.Trace("Reloaded from configuration file: '{0}' with the value '{1}'.", varName, varValue);
@@ -1332,9 +1336,9 @@ namespace QUADARIO.EikonDM.Configuration
         }
 
         /// <summary>
-        /// Settings whose Save is "no" are left out, and booleans go through ConvertBoolStrToInt.
-        /// The old file is removed before writing. Returns 0 on success and -2 if the write fails
-        /// or the file is missing afterwards.
+        /// Settings whose Save is "no" are left out, booleans go through ConvertBoolStrToInt, and
+        /// other values are escaped as XML text. The old file is removed before writing. Returns 0
+        /// on success and -2 if the write fails or the file is missing afterwards.
         /// </summary>
         public int SaveConfig(string fileName)
         {
@@ -1350,7 +1354,7 @@ namespace QUADARIO.EikonDM.Configuration
                     if (entry.Value.Type == "BOOLEAN")
                         data += string.Format("<param id=\"{0}\"><value>{1}</value></param>", entry.Key, EikonDM.Instance.stringUtilities.ConvertBoolStrToInt(entry.Value.Value));
                     else
-                        data += string.Format("<param id=\"{0}\"><value>{1}</value></param>", entry.Key, entry.Value.Value);
+                        data += string.Format("<param id=\"{0}\"><value>{1}</value></param>", entry.Key, System.Security.SecurityElement.Escape(entry.Value.Value));
                 }
             }
             data += @"</parameters>";
