@@ -167,9 +167,9 @@ namespace EikonDM.Tests.CommandJobs
             string root = Path.Combine(Path.GetTempPath(), "config-" + Path.GetRandomFileName());
             WriteProductTree(root, Path.Combine(root, "Eikon", "Eikon.exe"), "4.0.1");
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Minerex Calleria", "Eikon Data");
-            string machine = Path.Combine(data, "4.0.1", "ConfigMachine"), ini = Path.Combine(root, "saved.ini");
-            // Eikon.xml names the machine config folder, as INSTALL writes it; EikonDM reads the product again.
-            File.WriteAllText(Path.Combine(data, "Eikon.xml"), File.ReadAllText(Path.Combine(data, "Eikon.xml")).Replace("</Product>", "<ConfigMachineFolder>" + machine + "</ConfigMachineFolder></Product>"));
+            string machine = Path.Combine(data, "4.0.1", "R&D ConfigMachine"), ini = Path.Combine(root, "saved.ini");
+            // Eikon.xml names the machine config folder (a name with '&'), as INSTALL writes it; EikonDM reads the product again.
+            File.WriteAllText(Path.Combine(data, "Eikon.xml"), File.ReadAllText(Path.Combine(data, "Eikon.xml")).Replace("</Product>", "<ConfigMachineFolder>" + System.Security.SecurityElement.Escape(machine) + "</ConfigMachineFolder></Product>"));
             QUADARIO.EikonDM.EikonDM.Instance.Rebuild();
             bool keyMade = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Minerex Calleria") == null;
             try
@@ -186,12 +186,14 @@ namespace EikonDM.Tests.CommandJobs
                 Assert.Equal("3", doc.SelectSingleNode("//param[@id='KOBRA_TRACES_LEVEL']/value").InnerText);
                 Assert.Equal("-1", doc.SelectSingleNode("//param[@id='MANAGE_LOGS_LOCALLY']/value").InnerText);
 
-                // CONFIG reads the saved file back, a value holding '&' as it was. (A test build's
-                // version, 0.0.0.0, is below the 8.0 the reader takes, so the file gets a release one.)
+                // CONFIG reads the saved file back, a value holding '&' as it was, and the folders the
+                // program found keep their '&'. (A test build's version, 0.0.0.0, is below the 8.0 the
+                // reader takes, so the file gets a release one.)
                 doc.DocumentElement.SetAttribute("version", "8.0");
                 doc.Save(ini);
                 Assert.Equal(0, Run("_execute=CONFIG", "_silentMode=1", "_configFileName=" + ini));
                 Assert.Equal("http://intra/fallback.xml?site=R&D", Parameters.Instance.GetValue("INTRANET_OVERRIDE_FALLBACKFILE"));
+                Assert.Equal(machine, Parameters.Instance.GetValue("_configMachinePath"));
             }
             finally
             {

@@ -426,7 +426,7 @@ namespace QUADARIO.EikonDM.Configuration
             XmlNode paramNode = FindNodeResourceXML(varName);
             if (paramNode != null)
             {
-                string defaultValue = XmlUtilities.GetNodeChildTextXML(paramNode, @"defaultValue", "");
+                string defaultValue = XmlUtilities.GetNodeChildText(paramNode, @"defaultValue", "");
                 SetValue(varName, defaultValue, "n/a");
             }
         }
@@ -435,7 +435,7 @@ namespace QUADARIO.EikonDM.Configuration
         {
             XmlNode paramNode = FindNodeResourceXML(varName);
             if (paramNode == null) return string.Empty;
-            string defaultValue = XmlUtilities.GetNodeChildTextXML(paramNode, @"defaultValue", "");
+            string defaultValue = XmlUtilities.GetNodeChildText(paramNode, @"defaultValue", "");
             return defaultValue;
         }
         public virtual void ResetToDefaults()
@@ -448,7 +448,7 @@ namespace QUADARIO.EikonDM.Configuration
                 {
                     XmlNode paramNode = list[i];
                     string varName = paramNode.Attributes["id"].InnerText;
-                    string defaultValue = XmlUtilities.GetNodeChildTextXML(paramNode, @"defaultValue", "");
+                    string defaultValue = XmlUtilities.GetNodeChildText(paramNode, @"defaultValue", "");
                     SetValue(varName, defaultValue, "n/a");
                 }
             }
